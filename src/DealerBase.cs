@@ -1,0 +1,15 @@
+using System.Collections.Generic;
+
+namespace BRIVATIA.Bend.Admin
+{
+    /// <summary>
+    /// Dealer state for a card round; Cards is not created here and may be null.
+    /// </summary>
+    public class DealerBase : IDealer
+    {
+        public List<Card> Cards { get; set; }
+        public int Value { get; set; }
+        public bool IsWinner { get ; set; }
+        public bool HasPair  { get ; set ; }
+    }
+}

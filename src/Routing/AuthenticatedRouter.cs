@@ -1,0 +1,152 @@
+using System;
+using System.Linq;
+using System.Reflection;
+using Microsoft.AspNetCore.Components;
+
+namespace BRIVATIA.Bend.Admin.Routing;
+
+public class MatchResult
+{
+    public MatchResult(bool isMatch, Route matchedRoute)
+    {
+        IsMatch = isMatch;
+        MatchedRoute = matchedRoute;
+    }
+    public bool IsMatch { get; set; }
+    public Route MatchedRoute { get; set; }
+
+    public static MatchResult Match(Route matchedRoute)
+    {
+        return new MatchResult(isMatch: true, matchedRoute);
+    }
+    public static MatchResult NoMatch()
+    {
+        return new MatchResult(isMatch: false, matchedRoute: null);
+    }
+}
+public class Route
+{
+    class Segment
+    {
+        public Type ParamType { get; set; }
+        public string Name { get; set; }
+        public SegmentType Type { get; set; }
+
+        public enum SegmentType
+        {
+            Literal,
+            Parameter
+        }
+        public Segment(string s, Type handler)
+        {
+            var reg = new System.Text.RegularExpressions.Regex(@"\{([0-9A-Za-z_]+)\}");
+            var match = reg.Match(s);
+            if (match.Success)
+            {
+                Type = SegmentType.Parameter;
+                Name = match.Groups[1].Value;
+                var member = handler.GetMember(Name).Single();
+                ParamType = (member as System.Reflection.PropertyInfo)?.PropertyType;
+            }
+            else
+            {
+                Type = SegmentType.Literal;
+                Name = s;
+            }
+        }
+    }
+    Segment[] UriSegments { get; set; }
+    public Type Handler { get; private set; }
+    public Route(string template, Type handler)
+    {
+        UriSegments = template.Split("/", StringSplitOptions.RemoveEmptyEntries).Select(x => new Segment(x, handler)).ToArray();
+        Handler = handler;
+    }
+    public MatchResult Match(string[] segments, System.Collections.Generic.Dictionary<string, object> parameters)
+    {
+        if (segments.Length != UriSegments.Length)
+        {
+            return MatchResult.NoMatch();
+        }
+
+        for (var i = 0; i < UriSegments.Length; i++)
+        {
+            bool ret;
+            switch (UriSegments[i].Type)
+            {
+                case Segment.SegmentType.Literal:
+                    ret = string.Compare(segments[i], UriSegments[i].Name, StringComparison.OrdinalIgnoreCase) == 0;
+                    break;
+                case Segment.SegmentType.Parameter:
+                    ret = TryParseValue(segments[i], UriSegments[i], parameters);
+                    break;
+                default:
+                    throw new System.Exception("Unknown SegmentType");
+            }
+            if (!ret)
+                return MatchResult.NoMatch();
+        }
+        return MatchResult.Match(this);
+    }
+
+    bool TryParseValue(string val, Segment seg, System.Collections.Generic.Dictionary<string, object> parameters)
+    {
+        try
+        {
+            parameters.Add(seg.Name, Convert.ChangeType(val, seg.ParamType));
+            return true;
+        }
+        catch
+        {
+            return false;
+        }
+    }
+}
+public class RouteManager
+{
+    public Route[] Routes { get; private set; }
+
+
+    public void Initialise()
+    {
+        var pageTypes = Assembly.GetExecutingAssembly()?.ExportedTypes?
+        .Where(t => t.IsSubclassOf(typeof(ComponentBase)) && t.Namespace.Contains(".Pages"));
+
+        var routeList = new System.Collections.Generic.List<Route>();
+        foreach (var type in pageTypes)
+        {
+            var route = type.GetCustomAttributes()
+            .Where(a => a.GetType()
+                .IsAssignableFrom(typeof(RouteAttribute)))
+            .Select(x => x as RouteAttribute);
+            foreach (var templateItem in route)
+            {
+                routeList.Add(new Route(templateItem.Template, type));
+            }
+        }
+
+        Routes = routeList.ToArray();
+    }
+
+    public MatchResult Match(string[] segments, out System.Collections.Generic.Dictionary<string, object> parameters)
+    {
+        parameters = new System.Collections.Generic.Dictionary<string, object>();
+
+        if (segments.Length == 0)
+        {
+            return MatchResult.Match(Routes.SingleOrDefault(x => x.Handler.FullName.ToLower().EndsWith("index")));
+        }
+        else
+        {
+            foreach (var route in Routes)
+            {
+                var match = route.Match(segments, parameters);
+                if (match.IsMatch)
+                    return match;
+                parameters.Clear();
+            }
+        }
+
+        return MatchResult.NoMatch();
+    }
+}
