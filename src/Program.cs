@@ -8,6 +8,7 @@ using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Json;
 using System.Text.Json.Serialization;
 using BRIVATIA.Bend.Admin.Routing;
+using Blazored.LocalStorage;
 using UAParser;
 using static Belvarel.Blazor.Components.ModalServiceExtensions;
 
@@ -83,7 +84,7 @@ namespace BRIVATIA.Bend.Admin
             services.AddScoped<JawsAPI>();
             services.AddSingleton<RouteManager>();
             services.AddBlazorModal();
-            services.AddSingleton<Blazored.LocalStorage.ILocalStorageService, Blazored.LocalStorage.LocalStorageService>();
+            services.AddBlazoredLocalStorageAsSingleton();
             services.AddSingleton<IShutdownProvider>(new ShutdownProvider());
             services.AddSingleton(Parser.GetDefault(new ParserOptions { UseCompiledRegex = false }));
             services.AddSingleton<UserAgentCache>();
