@@ -337,7 +337,7 @@ namespace BRIVATIA.Bend.Admin
         /// POST request returning true and response object in case of success
         /// Silently log the user out if the status received was 401, "Unauthorized"
         /// </summary>
-        private async Task<(bool, TResponse?, ApiError?)> PostAsync<TResponse>(string uri, object request, bool suppressLoader = false)
+        internal async Task<(bool, TResponse?, ApiError?)> PostAsync<TResponse>(string uri, object request, bool suppressLoader = false)
         {
             FaultWrapper? fault;
             // Passing true for suppressLoader also turns off the 401 logout and the error dialog
@@ -417,7 +417,7 @@ namespace BRIVATIA.Bend.Admin
         /// Silently log the user out if the status received was 401, "Unauthorized"
         /// </summary>
         /// <param name="supressRedirectToLogin">do not redirect to Login path when 401 unauthorized is returned. This is important for pages like Login, consciously checking token</param>
-        private async Task<(bool, TResponse?)> GetAsync<TResponse>(string uri, bool supressRedirectToLogin = false, HttpClient? http = null, bool supressLoader = false)
+        internal async Task<(bool, TResponse?)> GetAsync<TResponse>(string uri, bool supressRedirectToLogin = false, HttpClient? http = null, bool supressLoader = false)
         {
             // Every exception, including network failures and JSON errors, ends as (false,
             // default) with no dialog. No ApiError is returned, so callers learn only success or

@@ -88,7 +88,7 @@ namespace BRIVATIA.Bend.Admin
             services.AddSingleton<IShutdownProvider>(new ShutdownProvider());
             services.AddSingleton(Parser.GetDefault(new ParserOptions { UseCompiledRegex = false }));
             services.AddSingleton<UserAgentCache>();
-            services.AddSingleton<CurrencyCalculator>();
+            services.AddScoped<CurrencyCalculator>();
 
 
             return http;

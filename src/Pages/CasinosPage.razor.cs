@@ -127,7 +127,7 @@ public class CasinosPage : ComponentBase
     }
     protected void NavigateToDetail(string selectedCasino)
     {
-        NavigationManager.NavigateTo("/bookeeping/summary/" + selectedCasino, false);
+        NavigationManager.NavigateTo("/bookkeeping/summary/" + selectedCasino, false);
     }
     private IEnumerable<DateTime> GetCalendarList(DateTime dateFrom, DateTime dateTo, string timeInterval)
     {

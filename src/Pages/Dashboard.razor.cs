@@ -147,7 +147,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         protected void NavigateToDetail(string selectedCasino)
         {
-            NavigationManager.NavigateTo("/bookeeping/summary/" + selectedCasino);
+            NavigationManager.NavigateTo("/bookkeeping/summary/" + selectedCasino);
         }
         protected override void OnParametersSet()
         {

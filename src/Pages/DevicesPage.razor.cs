@@ -12,7 +12,6 @@ using static BRIVATIA.Bend.Database.Model.DBLayer;
 using AsyncAwaitBestPractices;
 using Belvarel.Blazor.Components;
 using UAParser;
-using BRIVATIA.Bend.Admin.Pages.Client;
 using Condition = BRIVATIA.Bend.Shared.Models.Condition;
 
 namespace BRIVATIA.Bend.Admin.Pages

@@ -11,7 +11,7 @@ using AsyncAwaitBestPractices;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public partial class RoyalJackpotPage
+    public partial class RoyalJackpotPage : ComponentBase
     {
         [Inject]
         protected NavigationManager NavigationManager { get; set; }

@@ -11,7 +11,7 @@ using AsyncAwaitBestPractices;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public partial class RoyalJackpotStatisticsPage
+    public partial class RoyalJackpotStatisticsPage : ComponentBase
     {
         [Inject]
         protected NavigationManager NavigationManager { get; set; }

@@ -9,7 +9,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.JSInterop;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using BRIVATIA.Bend.Admin.Extensons;
 using BRIVATIA.Bend.Admin.JsonConverters;
 using BRIVATIA.Bend.Database.Model;
 using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Abstraction;

@@ -150,3 +150,85 @@ public class RouteManager
         return MatchResult.NoMatch();
     }
 }
+
+/// <summary>
+/// Routes over RouteManager. Before the first page it loads the saved token, so a reload keeps the
+/// user signed in; a user who is not signed in is sent to /login. The "/redirect" prefix of the
+/// sidebar's links is left out of the match.
+/// </summary>
+public class AuthenticatedRouter : ComponentBase, IDisposable
+{
+    private const string RedirectPrefix = "/redirect";
+
+    [Inject] private NavigationManager NavigationManager { get; set; }
+    [Inject] private RouteManager RouteManager { get; set; }
+    [Inject] private API API { get; set; }
+
+    [Parameter] public RenderFragment<RouteData> Found { get; set; }
+    [Parameter] public RenderFragment NotFound { get; set; }
+
+    private bool _tokenLoaded;
+    private RouteData _routeData;
+
+    protected override async Task OnInitializedAsync()
+    {
+        RouteManager.Initialise();
+        NavigationManager.LocationChanged += OnLocationChanged;
+        await API.LoadTokenFromLocalStorage();
+        _tokenLoaded = true;
+        Resolve();
+    }
+
+    private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
+    {
+        if (_tokenLoaded)
+        {
+            Resolve();
+            InvokeAsync(StateHasChanged);
+        }
+    }
+
+    private void Resolve()
+    {
+        var path = "/" + NavigationManager.ToBaseRelativePath(NavigationManager.Uri).Split('?', '#')[0];
+        if (path.StartsWith(RedirectPrefix + "/", StringComparison.OrdinalIgnoreCase))
+        {
+            path = path.Substring(RedirectPrefix.Length);
+        }
+        var segments = path.Split('/', StringSplitOptions.RemoveEmptyEntries).Select(Uri.UnescapeDataString).ToArray();
+
+        _routeData = null;
+        if (!API.IsLoggedIn && !(segments.Length == 1 && segments[0].Equals("login", StringComparison.OrdinalIgnoreCase)))
+        {
+            NavigationManager.NavigateTo("/login");
+            return;
+        }
+
+        var match = RouteManager.Match(segments, out var parameters);
+        if (match.IsMatch && match.MatchedRoute is not null)
+        {
+            _routeData = new RouteData(match.MatchedRoute.Handler, parameters);
+        }
+    }
+
+    protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
+    {
+        if (!_tokenLoaded)
+        {
+            return;
+        }
+        if (_routeData is not null)
+        {
+            builder.AddContent(0, Found(_routeData));
+        }
+        else
+        {
+            builder.AddContent(1, NotFound);
+        }
+    }
+
+    public void Dispose()
+    {
+        NavigationManager.LocationChanged -= OnLocationChanged;
+    }
+}

@@ -12,7 +12,6 @@ using Microsoft.JSInterop;
 using BRIVATIA.Bend.Shared;
 using BRIVATIA.Bend.Shared.Constants.Application;
 using BRIVATIA.Bend.Shared.Models;
-using BRIVATIA.Bend.Admin.Pages.Layouts;
 using BRIVATIA.Bend.Database.Model;
 using Belvarel.Blazor.Components;
 

@@ -8,7 +8,7 @@ using Microsoft.JSInterop;
 using BRIVATIA.Bend.Database.Model;
 using BRIVATIA.Bend.Shared.Models;
 
-using static BRIVATIA.Bend.Admin.Pages.GamePages.GameDetailPage;
+using static BRIVATIA.Bend.Admin.Pages.GameDetailPage;
 
 namespace BRIVATIA.Bend.Admin.Pages.GamePages
 {

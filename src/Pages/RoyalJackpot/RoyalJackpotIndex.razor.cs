@@ -4,7 +4,7 @@ using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model;
 
 namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
 {
-    public partial class RoyalJackpot : RoyalJackpotPage
+    public partial class RoyalJackpotIndex : RoyalJackpotPage
     {
         /// <summary>
         /// Blazor sets this after construction, so the constructor cannot use it.

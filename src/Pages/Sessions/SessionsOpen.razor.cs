@@ -8,7 +8,6 @@ using System.Net.Http;
 using System.Net.Http.Json;
 using BRIVATIA.Bend.Admin.Shared.Cards;
 using BRIVATIA.Bend.Database.Model;
-using BRIVATIA.Bend.Admin.Misc;
 using BRIVATIA.Bend.Admin.Shared.Components;
 using System.Text.Json;
 using System.IO;
@@ -17,7 +16,6 @@ using Newtonsoft.Json.Linq;
 using Belvarel.Blazor.Components;
 using BRIVATIA.Games.Abstractions;
 using Casino = BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Casino;
-using Game = BRIVATIA.Bend.Admin.Misc.Game;
 using Round = BRIVATIA.Bend.Database.Model.Round;
 
 namespace BRIVATIA.Bend.Admin.Pages.Sessions

@@ -82,8 +82,8 @@ namespace BRIVATIA.Bend.Admin.Shared.Components
         }
     }
     public partial class CardResult81PantherBase : ComponentBase
-    { 
-        
+    {
+        [Parameter] public int[] MemoryWilds { get; set; }
     }
 
 }

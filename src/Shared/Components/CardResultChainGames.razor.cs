@@ -68,7 +68,7 @@ namespace BRIVATIA.Bend.Admin.Shared.Components
     }
     public partial class CardResultChainGamesBase : ComponentBase
     {
-        
+        [Parameter] public int[][] MemoryMatrix { get; set; }
     }
 
 }

@@ -76,8 +76,8 @@ namespace BRIVATIA.Bend.Admin.Shared.Components
         }
     }
     public partial class CardResultExtraJoker40Base : ComponentBase
-    { 
-        
+    {
+        [Parameter] public int[] MemoryWilds { get; set; }
     }
 
 }

@@ -66,8 +66,8 @@ namespace BRIVATIA.Bend.Admin.Shared.Components
         }
     }
     public partial class CardResultMultigold81Base : ComponentBase
-    { 
-        
+    {
+        [Parameter] public int[][] MemoryMatrix { get; set; }
     }
 
 }

@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Components;
+
+namespace BRIVATIA.Bend.Admin.Pages
+{
+    /// <summary>
+    /// Code-behind of AccessDenied, which is static markup.
+    /// </summary>
+    public class AccessDeniedPage : ComponentBase
+    {
+    }
+}
