@@ -11,5 +11,14 @@ namespace BRIVATIA.Bend.Admin
         public int Value { get; set; }
         public bool IsWinner { get ; set; }
         public bool HasPair  { get ; set ; }
+
+        public void PrintDealer()
+        {
+            Console.Write(Environment.NewLine);
+            Console.WriteLine("------------Dealer------------");
+            Console.WriteLine($"Value: {Value}, IsWinner: {IsWinner}, HasPair: {HasPair}");
+            Console.WriteLine("Cards: " + string.Join(",", Cards.Select(c => c.Name)));
+            Console.WriteLine("------------------------------");
+        }
     }
 }

@@ -16,5 +16,14 @@ namespace BRIVATIA.Bend.Admin
         public int Row { get; set; }
         public int Column { get; set; }
         public List<int> Memory { get; set; }
+
+        public void PrintRoulette()
+        {
+            Console.Write(Environment.NewLine);
+            Console.WriteLine("------------Roulette------------");
+            Console.WriteLine($"Number: {RouletteNumber}, Multiplier: {Multiplier}");
+            Console.WriteLine($"Color: {Color}, Parity: {Parity}, HiLo: {HiLo}, Row: {Row}, Column: {Column}");
+            Console.WriteLine("------------------------------");
+        }
     }
 }

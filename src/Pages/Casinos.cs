@@ -10,9 +10,6 @@ using Newtonsoft.Json;
 using BRIVATIA.Games.Abstractions;
 using BRIVATIA.Bend.Admin.Components;
 using BRIVATIA.Bend.Database.Model;
-using BRIVATIA.Bend.Shared.Requests;
-using BRIVATIA.Bend.Shared.Responses;
-using BRIVATIA.Bend.Shared.Services;
 using Belvarel.Blazor.Components.Models;
 using static BRIVATIA.Bend.Admin.API;
 

@@ -8,12 +8,10 @@ using BRIVATIA.Bend.Database.Model;
 using Microsoft.JSInterop;
 using System.IO.Compression;
 using System.Globalization;
-using static BRIVATIA.Bend.Database.Model.DBLayer;
 using AsyncAwaitBestPractices;
 using Belvarel.Blazor.Components;
 using UAParser;
 using BRIVATIA.Bend.Admin.Pages.Client;
-using Condition = BRIVATIA.Bend.Shared.Models.Condition;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {

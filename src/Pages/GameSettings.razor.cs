@@ -10,7 +10,6 @@ using Belvarel.Blazor.Components;
 using Microsoft.JSInterop;
 using BRIVATIA.Bend.Admin.Shared;
 using BRIVATIA.Bend.Shared.Models;
-using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Configuration;
 
 
 namespace BRIVATIA.Bend.Admin.Pages

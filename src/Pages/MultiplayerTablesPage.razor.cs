@@ -41,6 +41,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             public enum ActionType
             {
                 ResolveBets,
+                Deal = ResolveBets,
                 Shuffle
             }
 

@@ -12,7 +12,6 @@ using Newtonsoft.Json.Linq;
 using BRIVATIA.Bend.Admin.Extensons;
 using BRIVATIA.Bend.Admin.JsonConverters;
 using BRIVATIA.Bend.Database.Model;
-using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Abstraction;
 using BRIVATIA.Bend.Shared.Models;
 using BRIVATIA.Games.Abstractions;
 using Belvarel.Blazor.Components;

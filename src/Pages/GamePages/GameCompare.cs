@@ -10,7 +10,6 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using BRIVATIA.Bend.Shared;
-using BRIVATIA.Bend.Shared.Constants.Application;
 using BRIVATIA.Bend.Shared.Models;
 using BRIVATIA.Bend.Admin.Pages.Layouts;
 using BRIVATIA.Bend.Database.Model;

@@ -3,7 +3,6 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using BRIVATIA.Bend.Database.Model;
-using BRIVATIA.Bend.GameServer.Plugin.RoyalDrop.Model;
 using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model;
 using BRIVATIA.Bend.Shared;
 using Belvarel.Blazor.Components;

@@ -16,8 +16,6 @@ using BRIVATIA.Bend.Shared.Models;
 using Newtonsoft.Json.Linq;
 using Belvarel.Blazor.Components;
 using BRIVATIA.Games.Abstractions;
-using Casino = BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Casino;
-using Game = BRIVATIA.Bend.Admin.Misc.Game;
 using Round = BRIVATIA.Bend.Database.Model.Round;
 
 namespace BRIVATIA.Bend.Admin.Pages.Sessions

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using BRIVATIA.Bend.Shared.Events;
 using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Shared.Components

@@ -1,6 +1,5 @@
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
-using BRIVATIA.Bend.Shared.Events;
 
 namespace BRIVATIA.Bend.Admin.Shared.Components
 {
