@@ -11,7 +11,6 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using BRIVATIA.Bend.Admin.JsonConverters;
 using BRIVATIA.Bend.Database.Model;
-using BRIVATIA.Bend.GameServer.Plugin.RoyalJackpot.Model.Abstraction;
 using BRIVATIA.Bend.Shared.Models;
 using BRIVATIA.Games.Abstractions;
 using Belvarel.Blazor.Components;
