@@ -51,7 +51,6 @@ namespace BRIVATIA.Games.Abstractions
         RyeMysteryWin,
         RyeBonus,
         RyeBonusWin,
-        WinLine,
         Win,
         Super_Win,
         RowBonus,
@@ -71,6 +70,8 @@ namespace BRIVATIA.Games.Abstractions
         RandomX,
         Rewin,
         SymbolSubstitute,
-        SymbolSwitch
+        SymbolSwitch,
+        // The win lines that PartResultCard lists arrive as WIN_LINE.
+        WinLine = WIN_LINE
     }
 }
