@@ -13,7 +13,7 @@ using BRIVATIA.Bend.Database.Model;
 using BRIVATIA.Bend.Shared.Requests;
 using BRIVATIA.Bend.Shared.Responses;
 using BRIVATIA.Bend.Shared.Services;
-using Belvarel.Blazor.Components.Models;
+using Belvarel.Blazor.Components;
 using static BRIVATIA.Bend.Admin.API;
 
 namespace BRIVATIA.Bend.Admin.Pages
@@ -291,7 +291,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			builder.AddAttribute(19, "Items", BendStats_CasinoTotal);
 			builder.AddAttribute(20, "Title", "Game Summaries");
 			builder.AddAttribute(21, "Id", "summaryGames");
-			builder.AddAttribute(22, "SortFunctions", SummarySortKeys);
+			builder.AddAttribute(22, "SortBy", SummarySortKeys);
 			builder.AddAttribute(23, "RowTemplate", (RenderFragment<BendStats_Casino_Statistics>)RenderSummaryRow);
 			builder.CloseComponent();
 			builder.CloseElement();

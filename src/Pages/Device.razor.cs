@@ -395,10 +395,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             builder.OpenElement(19, "div");
             builder.AddAttribute(20, "class", "card-body");
             builder.OpenComponent<EasyDataTable<StatsSummary>>(21);
-            builder.AddAttribute(22, "HeaderLabels", DeviceTableHeaders);
-            builder.AddAttribute(23, "Data", items);
+            builder.AddAttribute(22, "Headers", DeviceTableHeaders);
+            builder.AddAttribute(23, "Items", items);
             builder.AddAttribute(24, "Title", title);
-            builder.AddAttribute(25, "TableId", tableId);
+            builder.AddAttribute(25, "Id", tableId);
             // The sort selectors line up with DeviceTableHeaders by position; adding a column
             // needs both arrays changed together.
             builder.AddAttribute(26, "SortBy", new Func<StatsSummary, object>[]

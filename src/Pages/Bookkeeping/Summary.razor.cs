@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Components.Web;
 using Microsoft.JSInterop;
 using BRIVATIA.Bend.Admin.Components;
 using BRIVATIA.Bend.Database.Model;
+using Belvarel.Blazor.Components;
 
 
 namespace BRIVATIA.Bend.Admin.Pages.Bookkeeping;
@@ -276,8 +277,8 @@ public class Summary : BookkeepingSummaryPage
         builder.AddAttribute(14, "Headers", TableHeaders);
         builder.AddAttribute(15, "Items", BendStats_CasinoTotal);
         builder.AddAttribute(16, "Title", "Game Summaries");
-        builder.AddAttribute(17, "TableId", "summaryGames");
-        builder.AddAttribute(18, "ColumnValues", TableColumns);
+        builder.AddAttribute(17, "Id", "summaryGames");
+        builder.AddAttribute(18, "SortBy", TableColumns);
         builder.AddAttribute(19, "RowTemplate", (RenderFragment<BendStats_Casino_Statistics>)RenderRow);
         builder.CloseComponent();
         builder.CloseElement();

@@ -70,7 +70,7 @@ public class FreeRounds : FreeRoundsPage
         builder.AddAttribute(30, "Items", BendStats_GameCompareSummary);
         builder.AddAttribute(31, "Title", "Game Summaries");
         builder.AddAttribute(32, "Id", "summaryGames");
-        builder.AddAttribute(33, "SortFields", new Func<BendStats_GameDetail_Summary, object>[]
+        builder.AddAttribute(33, "SortBy", new Func<BendStats_GameDetail_Summary, object>[]
         {
             u => u.GameName,
             u => u.Spins,
@@ -117,7 +117,7 @@ public class FreeRounds : FreeRoundsPage
         builder.AddAttribute(50, "Items", BendStats_CasinoTotal);
         builder.AddAttribute(51, "Title", "Game Summaries");
         builder.AddAttribute(52, "Id", "summaryGames");
-        builder.AddAttribute(53, "SortFields", new Func<BendStats_Casino_Statistics, object>[]
+        builder.AddAttribute(53, "SortBy", new Func<BendStats_Casino_Statistics, object>[]
         {
             u => u.IntervalStartDate,
             u => u.Spins,

@@ -230,7 +230,7 @@ public class GameCompare : GameComparePage
         builder.AddAttribute(9, "Items", BendStats_GameCompareSummary);
         builder.AddAttribute(10, "Title", "Game Summaries");
         builder.AddAttribute(11, "Id", "summaryGames");
-        builder.AddAttribute(12, "SortKeys", sortKeys);
+        builder.AddAttribute(12, "SortBy", sortKeys);
         builder.AddAttribute(13, "RowTemplate", rowTemplate);
         builder.CloseComponent();
 

@@ -352,11 +352,11 @@ namespace BRIVATIA.Bend.Admin.Pages.GamePages
     // means changing both arrays and the RowTemplate cells in the same order.
     __builder.AddAttribute(190, "Headers", new string[]{"Bet Cluster", "Spins", "Netto", "Bet", "Win","RTP","W.RTP"});
     __builder.AddAttribute(191, "Items", BendStats_GameDetailClusters);
-    __builder.AddAttribute(192, "Caption", "Game Clusters");
-    __builder.AddAttribute(193, "DatatableElementId", "clusterTable");
+    __builder.AddAttribute(192, "Title", "Game Clusters");
+    __builder.AddAttribute(193, "Id", "clusterTable");
     // The cluster column sorts by ClusterMin only. Win is sorted by the same Bet minus Netto
     // expression that the cell displays, so sorting and display agree.
-    __builder.AddAttribute(194, "SortFunctions", new System.Func<BRIVATIA.Bend.Database.Model.BendStats_GameDetail_Cluster, object>[]{
+    __builder.AddAttribute(194, "SortBy", new System.Func<BRIVATIA.Bend.Database.Model.BendStats_GameDetail_Cluster, object>[]{
               (u) => u.ClusterMin,(u) => u.Spins,(u) => u.Netto,(u) => u.Bet,(u) => u.Bet-u.Netto,(u) => u.RTP,(u) => u.wRTP
     });
     __builder.AddAttribute(195, "RowTemplate", new Microsoft.AspNetCore.Components.RenderFragment<BRIVATIA.Bend.Database.Model.BendStats_GameDetail_Cluster>((context) => (__builder2) => {

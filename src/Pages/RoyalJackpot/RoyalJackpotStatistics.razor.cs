@@ -74,7 +74,7 @@ namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
             builder.OpenComponent<RichTable<RoyalJackpotCycle>>(0);
             builder.AddAttribute(1, "Headers", new[] { "Id", "Value", "Name", "MinValue", "MaxValue", "Contrib" });
             builder.AddAttribute(2, "Items", CurrentJackpots);
-            builder.AddAttribute(3, "Sorters", new Func<RoyalJackpotCycle, object>[]
+            builder.AddAttribute(3, "SortBy", new Func<RoyalJackpotCycle, object>[]
             {
                 u => u.Id,
                 u => u.Name,
@@ -133,7 +133,7 @@ namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
             builder.OpenComponent<RichTable<RoyalJackpotCyclePlus>>(0);
             builder.AddAttribute(1, "Headers", new[] { "Id", "Value", "WinTime", "Winner", "SessionId", "RoundNumber", "Bet", "Name" });
             builder.AddAttribute(2, "Items", HistoryJackpots);
-            builder.AddAttribute(3, "Sorters", new Func<RoyalJackpotCyclePlus, object>[]
+            builder.AddAttribute(3, "SortBy", new Func<RoyalJackpotCyclePlus, object>[]
             {
                 u => u.Id,
                 u => u.CurrentValue,

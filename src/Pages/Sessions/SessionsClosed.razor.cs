@@ -326,10 +326,10 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddAttribute(129, "Headers", new[] { "Session ID", "Player ID", "Casino", "Game", "Rounds", "Bet", "Win", "Jackpot", "Netto Total", "Time Start", "Time Finish" });
             builder.AddAttribute(130, "Items", BendStats_Sessions);
             builder.AddAttribute(131, "Title", "Game Summaries");
-            builder.AddAttribute(132, "TableId", "summaryGames");
+            builder.AddAttribute(132, "Id", "summaryGames");
             // One sort selector per header, in the same order as Headers. Both arrays must keep
             // the same length and order.
-            builder.AddAttribute(133, "OrderFunctions", new Func<BendStats_session, object>[]
+            builder.AddAttribute(133, "SortBy", new Func<BendStats_session, object>[]
             {
                 u => u.idSession,
                 u => u.idPlayer,
@@ -344,7 +344,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                 u => u.datetimeClosed
             });
             // A click on a session row opens its detail card through SessionDetail.
-            builder.AddAttribute(134, "ChildContent", (RenderFragment<BendStats_session>)(session => row =>
+            builder.AddAttribute(134, "RowTemplate", (RenderFragment<BendStats_session>)(session => row =>
             {
                 row.OpenElement(135, "tr");
                 row.AddAttribute(136, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => SessionDetail(session.idSession)));
@@ -518,8 +518,8 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddAttribute(482, "Headers", new[] { "Round", "GameName", "Bet", "Win", "Jackpot", "Balance", "Date Started", "Date Confirmed" });
             builder.AddAttribute(483, "Items", BendStats_Session_Rounds);
             builder.AddAttribute(484, "Title", "Rounds");
-            builder.AddAttribute(485, "TableId", "RoundsList");
-            builder.AddAttribute(486, "OrderFunctions", new Func<RoundPlus, object>[]
+            builder.AddAttribute(485, "Id", "RoundsList");
+            builder.AddAttribute(486, "SortBy", new Func<RoundPlus, object>[]
             {
                 u => u.RoundNumber,
                 u => u.Resultdata,
@@ -532,7 +532,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             });
             // A click on a round row opens that round's detail through RoundDetail with its
             // zero-based number.
-            builder.AddAttribute(487, "ChildContent", (RenderFragment<RoundPlus>)(round => row =>
+            builder.AddAttribute(487, "RowTemplate", (RenderFragment<RoundPlus>)(round => row =>
             {
                 row.OpenElement(488, "tr");
                 row.AddAttribute(489, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RoundDetail(round.RoundNumber)));

@@ -240,7 +240,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddAttribute(114, "Items", BendStats_Sessions);
             builder.AddAttribute(115, "Title", "Game Summaries");
             builder.AddAttribute(116, "Id", "summaryGames");
-            builder.AddAttribute(117, "Sorters", new Func<BendStats_session, object>[]
+            builder.AddAttribute(117, "SortBy", new Func<BendStats_session, object>[]
             {
                 u => u.idSession,
                 u => u.idPlayer,
@@ -399,7 +399,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddAttribute(206, "Items", BendStats_Session_Rounds);
             builder.AddAttribute(207, "Title", "Rounds");
             builder.AddAttribute(208, "Id", "RoundsList");
-            builder.AddAttribute(209, "Sorters", new Func<RoundPlus, object>[]
+            builder.AddAttribute(209, "SortBy", new Func<RoundPlus, object>[]
             {
                 u => ((Round)u).RoundNumber,
                 u => ((Round)u).Resultdata,
