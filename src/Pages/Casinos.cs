@@ -8,9 +8,8 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using Newtonsoft.Json;
 using BRIVATIA.Games.Abstractions;
-using BRIVATIA.Bend.Admin.Components;
 using BRIVATIA.Bend.Database.Model;
-using Belvarel.Blazor.Components.Models;
+using Belvarel.Blazor.Components;
 using static BRIVATIA.Bend.Admin.API;
 
 namespace BRIVATIA.Bend.Admin.Pages
@@ -288,7 +287,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			builder.AddAttribute(19, "Items", BendStats_CasinoTotal);
 			builder.AddAttribute(20, "Title", "Game Summaries");
 			builder.AddAttribute(21, "Id", "summaryGames");
-			builder.AddAttribute(22, "SortFunctions", SummarySortKeys);
+			builder.AddAttribute(22, "SortBy", SummarySortKeys);
 			builder.AddAttribute(23, "RowTemplate", (RenderFragment<BendStats_Casino_Statistics>)RenderSummaryRow);
 			builder.CloseComponent();
 			builder.CloseElement();
