@@ -27,6 +27,7 @@ public class CreateUserVM : ModalComponentBase, ISubmittable
     {
        // Every new user gets the same fixed starting password.
        Model.Password = "Init1234";
+       Model.Role = ChosenRole;
        return API.UserCreate(Model);
     }
 }

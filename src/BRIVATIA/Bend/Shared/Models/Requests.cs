@@ -25,6 +25,10 @@ namespace BRIVATIA.Bend.Shared.Models
 
     public class CreateUserRequest
     {
+        public string Login { get; set; }
+        public string FirstName { get; set; }
+        public string LastName { get; set; }
+        public AccessRole Role { get; set; }
         public string Password { get; set; }
     }
 
