@@ -1,5 +1,7 @@
 using BRIVATIA.Bend.Admin.Routing;
 using Microsoft.AspNetCore.Components;
+using Bunit;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace BRIVATIA.Bend.Admin.Tests;
@@ -25,5 +27,35 @@ public class RouteTests
         Assert.False(route.Match(new[] { "players", "abc" }, new()).IsMatch);
         Assert.False(route.Match(new[] { "players" }, new()).IsMatch);
         Assert.False(route.Match(new[] { "games", "1" }, new()).IsMatch);
+    }
+}
+
+public class AuthenticatedRouterTests : AppContext
+{
+    private string Routed(string uri)
+    {
+        Services.GetRequiredService<NavigationManager>().NavigateTo(uri);
+        var router = Render<AuthenticatedRouter>(p => p
+            .Add(x => x.Found, data => b => b.AddContent(0, $"{data.PageType.Name} {string.Join(",", data.RouteValues.Values)}"))
+            .Add(x => x.NotFound, b => b.AddContent(0, "not found")));
+        return router.Markup;
+    }
+
+    [Fact]
+    public async Task SignedInUserGetsThePageOfTheAddressWithoutTheRedirectPrefix()
+    {
+        await API.Login("superadmin", "Super123!", null);
+
+        Assert.Equal("Players carol", Routed("/players/carol"));
+        Assert.Equal("SessionsClosed abc,3", Routed("/redirect/sessionsClosed/abc/3"));
+        Assert.Equal("not found", Routed("/noSuchPage"));
+    }
+
+    [Fact]
+    public void SignedOutUserIsSentToLogin()
+    {
+        Routed("/dashboard");
+
+        Assert.EndsWith("/login", Services.GetRequiredService<NavigationManager>().Uri);
     }
 }

@@ -64,15 +64,15 @@ app.MapGet("currency/getRateRare/{code}", (string code) => Rate(code, true));
 app.MapPost("auth/login", (LoginRequest body) =>
 {
     var user = db.Users.FirstOrDefault(u => u.Login == body.Login && u.Password == body.Password);
-    return user is null ? Fault(401, "InvalidCredentials", "Invalid login or password.")
-        : user.IsBlocked ? Fault(401, "UserBlocked", "The user is blocked.")
+    // A refused sign-in is a bare 401: the login page says itself what went wrong.
+    return user is null || user.IsBlocked ? Results.StatusCode(401)
         : Results.Ok(LoginResponse(user, user.TotpEnabled));
 });
 app.MapPost("auth/loginTwoFA", (HttpContext context, TwoFARequest body) =>
 {
     var user = auth.User(context, db.Users, twoFaStep: true);
     return user is null ? Results.StatusCode(401)
-        : !Totp.Check(user.TotpKey, body.Totp) ? Fault(401, "InvalidTotp", "The 2FA code is incorrect.")
+        : !Totp.Check(user.TotpKey, body.Totp) ? Results.StatusCode(401)
         : Results.Ok(LoginResponse(user));
 });
 
@@ -336,8 +336,8 @@ object LoginResponse(User user, bool twoFaPending = false) => new { BearerToken 
 
 // Rate = CZK for Amount units of the currency (as the Czech national bank's fixing gives it).
 IResult Rate(string code, bool rare) => db.Currencies.FirstOrDefault(c => (string?)c["Code"] == code && ((bool?)c["Rare"] ?? false) == rare) is { } c
-    ? Results.Ok(new { Code = code, Rate = (decimal)c["Rate"]!, Amount = (decimal)c["Amount"]!, Lifespan = Store.Now.AddDays(1) })
-    : Fault(404, "UnknownCurrency", $"No rate for '{code}'.");
+    ? Results.Ok(new { Code = code, Rate = (decimal)c["Rate"]!, Amount = (decimal)c["Amount"]! })
+    : Results.NotFound();
 
 IResult ChangeUser(int id, Action<User> change) => ChangeIn(db.Users.FirstOrDefault(u => u.Id == id), change, $"No user {id}.");
 

@@ -1,0 +1,80 @@
+using Belvarel.Blazor.Components;
+using Blazored.LocalStorage;
+using BRIVATIA.Bend.Admin.Routing;
+using Bunit;
+using Microsoft.Extensions.Configuration;
+using Microsoft.Extensions.DependencyInjection;
+using Microsoft.JSInterop;
+using UAParser;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace BRIVATIA.Bend.Admin.Tests;
+
+/// <summary>
+/// A bUnit context with the services Program.cs registers, against a back-end stand-in of its own
+/// (a second endpoint when asked for). The browser's localStorage is a dictionary here; every
+/// other JavaScript call does nothing.
+/// </summary>
+public class AppContext : BunitContext
+{
+    public Dictionary<string, string> Storage { get; } = new();
+    public string[] Endpoints { get; }
+
+    public AppContext(int endpoints = 1)
+    {
+        // As Program.Main sets them.
+        System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("cs-CZ");
+        System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("cs-CZ");
+        Endpoints = Enumerable.Range(0, endpoints).Select(_ => BendServer.Start()).ToArray();
+        var settings = Endpoints.Select((address, i) => new KeyValuePair<string, string>($"BendAPIEndpoints:{i}", $"Bend {i}|{address}"));
+
+        Services.AddSingleton<IJSRuntime>(new BrowserJSRuntime(Storage));
+        Services.AddSingleton<IConfiguration>(new ConfigurationBuilder().AddInMemoryCollection(settings).Build());
+        Services.AddTransient(sp => new HttpClient());
+        Services.AddScoped<JS>();
+        Services.AddScoped<API>();
+        Services.AddScoped<JawsAPI>();
+        Services.AddSingleton<RouteManager>();
+        Services.AddBlazorModal();
+        Services.AddBlazoredLocalStorageAsSingleton();
+        Services.AddSingleton(Parser.GetDefault(new ParserOptions { UseCompiledRegex = false }));
+        Services.AddSingleton<UserAgentCache>();
+        Services.AddScoped<CurrencyCalculator>();
+        API.Logout().Wait();
+        API.ChosenCurrency = API.ServerCurrency = null;
+        Storage.Clear();
+    }
+
+    public API API => Services.GetRequiredService<API>();
+
+    private class BrowserJSRuntime : IJSRuntime
+    {
+        private readonly Dictionary<string, string> _storage;
+
+        public BrowserJSRuntime(Dictionary<string, string> storage) => _storage = storage;
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) =>
+            InvokeAsync<TValue>(identifier, CancellationToken.None, args);
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args)
+        {
+            object result = identifier switch
+            {
+                "localStorage.getItem" => _storage.GetValueOrDefault((string)args[0]),
+                "localStorage.setItem" => _storage[(string)args[0]] = (string)args[1],
+                "localStorage.removeItem" => _storage.Remove((string)args[0]),
+                "localStorage.hasOwnProperty" => _storage.ContainsKey((string)args[0]),
+                "localStorage.clear" => _storage.Remove(""),
+                "eval" when (string)args[0] == "localStorage.length" => _storage.Count,
+                _ => null
+            };
+            if (identifier == "localStorage.clear")
+            {
+                _storage.Clear();
+            }
+            return ValueTask.FromResult(result is TValue value ? value : default);
+        }
+    }
+}
