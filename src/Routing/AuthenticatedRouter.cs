@@ -219,11 +219,18 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         }
         if (_routeData is not null)
         {
-            builder.AddContent(0, Found(_routeData));
+            // Keyed by the signed-in user, so the layout and its sidebar are built anew for
+            // another user or role.
+            builder.OpenComponent<CascadingValue<string>>(0);
+            builder.SetKey($"{API.Username} {API.Role}");
+            builder.AddAttribute(1, "Value", API.Username);
+            builder.AddAttribute(2, "IsFixed", true);
+            builder.AddAttribute(3, "ChildContent", Found(_routeData));
+            builder.CloseComponent();
         }
         else
         {
-            builder.AddContent(1, NotFound);
+            builder.AddContent(4, NotFound);
         }
     }
 
