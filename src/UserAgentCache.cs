@@ -126,7 +126,7 @@ namespace BRIVATIA.Bend.Admin
 
                         var uaString = Unzip(Convert.FromBase64String(zipped64));
                         Cache = JsonConvert.DeserializeObject<ConcurrentDictionary<string, ClientInfo>>(uaString);
-                        await _localStorage.SetItemAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
+                        await _localStorage.SetItemAsStringAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
                         Console.WriteLine("Loaded default parsed userAgents, count = " + Cache!.Count);
                     }
                     catch (Exception e)
@@ -155,7 +155,7 @@ namespace BRIVATIA.Bend.Admin
                         await Task.Delay(100);
                         if(AgentsToParse.Count % 100 == 0)
                         {
-                            await _localStorage.SetItemAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
+                            await _localStorage.SetItemAsStringAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
                             Console.WriteLine("UserAgents left to parse = " + AgentsToParse.Count);
                         }
                         if(AgentsToParse.Count % 10 == 0)

@@ -24,6 +24,8 @@ public class AppContext : BunitContext
 
     public AppContext(int endpoints = 1)
     {
+        // The stand-in answers within a few seconds even on a busy machine.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         // As Program.Main sets them.
         System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("cs-CZ");
         System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("cs-CZ");
@@ -48,6 +50,22 @@ public class AppContext : BunitContext
     }
 
     public API API => Services.GetRequiredService<API>();
+
+    /// <summary>Waits for what the app does besides rendering (navigating, storing) to pass the assertion.</summary>
+    public static void WaitUntil(Action assertion)
+    {
+        for (var deadline = DateTime.Now.AddSeconds(10); ; Thread.Sleep(100))
+        {
+            try
+            {
+                assertion();
+                return;
+            }
+            catch (Exception) when (DateTime.Now < deadline)
+            {
+            }
+        }
+    }
 
     private class BrowserJSRuntime : IJSRuntime
     {
