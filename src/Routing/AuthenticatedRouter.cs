@@ -152,9 +152,10 @@ public class RouteManager
 }
 
 /// <summary>
-/// Routes over RouteManager. Before the first page it loads the saved token, so a reload keeps the
-/// user signed in; a user who is not signed in is sent to /login. The "/redirect" prefix of the
-/// sidebar's links is left out of the match.
+/// Routes over RouteManager. Before the first page it loads the saved token and refreshes it, which
+/// restores the user's name, role and currencies, so a reload keeps the user signed in; a user who
+/// is not signed in is sent to /login. The "/redirect" prefix of the sidebar's links is left out of
+/// the match. Like Blazor's own Router, it has the links followed inside the app.
 /// </summary>
 public class AuthenticatedRouter : ComponentBase, IDisposable
 {
@@ -163,6 +164,7 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
     [Inject] private NavigationManager NavigationManager { get; set; }
     [Inject] private RouteManager RouteManager { get; set; }
     [Inject] private API API { get; set; }
+    [Inject] private Microsoft.AspNetCore.Components.Routing.INavigationInterception NavigationInterception { get; set; }
 
     [Parameter] public RenderFragment<RouteData> Found { get; set; }
     [Parameter] public RenderFragment NotFound { get; set; }
@@ -175,6 +177,10 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         RouteManager.Initialise();
         NavigationManager.LocationChanged += OnLocationChanged;
         await API.LoadTokenFromLocalStorage();
+        if (API.IsLoggedIn)
+        {
+            await API.RefreshToken();
+        }
         _tokenLoaded = true;
         Resolve();
     }
@@ -209,6 +215,11 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         {
             _routeData = new RouteData(match.MatchedRoute.Handler, parameters);
         }
+    }
+
+    protected override Task OnAfterRenderAsync(bool firstRender)
+    {
+        return firstRender ? NavigationInterception.EnableNavigationInterceptionAsync() : Task.CompletedTask;
     }
 
     protected override void BuildRenderTree(Microsoft.AspNetCore.Components.Rendering.RenderTreeBuilder builder)
