@@ -182,10 +182,6 @@ function hideLoader() {
 function loginSignIN() {
 }
 
-// Stand-in: nothing in the code calls JS.ModalConfirm; kept so the method has its function.
-function modalConfirm() {
-}
-
 function click(selector) {
     var el = document.querySelector(selector);
     if (el) {

@@ -43,8 +43,8 @@ namespace BRIVATIA.Bend.Shared.Models
     }
 
     /// <summary>
-    /// Stand-in: only the parameter type of API.SetMultigameSettingToLocalStorage, which nothing
-    /// calls; no member is used.
+    /// The parameter type of API.SetMultigameSettingToLocalStorage, which nothing calls; no member
+    /// is used.
     /// </summary>
     public class MultigameChoice
     {
