@@ -38,9 +38,8 @@ public class NewTransactionBase : ModalComponentBase, ISubmittable
             await ModalService.ShowMessage("Error", "Wrong amount.");
             return false;
         }
-        // For an outgoing transaction the sign of the shared Model is flipped, so submitting it
-        // again flips it back.
-        if (IsOut) Model.Amount *= -1;
-        return await API.CreateTransaction(Model);
+        // An outgoing transaction is sent negative; the Model keeps the entered amount, so after a
+        // refusal the dialog still shows it and can be submitted again.
+        return await API.CreateTransaction(new Transaction { PlayerId = Model.PlayerId, Amount = IsOut ? -Model.Amount : Model.Amount });
     }
 }

@@ -1,0 +1,113 @@
+using Belvarel.Blazor.Components;
+using BRIVATIA.Bend.Admin.Pages;
+using BRIVATIA.Bend.Admin.Shared;
+using Bunit;
+using Xunit;
+
+namespace BRIVATIA.Bend.Admin.Tests;
+
+/// <summary>The admin screens (users, game settings, players, transactions, plugins) against the stand-in.</summary>
+public class AdminScreensTests : AppContext
+{
+    private readonly IRenderedComponent<Modal> _modal;
+
+    public AdminScreensTests()
+    {
+        // Each screen waits on the stand-in over HTTP, which a busy machine can make slower than 1 s.
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        API.Login("superadmin", "Super123!", null).Wait();
+        _modal = Render<Modal>();
+    }
+
+    [Fact]
+    public void CreatedUserShowsInTheList()
+    {
+        var page = Render<Users>();
+
+        page.WaitForElement("#createUser").Click();
+        _modal.WaitForElement("#login").Change("zoe");
+        _modal.Find("#roleSelect").Change("Support");
+        _modal.Find("button.btn-primary").Click();
+
+        page.WaitForAssertion(() => Assert.Contains("Support", page.Find("#user-zoe").TextContent));
+    }
+
+    [Fact]
+    public async Task EditedGameIsSaved()
+    {
+        var page = Render<GameSettings>();
+
+        page.WaitForElement("#game-WildRocket .edit").Click();
+        _modal.WaitForElement("#betset").Change("3");
+        _modal.Find("#enabled").Change(false);
+        _modal.Find("button.btn-primary").Click();
+
+        page.WaitForAssertion(() => Assert.Contains("Table", page.Find("#game-WildRocket").TextContent));
+        var game = (await API.GetGames()).Single(g => g.Name == "WildRocket");
+        Assert.Equal((3, false), (game.BetSetDefinitionId, game.Enabled));
+    }
+
+    [Fact]
+    public async Task BlockedPlayerCanBeUnblocked()
+    {
+        var page = Render<PlayersAdmin>();
+
+        page.WaitForElement("#player-bob .block").Click();
+
+        page.WaitForElement("#player-bob .unblock");
+        Assert.True((await API.GetPlayersAdmin()).Single(p => p.Login == "bob").IsBlocked);
+    }
+
+    [Fact]
+    public void SearchMatchesLoginFirstOrLastNameOrId()
+    {
+        var page = Render<PlayersAdmin>();
+        page.WaitForElement("#player-bob");
+        string[] Rows(string term)
+        {
+            page.Find("#search").Input(term);
+            return page.FindAll("tbody tr").Select(r => r.Id).ToArray();
+        }
+
+        Assert.Equal(new[] { "player-alice" }, Rows("ali"));
+        Assert.Equal(new[] { "player-erik" }, Rows("Erik"));
+        Assert.Equal(new[] { "player-bob" }, Rows("Svob"));
+        Assert.Equal(new[] { "player-carol" }, Rows("103"));
+        Assert.Equal(6, Rows("").Length);
+    }
+
+    [Fact]
+    public async Task MoneyOutIsSavedNegativeAndLowersTheBalance()
+    {
+        var page = Render<PlayerTransactions>(p => p.Add(x => x.Id, 102).Add(x => x.Login, "bob"));
+        page.WaitForAssertion(() => Assert.Equal("830", page.Find("#balance").TextContent));
+
+        page.Find("#newTransaction").Click();
+        _modal.WaitForElement("#moneyOut").Change(true);
+        _modal.Find("#amount").Change("30");
+        _modal.Find("button.btn-primary").Click();
+
+        page.WaitForAssertion(() => Assert.Equal("800", page.Find("#balance").TextContent));
+        Assert.Equal(-30m, Assert.Single(await API.GetTransactions(102)).Amount);
+    }
+
+    [Fact]
+    public void PluginUpdatesToLatestAfterConfirmation()
+    {
+        var page = Render<Plugins>();
+
+        page.WaitForElement("#plugin-RoyalJackpot .update").Click();
+        _modal.WaitForElement("button.btn-primary").Click();
+
+        page.WaitForAssertion(() => Assert.Contains("2.2.0", page.Find("#plugin-RoyalJackpot").TextContent));
+    }
+
+    [Fact]
+    public void VersionsCompareByNumberNotText()
+    {
+        string[] versions = { "1.9.0", "1.10.0", "1.2.11" };
+
+        Assert.Equal("1.10.0", versions.MaxBy(PluginsBase.ComparableVersionString));
+        Assert.Equal(new[] { "1.10.0", "1.9.0", "1.2.11" }, versions.OrderByDescending(AddPlugin.ComparableVersionString));
+    }
+}
