@@ -13,8 +13,6 @@ public class AdminScreensTests : AppContext
 
     public AdminScreensTests()
     {
-        // Each screen waits on the stand-in over HTTP, which a busy machine can make slower than 1 s.
-        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
         API.Login("superadmin", "Super123!", null).Wait();
         _modal = Render<Modal>();
     }
