@@ -34,7 +34,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             await JsInterop.InvokeVoidAsync("alert", "TODO");
         }
 
-        private async Task RefreshData()
+        protected async Task RefreshData()
         {
             // The page is redrawn even when the call returns null, so the view must handle an
             // empty or missing list.

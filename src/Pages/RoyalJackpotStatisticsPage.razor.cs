@@ -86,8 +86,8 @@ namespace BRIVATIA.Bend.Admin.Pages
             // Value is safe here because HistoryJackpots holds only cycles with WinTime set.
             var filteredInJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == royal.Month && x.WinTime.Value.Year == royal.Year).ToList();
 
-            // Fields are separated by ';' and rows by a bare carriage return.
-            string output = "WinTime;GameName;Bet;PlayerId;Value;\r";
+            // Fields are separated by ';' and rows by CR LF (a bare CR shows no line break in the dialog).
+            string output = "WinTime;GameName;Bet;PlayerId;Value;\r\n";
             foreach (var jackpot in filteredInJackpots)
             {
                 // One session request is made per win, awaited in turn. First throws if a session
@@ -98,7 +98,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                             gameName + ";" +
                             jackpot.Bet.ToString() + ";" +
                             jackpot.WinnerPlayerId.ToString() + ";" +
-                            jackpot.CurrentValue.ToString() + "\r";
+                            jackpot.CurrentValue.ToString() + "\r\n";
             }
 
             await ModalService.ShowMessage(royal.DateStamp.ToString("MMMM-yyyy"), output).ConfigureAwait(false);

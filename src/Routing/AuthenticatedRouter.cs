@@ -163,6 +163,7 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
     [Inject] private NavigationManager NavigationManager { get; set; }
     [Inject] private RouteManager RouteManager { get; set; }
     [Inject] private API API { get; set; }
+    [Inject] private Microsoft.AspNetCore.Components.Routing.INavigationInterception NavigationInterception { get; set; }
 
     [Parameter] public RenderFragment<RouteData> Found { get; set; }
     [Parameter] public RenderFragment NotFound { get; set; }
@@ -175,9 +176,15 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         RouteManager.Initialise();
         NavigationManager.LocationChanged += OnLocationChanged;
         await API.LoadTokenFromLocalStorage();
+        // The role, name and currencies come from the token only through a refresh.
+        if (API.IsLoggedIn) await API.RefreshToken();
         _tokenLoaded = true;
         Resolve();
     }
+
+    // As the framework's Router does: links then change the page without reloading the app.
+    protected override Task OnAfterRenderAsync(bool firstRender) =>
+        firstRender ? NavigationInterception.EnableNavigationInterceptionAsync() : Task.CompletedTask;
 
     private void OnLocationChanged(object sender, Microsoft.AspNetCore.Components.Routing.LocationChangedEventArgs e)
     {
