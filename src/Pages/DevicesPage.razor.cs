@@ -404,7 +404,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 				// Runs inside the outer loader scope; RefreshData opens its own loader as well.
 				await RefreshData().ConfigureAwait(false);
 			}
-			StateHasChanged();
+			// Off the renderer's context after ConfigureAwait(false), as in RefreshData.
+			InvokeAsync(StateHasChanged).SafeFireAndForget();
 		}
 
 		#region Filter

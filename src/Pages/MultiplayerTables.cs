@@ -42,9 +42,8 @@ namespace BRIVATIA.Bend.Admin.Pages
             builder.OpenElement(20, "span");
             builder.AddAttribute(21, "class", "text-right; ");
             builder.AddAttribute(22, "style", "float:right; font-size:x-large;");
-            // This is the total across all rows of Tables, which is the same collection that feeds
-            // the overview grid below.
-            builder.AddContent(23, Tables.Count);
+            // The overview has a row per seat; its tables are the cards ParseTables made.
+            builder.AddContent(23, TableCards.Count);
             builder.CloseElement();
             builder.CloseElement();
             builder.CloseElement();

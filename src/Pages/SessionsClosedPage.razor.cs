@@ -363,6 +363,7 @@ public partial class SessionsClosedPage : ComponentBase
         ChosenRoundNumber = -1;
         RoundTotalResult = new TotalResultWithMemory();
         RoundCardTotalResult = new CardTotalResult();
+        RoundRouletteTotalResult = new RouletteTotalResult();
         ChosenRoundStarted = DateTime.Now;
         ChosenRoundConfirmed = DateTime.Now;
         ChosenSessionDeviceSet = false;

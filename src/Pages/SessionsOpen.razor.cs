@@ -130,6 +130,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             RoundTotalResult = new TotalResultWithMemory();
             RoundCardTotalResult = new CardTotalResult();
+            RoundRouletteTotalResult = new RouletteTotalResult();
             
             ChosenRoundStarted = DateTime.Now;
             ChosenRoundConfirmed = DateTime.Now;

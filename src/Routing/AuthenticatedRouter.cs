@@ -175,6 +175,9 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         RouteManager.Initialise();
         NavigationManager.LocationChanged += OnLocationChanged;
         await API.LoadTokenFromLocalStorage();
+        // Every sidebar link loads the app anew, which keeps only the token: the user's name, role
+        // and currency come back with a refreshed one.
+        await API.RefreshToken();
         _tokenLoaded = true;
         Resolve();
     }

@@ -13,8 +13,8 @@ namespace BRIVATIA.Bend.Admin.Shared
             builder.OpenElement(0, "div");
             builder.AddAttribute(1, "class", "row");
             builder.AddAttribute(2, "id", "UserAgentCacheStatus-main");
-            // Starts hidden; HandleOnChange reveals it when the cache reports work left.
-            builder.AddAttribute(3, "style", "display:none;");
+            // Hidden while the cache has nothing left to parse.
+            builder.AddAttribute(3, "style", Cache.GetToParseCount() == 0 ? "display:none;" : "");
 
             builder.OpenElement(4, "div");
             builder.AddAttribute(5, "class", "col-12");
@@ -47,16 +47,15 @@ namespace BRIVATIA.Bend.Admin.Shared
 
         private void HandleOnChange()
         {
-            // Nothing left to parse, so re-render the component instead of updating the ETA.
+            // Re-rendered on each change, so the banner hides again once nothing is left to parse
+            // (a render compares only with the style it rendered last, not with what Show set).
+            InvokeAsync(StateHasChanged);
             if (Cache.GetToParseCount() == 0)
             {
-                StateHasChanged();
                 return;
             }
 
             Js.SetText("#UserAgentCacheStatus-ETA", Cache.GetParseETA().ToString("hh\\:mm\\:ss"));
-            // The banner only becomes visible here, and only while entries remain to parse; the
-            // ETA text is updated in place through JS rather than by re-rendering the component.
             Js.Show("#UserAgentCacheStatus-main");
         }
     }

@@ -248,15 +248,16 @@ class Store
         rows.GroupBy(x => Bucket(x.S.datetimeCreated, interval)).OrderBy(g => g.Key)
             .Select(g => Stat(g, wrtp).With("IntervalStartDate", g.Key));
 
-    /// <summary>The session row the session screens read (deviceInfo as JSON text).</summary>
+    /// <summary>The session row the session screens read (deviceInfo as JSON text). Its win, like a
+    /// round row's, includes the jackpot: the screens show win - jackpotWin beside the jackpot.</summary>
     public object SessionRow(Session s)
     {
-        decimal bet = s.Rounds.Sum(r => r.Bet), win = s.Rounds.Sum(r => r.Win), jackpot = s.Rounds.Sum(r => r.JackpotWin);
+        decimal bet = s.Rounds.Sum(r => r.Bet), jackpot = s.Rounds.Sum(r => r.JackpotWin), win = s.Rounds.Sum(r => r.Win) + jackpot;
         var free = s.Rounds.Where(r => r.FreeBet > 0).ToList();
         return new
         {
             idSession = s.idSession.ToString(), s.idCasino, s.idPlayer, Players.FirstOrDefault(p => p.Id == s.idPlayer)?.Login,
-            s.gameName, bet, win, jackpotWin = jackpot, netto = bet - win - jackpot, rounds = s.Rounds.Count,
+            s.gameName, bet, win, jackpotWin = jackpot, netto = bet - win, rounds = s.Rounds.Count,
             freeRounds = free.Count, freeBet = free.Sum(r => r.FreeBet), freeWin = free.Sum(r => r.Win),
             s.datetimeCreated, s.datetimeClosed, deviceInfo = s.deviceInfo?.ToJsonString(), s.agent
         };
@@ -265,7 +266,7 @@ class Store
     public static object RoundRow(Round r) => new
     {
         r.RoundNumber, r.Started, r.Confirmed, r.ExternalId, r.TableRoundNumber, Resultdata = r.Result!.ToJsonString(),
-        r.Bet, r.Win, r.JackpotWin, r.FreeBet, r.FinalCredit
+        r.Bet, Win = r.Win + r.JackpotWin, r.JackpotWin, r.FreeBet, r.FinalCredit
     };
 
     /// <summary>The sessions' deviceInfo objects added up key by key (StyleInfo.desktop, …_bet, …).</summary>

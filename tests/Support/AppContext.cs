@@ -14,20 +14,20 @@ namespace BRIVATIA.Bend.Admin.Tests;
 
 /// <summary>
 /// A bUnit context with the services Program.cs registers, against a back-end stand-in of its own
-/// (a second endpoint when asked for). The browser's localStorage is a dictionary here; every
-/// other JavaScript call does nothing.
+/// (a second endpoint when asked for), with data from dataPath when given. The browser's
+/// localStorage is a dictionary here; every other JavaScript call does nothing.
 /// </summary>
 public class AppContext : BunitContext
 {
     public Dictionary<string, string> Storage { get; } = new();
     public string[] Endpoints { get; }
 
-    public AppContext(int endpoints = 1)
+    public AppContext(int endpoints = 1, string dataPath = null)
     {
         // As Program.Main sets them.
         System.Globalization.CultureInfo.DefaultThreadCurrentCulture = new System.Globalization.CultureInfo("cs-CZ");
         System.Globalization.CultureInfo.DefaultThreadCurrentUICulture = new System.Globalization.CultureInfo("cs-CZ");
-        Endpoints = Enumerable.Range(0, endpoints).Select(_ => BendServer.Start()).ToArray();
+        Endpoints = Enumerable.Range(0, endpoints).Select(_ => BendServer.Start(dataPath)).ToArray();
         var settings = Endpoints.Select((address, i) => new KeyValuePair<string, string>($"BendAPIEndpoints:{i}", $"Bend {i}|{address}"));
 
         Services.AddSingleton<IJSRuntime>(new BrowserJSRuntime(Storage));

@@ -215,6 +215,9 @@ function widgetCollapse(selectedWidgetId) {
 
 function widgetExpand(selectedWidgetId) {
     $("#" + selectedWidgetId).CardWidget("expand");
+    // A body that Blazor renders only after this call has no slide to end the expand, which
+    // would leave the card marked collapsed and its body hidden.
+    $("#" + selectedWidgetId).closest(".card").removeClass("collapsed-card expanding-card");
 }
 
 // Date range pickers on the button #dateRangeId. On a choice the range goes into the button's
