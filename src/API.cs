@@ -280,13 +280,13 @@ namespace BRIVATIA.Bend.Admin
             var currencyCalculator = ServiceProvider.GetService<CurrencyCalculator>();
             var newCurrency = await currencyCalculator.CreateCurrency(value);
             AllCurrencies.Add(newCurrency);
-            await LocalStorage.SetItemAsync("Currencies", JsonConvert.SerializeObject(AllCurrencies));
+            await LocalStorage.SetItemAsStringAsync("Currencies", JsonConvert.SerializeObject(AllCurrencies));
             return newCurrency;
         }
 
         public async Task SetChosenCurrencyToLocalStorage(string value)
         {
-            await LocalStorage.SetItemAsync("ChosenCurrencyCode", value);
+            await LocalStorage.SetItemAsStringAsync("ChosenCurrencyCode", value);
         }
 
         public async Task SetMultigameSettingToLocalStorage(MultigameChoice value)
@@ -715,7 +715,7 @@ namespace BRIVATIA.Bend.Admin
             prevSessions.Add((uri, token));
             prevSessions.RemoveAll(x => string.IsNullOrEmpty(x.Item2));
 
-            await LocalStorage.SetItemAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
+            await LocalStorage.SetItemAsStringAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
         }
 
         /// <summary>
@@ -859,7 +859,7 @@ namespace BRIVATIA.Bend.Admin
 
             prevSessions.RemoveAll(x => string.IsNullOrEmpty(x.Item2));
 
-            await LocalStorage.SetItemAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
+            await LocalStorage.SetItemAsStringAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
 
             Token = null;
             await LocalStorage.SetItemAsync<string>("APIToken", Token);
@@ -892,7 +892,7 @@ namespace BRIVATIA.Bend.Admin
 
             prevSessions.RemoveAll(x => string.IsNullOrEmpty(x.Item2));
 
-            await LocalStorage.SetItemAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
+            await LocalStorage.SetItemAsStringAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
 
             // Token is cleared before capabilities are probed, so every probe goes out without a
             // token.
@@ -1193,7 +1193,7 @@ namespace BRIVATIA.Bend.Admin
                 return "";
             }
 
-            var (success, response) = await GetAsync<int>($"playerStats/getLoginFromId/{selectedPlayer}").ConfigureAwait(false);
+            var (success, response) = await GetAsync<string>($"playerStats/getLoginFromId/{selectedPlayer}").ConfigureAwait(false);
             if (success)
             {
                 return response.ToString();

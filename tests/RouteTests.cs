@@ -38,6 +38,8 @@ public class AuthenticatedRouterTests : AppContext
         var router = Render<AuthenticatedRouter>(p => p
             .Add(x => x.Found, data => b => b.AddContent(0, $"{data.PageType.Name} {string.Join(",", data.RouteValues.Values)}"))
             .Add(x => x.NotFound, b => b.AddContent(0, "not found")));
+        // A signed-in user's token is refreshed first.
+        router.WaitForAssertion(() => Assert.NotEmpty(router.Markup));
         return router.Markup;
     }
 

@@ -150,7 +150,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			if (!IsLoadingMonths)
 			{
 				builder.OpenRegion(9);
-				RenderTotal(builder, chosenStatisticMonth, CasinoStatisticsDataMonth, "In Last 6 Months");
+				RenderTotal(builder, chosenStatisticMonth, CasinoStatisticsDataMonth.Skip(18), "In Last 6 Months");
 				builder.CloseRegion();
 			}
 

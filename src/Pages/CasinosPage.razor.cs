@@ -545,7 +545,7 @@ public class CasinosPage : ComponentBase
     private async Task GetCasinoSummaryWeek()
     {
         IsLoading10Weeks = true;
-        var task1 = API.GetCasinoSummaryWeek();
+        var task1 = API.GetCasinosSummaryWeek();
         await Task.WhenAll(new[] { task1 }).ConfigureAwait(false);
         BendStats_CasinoSummary_Week = await task1;
         GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);

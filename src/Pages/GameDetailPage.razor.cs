@@ -461,6 +461,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             var GameStats = await API.GetGameDetailSummary(DateFrom, DateTo, SelectedGame).ConfigureAwait(false);
             ChosenGameSummary = GameStats;
             IsLoadingTotal = false;
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         /// <summary>
@@ -528,6 +529,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // arguments, because this path redraws only the graph after a statistic or interval
             // switch.
             this.Js.InitializeChartBar(JsonConvert.SerializeObject(this.GameStatisticsLabels), JsonConvert.SerializeObject(this.GameStatisticsData), "chart-games", FormatDateForDisplay(chosenTimeIntervalStatistics, GetCurrentCalendarValue(chosenTimeIntervalStatistics)), GetLastIntervalPrediction((int)GameStatisticsData.Last(), chosenTimeIntervalStatistics));
+            IsLoadingGraph = false;
 
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }

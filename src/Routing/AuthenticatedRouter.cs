@@ -175,6 +175,12 @@ public class AuthenticatedRouter : ComponentBase, IDisposable
         RouteManager.Initialise();
         NavigationManager.LocationChanged += OnLocationChanged;
         await API.LoadTokenFromLocalStorage();
+        // A reload keeps only the token: role, user name, currencies and capabilities come again
+        // from the server, as the login page does.
+        if (API.IsLoggedIn)
+        {
+            await API.RefreshToken();
+        }
         _tokenLoaded = true;
         Resolve();
     }

@@ -241,11 +241,11 @@ stats.MapGet("bookkeeping/id/{name}", (string name) => db.Casinos.FirstOrDefault
 stats.MapGet("bookkeeping/summary/totalFreeSpin/{id}", (int id) => new { Casino_Statistics = CasinoMonths(id, freeOnly: true) });
 bookkeeping.MapGet("bookkeeping/summary/total/{id}", (int id) => new { Casino_Statistics = CasinoMonths(id, freeOnly: false) });
 bookkeeping.MapGet("bookkeeping/summary/week/{id}", (int id) =>
-    new { Casino_Summary = Store.ByInterval(Store.Rows(Recent("Week").Where(s => s.idCasino == id)), "Week") });
+    new { Casino_Summary = Recent("Week", s => s.idCasino == id) });
 bookkeeping.MapGet("bookkeeping/summary/month/{id}", (int id) =>
-    new { Casino_Summary = Store.ByInterval(Store.Rows(Recent("Month").Where(s => s.idCasino == id)), "Month") });
-stats.MapGet("casinos/summary/week", () => new { Casino_Summary = Store.ByInterval(Store.Rows(Recent("Week")), "Week") });
-casinos.MapGet("casinos/summary/month", () => new { Casino_Summary = Store.ByInterval(Store.Rows(Recent("Month")), "Month") });
+    new { Casino_Summary = Recent("Month", s => s.idCasino == id) });
+stats.MapGet("casinos/summary/week", () => new { Casino_Summary = Recent("Week", s => true) });
+casinos.MapGet("casinos/summary/month", () => new { Casino_Summary = Recent("Month", s => true) });
 casinos.MapGet("casinos/summary/total/{from}/{to}", (string from, string to) => new
 {
     Casino_Statistics = Store.Rows(Span(from, to)).GroupBy(x => x.S.idCasino).Select(g => Store.Stat(g, "WRTP").With("CasinoName", CasinoName(g.Key)))
@@ -266,13 +266,13 @@ stats.MapGet("gameDetail/gameStatistics/{from}/{to}/{interval}/{game}", (string 
     new { Games = Store.ByInterval(Store.Rows(Span(from, to).Where(s => db.GameIs(s, game))), interval).Select(o => o.With("GameName", game)) });
 stats.MapGet("gameDetail/clusters/{from}/{to}/{game}", (string from, string to, string game) =>
 {
-    // Rounds grouped by their bet: [0, 5), [5, 10), [10, 20), [20, 50), [50, 10000); empty groups left out.
+    // Rounds grouped by their bet: (0, 5], (5, 10], (10, 20], (20, 50], (50, 10000] as the page labels them; empty groups left out.
     decimal[] edges = { 0, 5, 10, 20, 50, 10000 };
     var rows = Store.Rows(Span(from, to).Where(s => db.GameIs(s, game))).ToList();
     return new
     {
         Games = edges.Zip(edges.Skip(1))
-            .Select(e => (Min: e.First, Max: e.Second, Rows: rows.Where(x => x.R.Bet >= e.First && x.R.Bet < e.Second).ToList()))
+            .Select(e => (Min: e.First, Max: e.Second, Rows: rows.Where(x => x.R.Bet > e.First && x.R.Bet <= e.Second).ToList()))
             .Where(c => c.Rows.Count > 0)
             .Select(c => Store.Stat(c.Rows).With("ClusterMin", c.Min).With("ClusterMax", c.Max))
     };
@@ -353,11 +353,22 @@ IResult ChangeIn<T>(T? item, Action<T> change, string missing) where T : class
     return Results.Ok();
 }
 
-IEnumerable<Session> Span(string from, string to) => db.Between(Store.Date(from), Store.Date(to));
+// A "to" at midnight is the last day of a date-only range (the pages' day pickers) and counts whole.
+IEnumerable<Session> Span(string from, string to) =>
+    db.Between(Store.Date(from), Store.Date(to) is var end && end.TimeOfDay == TimeSpan.Zero ? end.AddDays(1).AddTicks(-1) : end);
 
-// The sessions of the last 10 weeks (for "Week") or 24 months (for "Month"), from the start of one.
-IEnumerable<Session> Recent(string interval) => db.Between(
-    interval == "Week" ? Store.Bucket(Store.Now, "Week").AddDays(-63) : Store.Bucket(Store.Now, "Month").AddMonths(-23), DateTime.MaxValue);
+// One Stat per week of the last 10 (for "Week") or month of the last 24 (for "Month"), those without
+// rounds as zeros: the pages compare each interval with the row after it.
+IEnumerable<JsonObject> Recent(string interval, Func<Session, bool> which)
+{
+    var rows = Store.Rows(db.Sessions.Where(which)).ToList();
+    for (int i = interval == "Week" ? 9 : 23; i >= 0; i--)
+    {
+        var start = interval == "Week" ? Store.Bucket(Store.Now, "Week").AddDays(-7 * i) : Store.Bucket(Store.Now, "Month").AddMonths(-i);
+        var end = interval == "Week" ? start.AddDays(7) : start.AddMonths(1);
+        yield return Store.Stat(rows.Where(x => x.S.datetimeCreated >= start && x.S.datetimeCreated < end)).With("IntervalStartDate", start);
+    }
+}
 
 string CasinoName(int id) => db.Casinos.FirstOrDefault(c => c.idCasino == id)?.casinoName ?? "";
 

@@ -113,7 +113,7 @@ public class Summary : BookkeepingSummaryPage
         RenderStatisticSelect(builder, 8, CasinoStatisticSelectMonth, value => CasinoStatisticSelectMonth = value);
 
         if (!IsLoadingMonths)
-            RenderTotal(builder, 9, chosenStatisticMonth, CasinoStatisticsDataMonth, "In Last 6 Months");
+            RenderTotal(builder, 9, chosenStatisticMonth, CasinoStatisticsDataMonth.Skip(18), "In Last 6 Months");
 
         RenderMonthTrend(builder, 10);
         builder.CloseElement();
@@ -266,7 +266,7 @@ public class Summary : BookkeepingSummaryPage
         builder.AddAttribute(7, "class", "card-header");
         builder.OpenElement(8, "h3");
         builder.AddAttribute(9, "class", "card-title");
-        builder.AddContent(10, API.CasinoName);
+        builder.AddContent(10, SelectedCasino);
         builder.CloseElement();
         builder.CloseElement();
 

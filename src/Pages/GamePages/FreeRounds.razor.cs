@@ -123,7 +123,6 @@ public class FreeRounds : FreeRoundsPage
             u => u.Spins,
             u => u.Bet,
             u => u.Win,
-            u => u.Jackpot,
             u => u.RTP,
             u => u.Sessions,
             u => u.AvgBet

@@ -1,0 +1,155 @@
+using BRIVATIA.Bend.Admin.Pages;
+using BRIVATIA.Bend.Admin.Pages.Bookkeeping;
+using BRIVATIA.Bend.Admin.Pages.GamePages;
+using Bunit;
+using Microsoft.AspNetCore.Components;
+using Microsoft.Extensions.DependencyInjection;
+using Xunit;
+
+namespace BRIVATIA.Bend.Admin.Tests;
+
+/// <summary>
+/// The statistics screens through their pages and API against two stand-ins, signed in on both:
+/// figures the pages work out from the data, their interval parsing and zero denominators.
+/// </summary>
+public class StatisticsScreensTests : AppContext
+{
+    // The pickers' texts (js/app.js): with time on Players and Casinos, days only on the others.
+    private const string Always = "1.1.2020 0:00 - 31.12.2030 23:59", AlwaysDays = "1.1.2020 - 31.12.2030";
+    private static readonly DateTime From = new(2020, 1, 1), To = new(2030, 12, 31);
+
+    public StatisticsScreensTests() : base(endpoints: 2)
+    {
+        DefaultWaitTimeout = TimeSpan.FromSeconds(10);
+        API.Login("superadmin", "Super123!", null).Wait();
+    }
+
+    private static string Money(decimal amount) => amount.ToString("C2");
+
+    // On the renderer's dispatcher, so that a render the page's loading starts cannot come between
+    // finding the element and raising its event.
+    private static void Act<T>(IRenderedComponent<T> page, Action action) where T : IComponent => page.InvokeAsync(action).Wait();
+
+    private static string Row<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
+        page.FindAll("tr").First(r => r.FirstElementChild.TextContent.Trim() == label).LastElementChild.TextContent;
+
+    [Fact]
+    public async Task DashboardAddsUpTheMonthsBetOfEveryGameInTheChosenCurrency()
+    {
+        // What the layout's currency choice stores, and what the reload after it reads.
+        await API.SetChosenCurrencyToLocalStorage("EUR");
+        await API.LoadTokenFromLocalStorage();
+        var bet = (await API.GetDailyBet()).Sum(g => g.BetThisMonth);
+
+        var page = Render<Dashboard>();
+
+        Assert.Equal("EUR", API.ChosenCurrency.Code);
+        // The weekly chart loads last.
+        page.WaitForAssertion(() =>
+        {
+            Assert.False(page.Instance.IsLoading10Weeks);
+            Assert.Contains(Money(bet / 24.35m), page.FindAll("span.text-bold").Select(s => s.TextContent));
+        });
+    }
+
+    [Fact]
+    public async Task PlayerDetailShowsTheLoginAndWinOverTheChosenInterval()
+    {
+        var page = Render<Players>(p => p.Add(x => x.ChosenPlayer, "101"));
+        page.WaitForAssertion(() => Assert.Equal("alice", page.Find("#playerID").GetAttribute("value")));
+
+        Act(page, () => page.Find("#selectedInterval").Change(Always));
+
+        var detail = await API.GetPlayersDetailBendStats(From, To.AddHours(23).AddMinutes(59), "101");
+        Assert.Equal((From, To.AddHours(23).AddMinutes(59)), (page.Instance.DateFrom, page.Instance.DateTo));
+        // The retention loads last.
+        page.WaitForAssertion(() =>
+        {
+            Assert.NotNull(page.Instance.PlayerRetentionData);
+            Assert.Equal(Money(detail.Bet - detail.Netto - detail.Jackpot), Row(page, "Win"));
+        });
+    }
+
+    [Fact]
+    public async Task GameCompareSumsAMultigamesGamesAndShowsSpinsPerSession()
+    {
+        var summaries = await API.GetGameDetailSummaries(From, To);
+        var page = Render<GameCompare>();
+        page.WaitForAssertion(() => Assert.Contains("Fruit Pack", page.Find("#modal-select-games").TextContent));
+
+        Act(page, () => page.Find("#selectedInterval").Change(AlwaysDays));
+        page.WaitForAssertion(() => Assert.Equal((summaries[0].Spins / summaries[0].Sessions).ToString("N0"), page.Find("#summaryGames tbody td:last-child").TextContent));
+        Act(page, () => page.FindAll("#modal-select-games label").Single(l => l.TextContent == "Fruit Pack").PreviousElementSibling.Change(true));
+        var summary = page.Instance.BendStats_GameCompareSummary;
+        Act(page, () => page.Find("#modal-select-games .modal-footer button").Click());
+
+        // The summary loads last.
+        page.WaitForAssertion(() => Assert.NotSame(summary, page.Instance.BendStats_GameCompareSummary));
+        var fruitPack = summaries.Where(s => s.GameName is "LuckyReels" or "FruitChain").Sum(s => s.Netto);
+        Assert.Equal(fruitPack, page.Instance.GameStatisticsData.Single().Sum());
+        Assert.Equal("FruitPack", page.Instance.GameStatisticsDataLabels.Single());
+    }
+
+    [Fact]
+    public async Task GameDetailReloadsTheTotalForTheChosenDaysAndAGameWithoutSessionsDividesByOne()
+    {
+        var page = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "LuckyReels"));
+        page.WaitForElement("#gameDetailTable");
+
+        Act(page, () => page.Find("#selectedIntervalNoTime").Change(AlwaysDays));
+
+        var total = await API.GetGameDetailSummary(From, To, "LuckyReels");
+        page.WaitForAssertion(() => Assert.Equal(Money(total.Bet - total.Netto), Row(page, "Win")));
+
+        var unplayed = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "OldSlot"));
+        unplayed.WaitForAssertion(() => Assert.Equal("0", Row(unplayed, "Spins per Session")));
+    }
+
+    [Fact]
+    public async Task CasinosAddUpEverySignedInEndpointAndARowOpensItsBookkeeping()
+    {
+        // The sign-in on the second endpoint is saved after Login has returned.
+        SpinWait.SpinUntil(() => Endpoints.All(e => Storage.GetValueOrDefault("PrevSessions", "").Contains(e)), 10000);
+        var weekBet = (await API.GetCasinoSummaryWeek()).Sum(w => w.Bet);
+        var page = Render<Casinos>();
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.False(page.Instance.IsLoadingMonths);
+            Assert.Equal(Money(2 * weekBet), page.Find("span.text-bold").TextContent);
+        });
+        Act(page, () => page.Find("#selectedInterval").Change(Always));
+        page.WaitForAssertion(() => Assert.Equal(6, page.FindAll("#summaryGames tbody tr").Count));
+
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        Act(page, () => page.FindAll("#summaryGames tbody tr")[1].Click());
+        // The test double applies a navigation on the renderer's dispatcher.
+        SpinWait.SpinUntil(() => navigation.Uri.EndsWith("/bookkeeping/summary/SilverMoon"), 5000);
+        Assert.EndsWith("/bookkeeping/summary/SilverMoon", navigation.Uri);
+    }
+
+    [Fact]
+    public async Task BookkeepingSummaryTotalsTheLastSixMonthsOfTheChosenCasino()
+    {
+        var start = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-5);
+        var bet = (await API.GetCasinoSummaryMonth(2)).Where(m => m.IntervalStartDate >= start).Sum(m => m.Bet);
+
+        var page = Render<Summary>(p => p.Add(x => x.SelectedCasino, "SilverMoon"));
+
+        page.WaitForAssertion(() => Assert.Equal(Money(bet), page.FindAll("span.text-bold")[1].TextContent));
+        Assert.Equal("SilverMoon", page.Find("h3.card-title").TextContent);
+    }
+
+    [Fact]
+    public async Task FreeRoundsListTheCasinosMonthsAndEachGamesReturn()
+    {
+        var lastMonth = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1).AddMonths(-1);
+        var months = await API.GetCasinoTotalFreeSpins(1);
+        var game = (await API.GetGameDetailSummariesFreeRounds(lastMonth, DateTime.Now.Date.AddDays(1).AddTicks(-1))).First();
+
+        var page = Render<FreeRounds>(p => p.Add(x => x.SelectedCasino, "GoldenStar"));
+
+        page.WaitForAssertion(() => Assert.Equal(months.Count, page.FindAll("table")[1].QuerySelectorAll("tbody tr").Length));
+        Assert.Equal((game.Win / game.Bet).ToString("P1"), page.Find("#summaryGames tbody td:nth-child(5)").TextContent);
+    }
+}
