@@ -1193,7 +1193,7 @@ namespace BRIVATIA.Bend.Admin
                 return "";
             }
 
-            var (success, response) = await GetAsync<int>($"playerStats/getLoginFromId/{selectedPlayer}").ConfigureAwait(false);
+            var (success, response) = await GetAsync<string>($"playerStats/getLoginFromId/{selectedPlayer}").ConfigureAwait(false);
             if (success)
             {
                 return response.ToString();
