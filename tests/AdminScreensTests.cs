@@ -63,7 +63,8 @@ public class AdminScreensTests : AppContext
         page.WaitForElement("#player-bob");
         string[] Rows(string term)
         {
-            page.Find("#search").Input(term);
+            // The page renders once more after its load; an input found before that is stale.
+            WaitUntil(() => page.Find("#search").Input(term));
             return page.FindAll("tbody tr").Select(r => r.Id).ToArray();
         }
 

@@ -20,7 +20,7 @@ public class ApiTests : AppContext
 
         Assert.True(API.IsLoggedIn);
         Assert.Equal((AccessRole.SuperAdmin, "superadmin"), (API.Role, API.Username));
-        Assert.Contains("APIToken", Storage.Keys);
+        Assert.True(Storage.ContainsKey("APIToken"));
     }
 
     [Fact]

@@ -1,3 +1,4 @@
+using System.Collections.Concurrent;
 using Belvarel.Blazor.Components;
 using Blazored.LocalStorage;
 using BRIVATIA.Bend.Admin.Routing;
@@ -19,7 +20,7 @@ namespace BRIVATIA.Bend.Admin.Tests;
 /// </summary>
 public class AppContext : BunitContext
 {
-    public Dictionary<string, string> Storage { get; } = new();
+    public ConcurrentDictionary<string, string> Storage { get; } = new();
     public string[] Endpoints { get; }
 
     public AppContext(int endpoints = 1, string dataPath = null)
@@ -69,9 +70,9 @@ public class AppContext : BunitContext
 
     private class BrowserJSRuntime : IJSRuntime
     {
-        private readonly Dictionary<string, string> _storage;
+        private readonly ConcurrentDictionary<string, string> _storage;
 
-        public BrowserJSRuntime(Dictionary<string, string> storage) => _storage = storage;
+        public BrowserJSRuntime(ConcurrentDictionary<string, string> storage) => _storage = storage;
 
         public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) =>
             InvokeAsync<TValue>(identifier, CancellationToken.None, args);
@@ -82,9 +83,8 @@ public class AppContext : BunitContext
             {
                 "localStorage.getItem" => _storage.GetValueOrDefault((string)args[0]),
                 "localStorage.setItem" => _storage[(string)args[0]] = (string)args[1],
-                "localStorage.removeItem" => _storage.Remove((string)args[0]),
+                "localStorage.removeItem" => _storage.TryRemove((string)args[0], out _),
                 "localStorage.hasOwnProperty" => _storage.ContainsKey((string)args[0]),
-                "localStorage.clear" => _storage.Remove(""),
                 "eval" when (string)args[0] == "localStorage.length" => _storage.Count,
                 _ => null
             };
