@@ -27,10 +27,14 @@ public class AccountScreensTests : AppContext
         Navigation.NavigateTo("/login");
         var page = Render<Login>();
         page.WaitForAssertion(() => Assert.Equal("Healthy", page.Find("#serverHealth").TextContent));
-        page.Find("#login").Change(login);
-        page.Find("#password").Change(password);
-        page.Find("#twoFA").Change(code);
-        page.Find("#signIn").Click();
+        // The page re-renders as its saved sessions are checked, so finding and using go together.
+        page.InvokeAsync(() =>
+        {
+            page.Find("#login").Change(login);
+            page.Find("#password").Change(password);
+            page.Find("#twoFA").Change(code);
+            page.Find("#signIn").Click();
+        });
     }
 
     private void Dialog(Action<IRenderedComponent<Modal>> fill, string expected)
@@ -128,7 +132,8 @@ public class AccountScreensTests : AppContext
         WaitUntil(() => Assert.EndsWith("/login?switch=true", Navigation.Uri));
         var login = Render<Login>();
         login.WaitForAssertion(() => Assert.Equal(2, login.FindAll("#custom-tabs-two-profile button:not([disabled])").Count));
-        login.FindAll("#custom-tabs-two-profile button")[1].Click();
+        // The list re-renders as each saved token is checked, so finding and clicking go together.
+        login.InvokeAsync(() => login.FindAll("#custom-tabs-two-profile li").Single(li => li.TextContent.Contains("Bend 1")).QuerySelector("button").Click());
 
         WaitUntil(() => Assert.EndsWith("/dashboard", Navigation.Uri));
         Assert.Equal(1, API.SelectedEndpoint);
