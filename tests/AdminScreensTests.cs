@@ -61,18 +61,19 @@ public class AdminScreensTests : AppContext
     {
         var page = Render<PlayersAdmin>();
         page.WaitForElement("#player-bob");
-        string[] Rows(string term)
+        // The page loads its players off the renderer, so a search typed while that finishes is
+        // typed again.
+        void Search(string term, params string[] expected) => WaitUntil(() =>
         {
-            // The page renders once more after its load; an input found before that is stale.
-            WaitUntil(() => page.Find("#search").Input(term));
-            return page.FindAll("tbody tr").Select(r => r.Id).ToArray();
-        }
+            page.Find("#search").Input(term);
+            Assert.Equal(expected, page.FindAll("tbody tr").Select(r => r.Id).Take(expected.Length + 1));
+        });
 
-        Assert.Equal(new[] { "player-alice" }, Rows("ali"));
-        Assert.Equal(new[] { "player-erik" }, Rows("Erik"));
-        Assert.Equal(new[] { "player-bob" }, Rows("Svob"));
-        Assert.Equal(new[] { "player-carol" }, Rows("103"));
-        Assert.Equal(6, Rows("").Length);
+        Search("ali", "player-alice");
+        Search("Erik", "player-erik");
+        Search("Svob", "player-bob");
+        Search("103", "player-carol");
+        Search("", "player-alice", "player-bob", "player-carol", "player-dave", "player-erik", "player-frank");
     }
 
     [Fact]
