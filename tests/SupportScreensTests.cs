@@ -75,7 +75,9 @@ public class SupportScreensTests : AppContext
         await Click(page, "#reconTable tbody tr:last-child button");
         await Click(modal, "button.btn-primary");
 
-        page.WaitForAssertion(() => Assert.StartsWith("alice", Assert.Single(Rows(page, "#reconTable"))));
+        // The page reloads both on the dialog's close and after the delete, in either order, so
+        // the queue is read from the back-end.
+        WaitUntil(() => Assert.StartsWith("{\"username\":\"alice\"", Assert.Single(API.GetReconQueue().Result).Key));
     }
 
     [Fact]
