@@ -113,7 +113,7 @@ public class AccountScreensTests : AppContext
         profile.Find("#twoFA").Click();
 
         Dialog(m => m.Find("#totpVerification").Change("000000"), "Failed to enable 2FA");
-        var dialog = ModalService.Current(null).Content;
+        var dialog = ModalService.OpenDialogs.Last().Content;
         var key = (string)typeof(EnableTwoFAVM).GetField("TotpKey", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
         Dialog(m => m.Find("#totpVerification").Change(Totp.Now(key)), "");
 

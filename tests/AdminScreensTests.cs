@@ -31,6 +31,22 @@ public class AdminScreensTests : AppContext
     }
 
     [Fact]
+    public void UserCreatedAfterARefusedTryShowsInTheList()
+    {
+        var errors = Render<Modal>(p => p.Add(x => x.Tag, "ApiError").Add(x => x.SingleButton, true));
+        var page = Render<Users>();
+
+        page.WaitForElement("#createUser").Click();
+        _modal.WaitForElement("button.btn-primary").Click();
+        errors.WaitForElement("button.btn-primary").Click();
+        _modal.Find("#login").Change("yves");
+        _modal.Find("button.btn-primary").Click();
+
+        page.WaitForElement("#user-yves");
+        Assert.Empty(errors.FindAll(".modal"));
+    }
+
+    [Fact]
     public async Task EditedGameIsSaved()
     {
         var page = Render<GameSettings>();
@@ -89,6 +105,25 @@ public class AdminScreensTests : AppContext
 
         page.WaitForAssertion(() => Assert.Equal("800", page.Find("#balance").TextContent));
         Assert.Equal(-30m, Assert.Single(await API.GetTransactions(102)).Amount);
+    }
+
+    [Fact]
+    public async Task WrongAmountIsReportedOverTheDialogWhichThenSaves()
+    {
+        var page = Render<PlayerTransactions>(p => p.Add(x => x.Id, 103).Add(x => x.Login, "carol"));
+        page.WaitForElement("#balance");
+
+        page.Find("#newTransaction").Click();
+        _modal.WaitForElement("#amount").Change("-5");
+        _modal.Find("button.btn-primary").Click();
+        _modal.WaitForAssertion(() => Assert.Contains("Wrong amount.", _modal.FindAll(".modal")[1].TextContent));
+        _modal.FindAll("button.btn-primary")[1].Click();
+        _modal.Find("#amount").Change("25");
+        _modal.Find("button.btn-primary").Click();
+
+        page.WaitForAssertion(() => Assert.Equal("25", page.Find("tbody td").TextContent));
+        Assert.Empty(_modal.FindAll(".modal"));
+        Assert.Equal(25m, Assert.Single(await API.GetTransactions(103)).Amount);
     }
 
     [Fact]

@@ -5,15 +5,18 @@ namespace Belvarel.Blazor.Components;
 
 /// <summary>
 /// Opens dialogs in the Modal components of the layout. A dialog goes to the Modal whose Tag equals
-/// the dialog's tag (the untagged Modal takes the untagged dialogs); a Modal shows the newest of
-/// its open dialogs.
+/// the dialog's tag (the untagged Modal takes the untagged dialogs); a Modal shows its open dialogs
+/// stacked, the newest on top, so a dialog opened over another leaves the covered one as it was.
 /// </summary>
 public class ModalService
 {
     private readonly List<ModalRequest> _open = new();
 
     /// <summary>
-    /// Raised after any dialog closes, whichever button closed it.
+    /// Raised after an untagged dialog closes, whichever button closed it: the dialogs a page opens
+    /// itself. A tagged dialog (the API's error dialog) closing leaves it alone, so a page that
+    /// reloads on close does not repeat a failing call, and a page's one-shot handler waits for its
+    /// own dialog.
     /// </summary>
     public event Action OnClose;
 
@@ -43,14 +46,17 @@ public class ModalService
         if (request != null) Close(request, false);
     }
 
-    internal ModalRequest Current(object tag) => _open.LastOrDefault(x => Equals(x.Tag, tag));
+    /// <summary>
+    /// Every open dialog, in the order they opened.
+    /// </summary>
+    internal List<ModalRequest> OpenDialogs => _open.ToList();
 
     internal void Close(ModalRequest request, bool result)
     {
         if (!_open.Remove(request)) return;
         Changed?.Invoke();
         request.Result.TrySetResult(result);
-        OnClose?.Invoke();
+        if (request.Tag == null) OnClose?.Invoke();
     }
 
     private Task<bool> Open(ModalRequest request)
