@@ -74,10 +74,13 @@ public class AccountScreensTests : AppContext
         WaitUntil(() => Assert.EndsWith("/initChangePassword", Navigation.Uri));
 
         var page = Render<InitChangePassword>();
-        page.Find("#passwordOld").Change("Init1234");
-        page.Find("#passwordNew").Change("Newpass1!");
-        page.Find("#passwordCheck").Change("Newpass1!");
-        page.Find("#setPassword").Click();
+        Act(page, () =>
+        {
+            page.Find("#passwordOld").Change("Init1234");
+            page.Find("#passwordNew").Change("Newpass1!");
+            page.Find("#passwordCheck").Change("Newpass1!");
+            page.Find("#setPassword").Click();
+        });
 
         WaitUntil(() => Assert.EndsWith("/login", Navigation.Uri));
         Assert.Equal((true, false), await API.Login("newbie", "Newpass1!", null));

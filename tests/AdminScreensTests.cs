@@ -38,9 +38,10 @@ public class AdminScreensTests : AppContext
 
         page.WaitForElement("#createUser").Click();
         _modal.WaitForElement("button.btn-primary").Click();
-        errors.WaitForElement("button.btn-primary").Click();
-        _modal.Find("#login").Change("yves");
-        _modal.Find("button.btn-primary").Click();
+        errors.WaitForElement("button.btn-primary");
+        Act(errors, () => errors.Find("button.btn-primary").Click());
+        Act(_modal, () => _modal.Find("#login").Change("yves"));
+        Act(_modal, () => _modal.Find("button.btn-primary").Click());
 
         page.WaitForElement("#user-yves");
         Assert.Empty(errors.FindAll(".modal"));
@@ -114,15 +115,16 @@ public class AdminScreensTests : AppContext
         page.WaitForElement("#balance");
 
         page.Find("#newTransaction").Click();
-        _modal.WaitForElement("#amount").Change("-5");
-        _modal.Find("button.btn-primary").Click();
+        _modal.WaitForElement("#amount");
+        Act(_modal, () => _modal.Find("#amount").Change("-5"));
+        Act(_modal, () => _modal.Find("button.btn-primary").Click());
         _modal.WaitForAssertion(() => Assert.Contains("Wrong amount.", _modal.FindAll(".modal")[1].TextContent));
-        _modal.FindAll("button.btn-primary")[1].Click();
-        _modal.Find("#amount").Change("25");
-        _modal.Find("button.btn-primary").Click();
+        Act(_modal, () => _modal.FindAll("button.btn-primary")[1].Click());
+        Act(_modal, () => _modal.Find("#amount").Change("25"));
+        Act(_modal, () => _modal.Find("button.btn-primary").Click());
 
         page.WaitForAssertion(() => Assert.Equal("25", page.Find("tbody td").TextContent));
-        Assert.Empty(_modal.FindAll(".modal"));
+        _modal.WaitForAssertion(() => Assert.Empty(_modal.FindAll(".modal")));
         Assert.Equal(25m, Assert.Single(await API.GetTransactions(103)).Amount);
     }
 

@@ -48,6 +48,26 @@ public class SessionScreensTests : AppContext
     }
 
     [Fact]
+    public async Task SessionsHistoryFindsTheSessionOfARoundExternalIdAndReportsAnUnknownOne()
+    {
+        var errors = Render<Modal>(p => p.Add(x => x.Tag, "ApiError"));
+        await API.Login("superadmin", "Super123!", null);
+        var page = Render<SessionsClosed>();
+        void Search(string externalId) => page.WaitForAssertion(() =>
+        {
+            page.Find("#externalId").Change(externalId);
+            page.FindAll("button").First(b => b.TextContent.Trim() == "Submit").Click();
+        });
+        page.WaitForAssertion(() => page.Find("#selectedInterval").Change("1.1.2020 0:00 - 31.12.2099 23:59"));
+
+        Search("d6e50254-2");
+        page.WaitForAssertion(() => Assert.StartsWith("d6e50254-3777", Assert.Single(page.FindAll("#summaryGames tbody tr")).TextContent.Trim()));
+
+        Search("nope-1");
+        errors.WaitForAssertion(() => Assert.Contains("No round with external id 'nope-1'.", errors.Markup));
+    }
+
+    [Fact]
     public async Task CardRoundAfterARouletteRoundShowsTheCardResult()
     {
         await API.Login("superadmin", "Super123!", null);

@@ -26,10 +26,6 @@ public class StatisticsScreensTests : AppContext
 
     private static string Money(decimal amount) => amount.ToString("C2");
 
-    // On the renderer's dispatcher, so that a render the page's loading starts cannot come between
-    // finding the element and raising its event.
-    private static void Act<T>(IRenderedComponent<T> page, Action action) where T : IComponent => page.InvokeAsync(action).Wait();
-
     private static string Row<T>(IRenderedComponent<T> page, string label) where T : IComponent =>
         page.FindAll("tr").First(r => r.FirstElementChild.TextContent.Trim() == label).LastElementChild.TextContent;
 
@@ -151,5 +147,42 @@ public class StatisticsScreensTests : AppContext
 
         page.WaitForAssertion(() => Assert.Equal(months.Count, page.FindAll("table")[1].QuerySelectorAll("tbody tr").Length));
         Assert.Equal((game.Win / game.Bet).ToString("P1"), page.Find("#summaryGames tbody td:nth-child(5)").TextContent);
+    }
+}
+
+/// <summary>A player's weekly rounds with a week between that has none.</summary>
+public class PlayerRetentionTests : AppContext
+{
+    public PlayerRetentionTests() : base(dataPath: WriteData())
+    {
+    }
+
+    // Rounds on Monday noon of last week (bet 10 and 20, nothing won) and of the week three back.
+    private static string WriteData()
+    {
+        string Session(int weeksBack) => $$"""
+            {"idSession": "{{Guid.NewGuid()}}", "idCasino": 1, "idPlayer": 103, "gameName": "LuckyReels",
+             "datetimeCreated": "{{PlayersPage.ThisWeek.AddDays(1 - 7 * weeksBack).AddHours(12):s}}", "datetimeClosed": "{{PlayersPage.ThisWeek.AddDays(1 - 7 * weeksBack).AddHours(13):s}}",
+             "Rounds": [{"Bet": 10, "Win": 0}, {"Bet": 20, "Win": 0}]}
+            """;
+        var path = Path.Combine(Path.GetTempPath(), "player-retention.json");
+        File.WriteAllText(path, $$"""
+            {"Users": [{"Id": 1, "Login": "superadmin", "Password": "Super123!", "Role": 2}], "Casinos": [{"idCasino": 1, "casinoName": "C"}],
+             "Players": [{"Id": 103, "Login": "carol"}], "Currencies": [{"Code": "CZK", "Rate": 1, "Amount": 1}], "Sessions": [{{Session(1)}}, {{Session(3)}}]}
+            """);
+        return path;
+    }
+
+    [Fact]
+    public void WeekToWeekChangeCountsAWeekWithoutRoundsAsZero()
+    {
+        API.Login("superadmin", "Super123!", null).Wait();
+        var page = Render<Players>(p => p.Add(x => x.ChosenPlayer, "103"));
+        page.WaitForElement("#selectedInterval");
+
+        Act(page, () => page.Find("#selectedInterval").Change("1.1.2020 0:00 - 31.12.2030 23:59"));
+
+        // From nothing two weeks back to last week's rounds: its whole netto, and +100 % spins.
+        page.WaitForAssertion(() => Assert.Equal((30m, 100m), (page.Instance.PreviousWeekProgressRetention.Netto, page.Instance.PreviousWeekProgressRetention.Spins)));
     }
 }

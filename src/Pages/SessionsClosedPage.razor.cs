@@ -383,9 +383,11 @@ public partial class SessionsClosedPage : ComponentBase
         {
             // The typed player text is resolved to a player id before filtering.
             PlayerSelect = await API.GetSelectedPlayerId(PlayerSelectString);
+            // A typed round external id is resolved to the session that holds the round.
+            var session = string.IsNullOrEmpty(ExternalId) ? SessionSelect : (await API.TranslateExternalId(ExternalId))?.Sid ?? SessionSelect;
 
             BendStats_Sessions = (await API.GetSessionsStatistics
-                    (DateFrom, DateTo, GameNameSelect, CasinoNameSelect, SessionSelect, PlayerSelect)
+                    (DateFrom, DateTo, GameNameSelect, CasinoNameSelect, session, PlayerSelect)
                 .ConfigureAwait(false))
                 .ToList();
         }

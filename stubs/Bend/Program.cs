@@ -263,7 +263,7 @@ stats.MapGet("dashboard/DailyBetMonths", () =>
 stats.MapGet("gameDetail/summary/{from}/{to}/{game}", (string from, string to, string game) =>
     new { Game = Store.Stat(Store.Rows(Span(from, to).Where(s => db.GameIs(s, game)))).With("GameName", game) });
 stats.MapGet("gameDetail/gameStatistics/{from}/{to}/{interval}/{game}", (string from, string to, string interval, string game) =>
-    new { Games = Store.ByInterval(Store.Rows(Span(from, to).Where(s => db.GameIs(s, game))), interval).Select(o => o.With("GameName", game)) });
+    new { Games = Store.ByInterval(Store.Rows(Span(from, to).Where(s => db.GameIs(s, game))), interval, Store.Date(from), End(to)).Select(o => o.With("GameName", game)) });
 stats.MapGet("gameDetail/clusters/{from}/{to}/{game}", (string from, string to, string game) =>
 {
     // Rounds grouped by their bet: (0, 5], (5, 10], (10, 20], (20, 50], (50, 10000] as the page labels them; empty groups left out.
@@ -280,7 +280,7 @@ stats.MapGet("gameDetail/clusters/{from}/{to}/{game}", (string from, string to, 
 stats.MapGet("gameCompare/gamesStatistics/{from}/{to}/{interval}", (string from, string to, string interval, string? names) => new
 {
     Games = (names ?? "").Trim('[', ']').Split(',', StringSplitOptions.RemoveEmptyEntries | StringSplitOptions.TrimEntries)
-        .SelectMany(name => Store.ByInterval(Store.Rows(Span(from, to).Where(s => s.gameName == name)), interval).Select(o => o.With("GameName", name)))
+        .SelectMany(name => Store.ByInterval(Store.Rows(Span(from, to).Where(s => s.gameName == name)), interval, Store.Date(from), End(to)).Select(o => o.With("GameName", name)))
 });
 stats.MapGet("gameCompare/summaries/{from}/{to}", (string from, string to) => new { Games = PerGame(Store.Rows(Span(from, to))) });
 stats.MapGet("gameCompare/summariesFreeRounds/{from}/{to}", (string from, string to) =>
@@ -297,9 +297,9 @@ stats.MapGet("playerStats/playersdetail/{from}/{to}/{player}", (string from, str
     return new { Player = Store.Stat(rows).With("TopGame", top?.Key).With("TopGameRatio", bet == 0 ? 0 : Math.Round(top!.Sum(x => x.R.Bet) / bet, 4)) };
 });
 stats.MapGet("playerStats/statistics/{from}/{to}/{interval}", (string from, string to, string interval) =>
-    new { Players = Store.ByInterval(Store.Rows(Span(from, to)), interval) });
+    new { Players = Store.ByInterval(Store.Rows(Span(from, to)), interval, Store.Date(from), End(to)) });
 stats.MapGet("playerStats/playerRetention/{from}/{to}/{interval}/{player}", (string from, string to, string interval, int player) =>
-    new { Players = Store.ByInterval(Store.Rows(Span(from, to).Where(s => s.idPlayer == player)), interval) });
+    new { Players = Store.ByInterval(Store.Rows(Span(from, to).Where(s => s.idPlayer == player)), interval, Store.Date(from), End(to)) });
 stats.MapGet("playerStats/getSelectedPlayerId/{login}", (string login) =>
     db.Players.FirstOrDefault(p => string.Equals(p.Login, login, StringComparison.OrdinalIgnoreCase)) is { } player
         ? Results.Ok(player.Id) : Fault(404, "UnknownPlayer", $"No player '{login}'."));
@@ -353,9 +353,10 @@ IResult ChangeIn<T>(T? item, Action<T> change, string missing) where T : class
     return Results.Ok();
 }
 
+IEnumerable<Session> Span(string from, string to) => db.Between(Store.Date(from), End(to));
+
 // A "to" at midnight is the last day of a date-only range (the pages' day pickers) and counts whole.
-IEnumerable<Session> Span(string from, string to) =>
-    db.Between(Store.Date(from), Store.Date(to) is var end && end.TimeOfDay == TimeSpan.Zero ? end.AddDays(1).AddTicks(-1) : end);
+DateTime End(string to) => Store.Date(to) is var end && end.TimeOfDay == TimeSpan.Zero ? end.AddDays(1).AddTicks(-1) : end;
 
 // One Stat per week of the last 10 (for "Week") or month of the last 24 (for "Month"), those without
 // rounds as zeros: the pages compare each interval with the row after it.

@@ -248,6 +248,17 @@ class Store
         rows.GroupBy(x => Bucket(x.S.datetimeCreated, interval)).OrderBy(g => g.Key)
             .Select(g => Stat(g, wrtp).With("IntervalStartDate", g.Key));
 
+    /// <summary>One Stat per Date, Week or Month from the one that from falls in to to, those without
+    /// rounds as zeros: the pages compare each interval with the row after it.</summary>
+    public static IEnumerable<JsonObject> ByInterval(IEnumerable<(Session S, Round R)> rows, string interval, DateTime from, DateTime to)
+    {
+        var stats = ByInterval(rows, interval).ToDictionary(o => o["IntervalStartDate"]!.GetValue<DateTime>());
+        for (var start = Bucket(from, interval); start <= to; start = interval == "Month" ? start.AddMonths(1) : start.AddDays(interval == "Week" ? 7 : 1))
+        {
+            yield return stats.GetValueOrDefault(start) ?? Stat(Enumerable.Empty<(Session, Round)>()).With("IntervalStartDate", start);
+        }
+    }
+
     /// <summary>The session row the session screens read (deviceInfo as JSON text). Its win, like a
     /// round row's, includes the jackpot: the screens show win - jackpotWin beside the jackpot.</summary>
     public object SessionRow(Session s)

@@ -3,6 +3,7 @@ using Belvarel.Blazor.Components;
 using Blazored.LocalStorage;
 using BRIVATIA.Bend.Admin.Routing;
 using Bunit;
+using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.JSInterop;
@@ -51,6 +52,10 @@ public class AppContext : BunitContext
     }
 
     public API API => Services.GetRequiredService<API>();
+
+    // On the renderer's dispatcher, so that a render the page's loading starts cannot come between
+    // finding the element and raising its event.
+    protected static void Act<T>(IRenderedComponent<T> page, Action action) where T : IComponent => page.InvokeAsync(action).Wait();
 
     /// <summary>Waits for what the app does besides rendering (navigating, storing) to pass the assertion.</summary>
     public static void WaitUntil(Action assertion)

@@ -220,8 +220,8 @@ function widgetExpand(selectedWidgetId) {
 // <span> and into the hidden input #selectedIntervalId as "start - end", then a change event
 // lets Blazor's binding read it. The pages' IntervalChanged split that text on '-' and parse
 // each side with "d.M.yyyy H:mm" (with time) or "d.M.yyyy" (no time); moment's D.M.YYYY H:mm
-// writes exactly that. Setting up writes only the label: the pages have already loaded their
-// start range.
+// writes exactly that. Setting up writes only the label and returns that choice, for a caller
+// whose page loads its start range only when it comes in.
 function dateRangePicker(dateRangeId, selectedIntervalId, start, end, withTime) {
     var format = withTime ? "D.M.YYYY H:mm" : "D.M.YYYY";
     var button = $("#" + dateRangeId);
@@ -242,18 +242,24 @@ function dateRangePicker(dateRangeId, selectedIntervalId, start, end, withTime) 
             "This Month": [moment().startOf("month"), moment().endOf("month")],
             "Last Month": [moment().subtract(1, "month").startOf("month"), moment().subtract(1, "month").endOf("month")]
         }
-    }, function (from, to) {
+    }, choose);
+    setLabel(start, end);
+    return choose;
+
+    function choose(from, to) {
         setLabel(from, to);
         var input = document.getElementById(selectedIntervalId);
         input.value = from.format(format) + " - " + to.format(format);
         input.dispatchEvent(new Event("change", { bubbles: true }));
-    });
-    setLabel(start, end);
+    }
 }
 
-// From startDate ("yyyy-MM-dd") 0:00 to the end of today, with times.
+// From startDate ("yyyy-MM-dd") 0:00 to the end of today, with times. The pages with times
+// (Casinos' summary table, a player's retention) load the start range only when it comes in, so
+// it is handed on as a choice would be.
 function initializeDateRange(dateRangeId, selectedIntervalId, startDate) {
-    dateRangePicker(dateRangeId, selectedIntervalId, moment(startDate, "YYYY-MM-DD").startOf("day"), moment().endOf("day"), true);
+    var start = moment(startDate, "YYYY-MM-DD").startOf("day"), end = moment().endOf("day");
+    dateRangePicker(dateRangeId, selectedIntervalId, start, end, true)(start, end);
 }
 
 // From startDate to today, days only.
