@@ -131,6 +131,7 @@ namespace BRIVATIA.Bend.Admin
         public APIOptions Options { get; }
 
         private readonly Dictionary<ServerCapability, bool> ServerCapabilityCache = new();
+        private readonly SemaphoreSlim PrevSessionsUpdate = new(1, 1);
 
         /// <summary>
         /// Only Status is read from the health body.
@@ -698,24 +699,34 @@ namespace BRIVATIA.Bend.Admin
         /// </summary>
         private async Task UpdateEndpointToken(string uri, string token)
         {
-            List<(string, string)>? prevSessions = null;
-
-            if (await LocalStorage.ContainKeyAsync("PrevSessions"))
+            // TryOtherEndpoints saves the tokens of several endpoints at once: the updates run one at
+            // a time, so that none writes the list over another's new entry.
+            await PrevSessionsUpdate.WaitAsync();
+            try
             {
-                var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
-                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
-            }
+                List<(string, string)>? prevSessions = null;
 
-            if (prevSessions is null)
+                if (await LocalStorage.ContainKeyAsync("PrevSessions"))
+                {
+                    var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
+                    prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
+                }
+
+                if (prevSessions is null)
+                {
+                    prevSessions = new List<(string, string)>();
+                }
+
+                prevSessions.RemoveAll(x => x.Item1 == uri);
+                prevSessions.Add((uri, token));
+                prevSessions.RemoveAll(x => string.IsNullOrEmpty(x.Item2));
+
+                await LocalStorage.SetItemAsStringAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
+            }
+            finally
             {
-                prevSessions = new List<(string, string)>();
+                PrevSessionsUpdate.Release();
             }
-
-            prevSessions.RemoveAll(x => x.Item1 == uri);
-            prevSessions.Add((uri, token));
-            prevSessions.RemoveAll(x => string.IsNullOrEmpty(x.Item2));
-
-            await LocalStorage.SetItemAsStringAsync("PrevSessions", JsonConvert.SerializeObject(prevSessions));
         }
 
         /// <summary>

@@ -104,6 +104,9 @@ public class AccountScreensTests : AppContext
 
         _modal.WaitForAssertion(() => Assert.Empty(_modal.FindAll(".modal")));
         Assert.False(API.IsLoggedIn);
+        // The closed dialog reloads the profile signed out, and its refused request clears the
+        // shared token: the next sign-in waits until that reload is over.
+        profile.WaitForAssertion(() => Assert.DoesNotContain("manager", profile.Markup));
         Assert.Equal((true, false), await API.Login("manager", "Changed1!", null));
     }
 
