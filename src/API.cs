@@ -2,6 +2,7 @@ using System;
 using System.IdentityModel.Tokens.Jwt;
 using System.Net;
 using System.Net.Http;
+using System.Security.Cryptography;
 using System.Security.Claims;
 using System.Text;
 using System.Threading;
@@ -338,7 +339,7 @@ namespace BRIVATIA.Bend.Admin
         /// POST request returning true and response object in case of success
         /// Silently log the user out if the status received was 401, "Unauthorized"
         /// </summary>
-        internal async Task<(bool, TResponse?, ApiError?)> PostAsync<TResponse>(string uri, object request, bool suppressLoader = false)
+        internal async Task<(bool, TResponse?, ApiError?)> PostAsync<TResponse>(string uri, object request, bool suppressLoader = false, HttpClient? http = null)
         {
             FaultWrapper? fault;
             // Passing true for suppressLoader also turns off the 401 logout and the error dialog
@@ -347,7 +348,7 @@ namespace BRIVATIA.Bend.Admin
             // on null is a no-op, so no loader handle is created in that case.
             using (suppressLoader ? null : await Js.ShowLoader())
             {
-                var response = await Http.PostAsync(uri, new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
+                var response = await (http ?? Http).PostAsync(uri, new StringContent(JsonConvert.SerializeObject(request), Encoding.UTF8, "application/json"));
 
                 if (response.StatusCode == HttpStatusCode.Unauthorized && !suppressLoader)
                 {
@@ -422,14 +423,14 @@ namespace BRIVATIA.Bend.Admin
         {
             // Every exception, including network failures and JSON errors, ends as (false,
             // default) with no dialog. No ApiError is returned, so callers learn only success or
-            // failure. Token is cleared on a 401 even when the redirect is suppressed, while a 403
-            // leaves the token alone.
+            // failure. Token is cleared on a 401 for it even when the redirect is suppressed (a 401
+            // for another server's saved session leaves it alone), while a 403 leaves the token alone.
             FaultWrapper? fault;
             try
             {
                 var response = await (http ?? Http).GetAsync(uri);
 
-                if (response.StatusCode == HttpStatusCode.Unauthorized)
+                if (response.StatusCode == HttpStatusCode.Unauthorized && (http is null || (http.DefaultRequestHeaders.TryGetValues("token", out var sent) && sent.Contains(Token))))
                 {
                     Token = null;
                     if (!supressRedirectToLogin)
@@ -668,8 +669,8 @@ namespace BRIVATIA.Bend.Admin
                 Username = token.Claims.FirstOrDefault(x => x.Type == ClaimType.UserName.ToString())?.Value ?? "Anonymous";
 
                 // Runs after the role has been read from the token, including after the 2FA step,
-                // so for this password this override always wins.
-                if (password == "Init1234")
+                // so for this password, or a token asking for a new password, this override always wins.
+                if (password == "Init1234" || token.Claims.FirstOrDefault(x => x.Type == ClaimType.MustNextSetup.ToString())?.Value == "init")
                 {
                     Role = AccessRole.PasswordReset;
                 }
@@ -733,11 +734,13 @@ namespace BRIVATIA.Bend.Admin
         /// Helper used for the other servers; returns null on any failure. new Uri(base, relative)
         /// resolves like a link: a base path ending in /api/ gives /api/auth/loginTwoFA, but /api
         /// without the trailing slash gives /auth/loginTwoFA. Configured base addresses that have a
-        /// path therefore need the trailing slash.
+        /// path therefore need the trailing slash. The request carries that server's partial token.
         /// </summary>
-        private async Task<string?> LoginTwoFa(string uri, string totp)
+        private async Task<string?> LoginTwoFa(string uri, string totp, string token)
         {
-            var (success, response, _) = await PostAsync<LoginResponse>(new Uri(new Uri(uri), "auth/loginTwoFA").ToString(), new TwoFARequest { Totp = totp }, true);
+            using var http = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+            http.DefaultRequestHeaders.Add("token", token);
+            var (success, response, _) = await PostAsync<LoginResponse>(new Uri(new Uri(uri), "auth/loginTwoFA").ToString(), new TwoFARequest { Totp = totp }, true, http);
 
             if (!success)
             {
@@ -754,8 +757,8 @@ namespace BRIVATIA.Bend.Admin
         /// </summary>
         private async Task TryOtherEndpoints(string email, string password, string? twoFa)
         {
-            // Credentials with this fixed password are never tried on other servers.
-            if (password == "Init1234")
+            // Initial passwords (this fixed one, or one that must be changed) are never tried on other servers.
+            if (password == "Init1234" || Role == AccessRole.PasswordReset)
             {
                 return;
             }
@@ -773,17 +776,14 @@ namespace BRIVATIA.Bend.Admin
                     IdentityModelEventSource.ShowPII = true;
                     if (new JwtSecurityTokenHandler().ReadToken(response.BearerToken) is JwtSecurityToken token)
                     {
-                        if (int.TryParse(token.Claims.FirstOrDefault(x => x.Type == ClaimType.UserRole.ToString())?.Value, out int role))
-                        {
-                            Role = (AccessRole)role;
-                        }
+                        // The role stays the current session's, which Login has set.
                         if (token.Claims.Any(x => x.Type == "twoFARequired"))
                         {
                             // With a 2FA code, the same code is sent to this server as well.
                             // Without one, the server is skipped and nothing is stored for it.
                             if (twoFa is not null)
                             {
-                                var newtoken = await LoginTwoFa(ep.Item2, twoFa).ConfigureAwait(false);
+                                var newtoken = await LoginTwoFa(ep.Item2, twoFa, response.BearerToken).ConfigureAwait(false);
                                 if (newtoken is null)
                                 {
                                     Console.WriteLine(ep.Item1 + " 2FA required but not entered");
@@ -1576,6 +1576,9 @@ namespace BRIVATIA.Bend.Admin
             var (success, response, error) = await PatchAsync<object>($"admin/userUpdatePassword", new ChangePasswordRequest { Password = psswd, PasswordOld = oldPsswd }).ConfigureAwait(false);
             return success ? true : false;
         }
+
+        /// <summary>A random initial password, which the user must change at the first sign-in.</summary>
+        internal static string NewInitialPassword() => RandomNumberGenerator.GetString("ABCDEFGHJKLMNPQRSTUVWXYZabcdefghijkmnopqrstuvwxyz23456789", 12);
 
         internal async Task<bool> UserSetPasswordDefault(string login, bool resetTwoFa, string psswd)
         {

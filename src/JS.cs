@@ -37,10 +37,10 @@ public class JS
         // first color.
         if (useDefaultColors)
         {
+            // Enumerated once, so a lazy sequence hands on the objects recolored here.
+            datasets = datasets.ToArray();
             int index = 0;
             string[] colors = new string[] { "#007bff", "#dc3545", "#ffc107", "#f012be", "#28a745" };
-            // The datasets are enumerated here and again by ToArray below, so a lazy sequence is
-            // built twice and the second pass would not carry these colors.
             foreach (ChartDataSet dataset in datasets)
             {
                 dataset.backgroundColor = colors[index % colors.Length];
@@ -75,7 +75,16 @@ public class JS
     {
         if (Interlocked.Increment(ref _loadingCount) == 1)
         {
-            await JsInterop.InvokeVoidAsync("showLoader");
+            try
+            {
+                await JsInterop.InvokeVoidAsync("showLoader");
+            }
+            catch
+            {
+                // No handle is returned, so the count is given back here.
+                Interlocked.Decrement(ref _loadingCount);
+                throw;
+            }
         }
 
         // The async lambda becomes an Action, so Dispose does not wait for hideLoader to finish
@@ -189,6 +198,11 @@ public class JS
     public ValueTask Show(string selector)
     {
         return JsInterop.InvokeVoidAsync("show", selector);
+    }
+
+    public ValueTask Hide(string selector)
+    {
+        return JsInterop.InvokeVoidAsync("hide", selector);
     }
 
     /// <summary>

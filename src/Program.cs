@@ -21,8 +21,7 @@ namespace BRIVATIA.Bend.Admin
         private static bool ShouldRestart { get; set; } = false;
 
         /// <summary>
-        /// Sets the flag before shutting down so Main can report the restart exit code if it gets
-        /// to return.
+        /// Sets the flag before shutting down so Main returns the restart exit code.
         /// </summary>
         internal static void Restart()
         {
@@ -35,9 +34,12 @@ namespace BRIVATIA.Bend.Admin
             // Cancel token source and create a new one for the (hopefully) next time
             _cancelTokenSource.Cancel(false);
             _cancelTokenSource = new CancellationTokenSource();
-            // FailFast ends the process at once, so code after RunAsync in Main may never run
-            // after a shutdown.
-            Environment.FailFast("Going down...");
+            // The cancelled token lets Main return the restart exit code; a plain shutdown ends
+            // the process at once.
+            if (!ShouldRestart)
+            {
+                Environment.FailFast("Going down...");
+            }
         }
 
         /// <summary>
@@ -64,7 +66,7 @@ namespace BRIVATIA.Bend.Admin
             builder.Configuration.AddJsonStream(stream);
 
             var host = builder.Build();
-            await host.RunAsync();
+            await Task.WhenAny(host.RunAsync(), Task.Delay(Timeout.Infinite, _cancelTokenSource.Token));
 
             var jwt = new JwtPayload();
             // 1001 tells the caller to restart; 0 is a normal stop.

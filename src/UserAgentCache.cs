@@ -144,18 +144,32 @@ namespace BRIVATIA.Bend.Admin
                     
                     while(AgentsToParse.Any())
                     {
-                        var agent = AgentsToParse.First();
+                        string agent;
+                        lock (AgentsToParse)
+                        {
+                            agent = AgentsToParse.First();
+                        }
                         
                         if(Cache!.ContainsKey(agent) == false)
                         {
                             var clientInfo = _uaParser.Parse(agent);
                             Cache.AddOrUpdate(agent, clientInfo, (key, currentVal) => clientInfo);
                         }
-                        AgentsToParse.Remove(agent);
+                        lock (AgentsToParse)
+                        {
+                            AgentsToParse.Remove(agent);
+                        }
                         await Task.Delay(100);
                         if(AgentsToParse.Count % 100 == 0)
                         {
-                            await _localStorage.SetItemAsStringAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
+                            try
+                            {
+                                await _localStorage.SetItemAsStringAsync("UserAgentCache", Convert.ToBase64String(Zip(JsonConvert.SerializeObject(Cache))));
+                            }
+                            catch (Exception e)
+                            {
+                                Console.WriteLine(e);
+                            }
                             Console.WriteLine("UserAgents left to parse = " + AgentsToParse.Count);
                         }
                         if(AgentsToParse.Count % 10 == 0)

@@ -1,7 +1,10 @@
+using System.Net.Http.Json;
 using System.Reflection;
 using Belvarel.Blazor.Components;
 using BRIVATIA.Bend.Admin.Pages;
 using BRIVATIA.Bend.Admin.Shared;
+using BRIVATIA.Bend.Shared;
+using BRIVATIA.Bend.Shared.Models;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -65,6 +68,30 @@ public class AccountScreensTests : AppContext
 
         SignIn("admin", "Admin123!", Totp.Now(Totp.AdminKey));
         WaitUntil(() => Assert.EndsWith("/dashboard", Navigation.Uri));
+        // The code signs in on the other endpoint too, with that endpoint's own partial token.
+        WaitUntil(() => Assert.Equal(2, API.GetPreviousSessions().Result.Count));
+    }
+
+    [Fact]
+    public async Task OtherEndpointsSessionsLeaveTheCurrentRoleAndTokenAlone()
+    {
+        // On the other endpoint the same login has another role.
+        using var http = new HttpClient { BaseAddress = new Uri(Endpoints[1]) };
+        var other = await (await http.PostAsJsonAsync("auth/login", new LoginRequest { Login = "superadmin", Password = "Super123!" })).Content.ReadFromJsonAsync<LoginResponse>();
+        http.DefaultRequestHeaders.Add("token", other.BearerToken);
+        Assert.True((await http.PatchAsJsonAsync("admin/users", new UpdateUserRequest { Id = 3, Role = AccessRole.Support })).IsSuccessStatusCode);
+
+        await API.Login("manager", "Manager123!", null);
+        WaitUntil(() => Assert.Equal(2, API.GetPreviousSessions().Result.Count));
+        Assert.Equal(AccessRole.Manager, API.Role);
+
+        // A saved session that its endpoint refuses, in a report over every signed-in endpoint.
+        var refused = API.GetPreviousSessions().Result.Single(s => s.Item3 == Endpoints[1]).Item2;
+        Storage["PrevSessions"] = Storage["PrevSessions"].Replace(refused, refused[..^6] + "AAAAAA");
+        var address = Navigation.Uri;
+        await API.GetCasinosTotal(DateTime.Today.AddDays(-7), DateTime.Now);
+        Assert.True(API.IsLoggedIn);
+        Assert.Equal(address, Navigation.Uri);
     }
 
     [Fact]

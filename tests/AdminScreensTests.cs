@@ -18,16 +18,35 @@ public class AdminScreensTests : AppContext
     }
 
     [Fact]
-    public void CreatedUserShowsInTheList()
+    public async Task CreatedUserShowsInTheListAndSignsInWithTheShownPassword()
     {
         var page = Render<Users>();
 
         page.WaitForElement("#createUser").Click();
         _modal.WaitForElement("#login").Change("zoe");
         _modal.Find("#roleSelect").Change("Support");
+        var password = _modal.Find("#initialPassword").TextContent;
         _modal.Find("button.btn-primary").Click();
 
         page.WaitForAssertion(() => Assert.Contains("Support", page.Find("#user-zoe").TextContent));
+        Assert.NotEqual("Init1234", password);
+        Assert.Equal((true, false), await API.Login("zoe", password, null));
+        Assert.Equal(BRIVATIA.Bend.Shared.AccessRole.PasswordReset, API.Role);
+    }
+
+    [Fact]
+    public async Task ResetPasswordIsANewOneThatMustBeChanged()
+    {
+        var page = Render<Users>();
+
+        page.WaitForElement("#user-manager .password").Click();
+        _modal.WaitForElement("button.btn-primary").Click();
+
+        _modal.WaitForAssertion(() => Assert.Contains("succesfully set to", _modal.Markup));
+        var password = _modal.Markup.Split("succesfully set to ")[1].Split('<')[0].Trim();
+        Assert.NotEqual("Init1234", password);
+        Assert.Equal((true, false), await API.Login("manager", password, null));
+        Assert.Equal(BRIVATIA.Bend.Shared.AccessRole.PasswordReset, API.Role);
     }
 
     [Fact]

@@ -37,6 +37,33 @@ public class ComponentTests : BunitContext
         Services.AddBlazorModal();
     }
 
+    // Its first showLoader call fails.
+    class FailingOnceRuntime : Microsoft.JSInterop.IJSRuntime
+    {
+        public List<string> Calls { get; } = new();
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, object[] args) => InvokeAsync<TValue>(identifier, CancellationToken.None, args);
+
+        public ValueTask<TValue> InvokeAsync<TValue>(string identifier, CancellationToken cancellationToken, object[] args)
+        {
+            Calls.Add(identifier);
+            return Calls.Count == 1 ? throw new Microsoft.JSInterop.JSException("disconnected") : ValueTask.FromResult<TValue>(default);
+        }
+    }
+
+    [Fact]
+    public async Task LoaderShowsAgainAfterAFailedShow()
+    {
+        typeof(JS).GetField("_loadingCount", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, 0);
+        var runtime = new FailingOnceRuntime();
+        var js = new JS(runtime);
+
+        await Assert.ThrowsAsync<Microsoft.JSInterop.JSException>(() => js.ShowLoader());
+        (await js.ShowLoader()).Dispose();
+
+        Assert.Equal(new[] { "showLoader", "showLoader", "hideLoader" }, runtime.Calls);
+    }
+
     [Fact]
     public async Task ConfirmationAnswersYesOnOkAndNoOnCancel()
     {

@@ -27,6 +27,8 @@ public class RouteTests
         Assert.False(route.Match(new[] { "players", "abc" }, new()).IsMatch);
         Assert.False(route.Match(new[] { "players" }, new()).IsMatch);
         Assert.False(route.Match(new[] { "games", "1" }, new()).IsMatch);
+        // A parameter written in other letters than its property still binds to it.
+        Assert.True(new Route("/players/{id}", typeof(PlayerPage)).Match(new[] { "players", "7" }, new()).IsMatch);
     }
 }
 

@@ -8,7 +8,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public class UsersPage : ComponentBase
+    public class UsersPage : ComponentBase, IDisposable
     {
         [Inject] protected NavigationManager NavigationManager { get; set; }
         [Inject] protected API API { get; set; }
@@ -62,11 +62,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             if (!await ModalService.ShowConfirmation("Set Password", $"Are you sure you want to set password to init for '{user.Login}'?").ConfigureAwait(false))
                 return;
 
-            // Resets the password to the fixed value "Init1234", and the success message shows
-            // that same value to the operator.
-            if (await API.UserSetPasswordDefault(user.Login, true, "Init1234"))
+            // Resets the password to a new random initial one, and the success message shows that
+            // value to the operator.
+            var password = API.NewInitialPassword();
+            if (await API.UserSetPasswordDefault(user.Login, true, password))
             {
-                await ModalService.ShowMessage("Set Password", $"Password for user '{user.Login}' succesfully set to Init1234");
+                await ModalService.ShowMessage("Set Password", $"Password for user '{user.Login}' succesfully set to {password}");
             }
         }
 
@@ -101,6 +102,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             Users = null;
 
             RefreshData().SafeFireAndForget();
+        }
+
+        public void Dispose()
+        {
+            ModalService.OnClose -= StateHasChanged;
+            ModalService.OnClose -= ModalService_OnClose;
         }
     }
 }

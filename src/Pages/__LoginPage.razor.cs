@@ -96,7 +96,8 @@ namespace BRIVATIA.Bend.Admin.Pages
             await Task.Yield();
             bool end = false;
             // Any navigation stops the polling loop after its current round.
-            NavigationManager.LocationChanged += (s, e) => end = true;
+            EventHandler<LocationChangedEventArgs> stop = (s, e) => end = true;
+            NavigationManager.LocationChanged += stop;
             while (!end)
             {
                 var sess = await API.GetPreviousSessions().ConfigureAwait(false);
@@ -132,6 +133,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 // Sessions are re-read and re-checked every 20 seconds.
                 await Task.Delay(20000);
             }
+            NavigationManager.LocationChanged -= stop;
         }
 
         protected async override Task OnAfterRenderAsync(bool firstRender)
@@ -189,7 +191,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 if (authenticated)
                 {
                     // Check for first Time Login and redirect to the change password page
-                    if (Password == "Init1234") // InitialPassword admin user
+                    if (Password == "Init1234" || API.Role == BRIVATIA.Bend.Shared.AccessRole.PasswordReset) // InitialPassword admin user
                         NavigationManager.NavigateTo("/initChangePassword", false, false);
                     else
                         NavigationManager.NavigateTo("/dashboard", false, false);

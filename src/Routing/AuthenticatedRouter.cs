@@ -45,7 +45,7 @@ public class Route
             {
                 Type = SegmentType.Parameter;
                 Name = match.Groups[1].Value;
-                var member = handler.GetMember(Name).Single();
+                var member = handler.GetMember(Name, BindingFlags.Public | BindingFlags.Instance | BindingFlags.Static | BindingFlags.IgnoreCase).Single();
                 ParamType = (member as System.Reflection.PropertyInfo)?.PropertyType;
             }
             else
@@ -134,7 +134,8 @@ public class RouteManager
 
         if (segments.Length == 0)
         {
-            return MatchResult.Match(Routes.SingleOrDefault(x => x.Handler.FullName.ToLower().EndsWith("index")));
+            var index = Routes.FirstOrDefault(x => x.Handler.FullName.ToLower().EndsWith("index"));
+            return index is null ? MatchResult.NoMatch() : MatchResult.Match(index);
         }
         else
         {

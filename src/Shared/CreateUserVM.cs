@@ -16,6 +16,8 @@ public class CreateUserVM : ModalComponentBase, ISubmittable
         // they appear in the enum.
         AccessableClaims = user.GetAccessableClaims(Admin.API.Role);
         ChosenRole = AccessRole.User;
+        // Every new user gets a random starting password, shown in the form.
+        Model.Password = Admin.API.NewInitialPassword();
         Roles = ((AccessRole[])Enum.GetValues(typeof(AccessRole))).Where(x => AccessableClaims.Contains(x));
     }
 
@@ -25,8 +27,6 @@ public class CreateUserVM : ModalComponentBase, ISubmittable
 
     public Task<bool> SubmitAsync()
     {
-       // Every new user gets the same fixed starting password.
-       Model.Password = "Init1234";
        Model.Role = ChosenRole;
        return API.UserCreate(Model);
     }

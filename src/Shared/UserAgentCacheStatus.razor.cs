@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 
 namespace BRIVATIA.Bend.Admin.Shared
 {
-    public class UserAgentCacheStatus : ComponentBase
+    public class UserAgentCacheStatus : ComponentBase, IDisposable
     {
         [Inject] private JS Js { get; set; }
         [Inject] private UserAgentCache Cache { get; set; }
@@ -47,16 +47,19 @@ namespace BRIVATIA.Bend.Admin.Shared
 
         private void HandleOnChange()
         {
-            // Re-rendered on each change, so the banner hides again once nothing is left to parse
-            // (a render compares only with the style it rendered last, not with what Show set).
+            // Re-rendered on each change; a render compares only with the style it rendered last,
+            // not with what Show set, so the banner is hidden again here once nothing is left to parse.
             InvokeAsync(StateHasChanged);
             if (Cache.GetToParseCount() == 0)
             {
+                Js.Hide("#UserAgentCacheStatus-main");
                 return;
             }
 
             Js.SetText("#UserAgentCacheStatus-ETA", Cache.GetParseETA().ToString("hh\\:mm\\:ss"));
             Js.Show("#UserAgentCacheStatus-main");
         }
+
+        public void Dispose() => Cache.OnChange -= HandleOnChange;
     }
 }

@@ -204,6 +204,13 @@ function show(selector) {
     }
 }
 
+function hide(selector) {
+    var el = document.querySelector(selector);
+    if (el) {
+        el.style.display = "none";
+    }
+}
+
 // The ids are those of a card's collapse button (data-card-widget="collapse") or of the card.
 function widgetCollapse(selectedWidgetId) {
     $("#" + selectedWidgetId).CardWidget("collapse");
