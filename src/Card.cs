@@ -76,13 +76,13 @@ namespace BRIVATIA.Bend.Admin
         }
 
         /// <summary>
-        /// For a joker Color is 4 and Value is the raw index, so the lookups are outside the
-        /// arrays.
+        /// For a joker Color is 4 and Value is the raw index, outside the arrays, so its name is
+        /// printed for both.
         /// </summary>
         public void PrintCard()
         {
             Console.WriteLine("------------Card------------");
-            Console.WriteLine($"Index: {CardIndex}, Value: {Values[Value]}, Color: {Colors[Color]}");
+            Console.WriteLine($"Index: {CardIndex}, Value: {(Color == 4 ? Name : Values[Value])}, Color: {(Color == 4 ? Name : Colors[Color])}");
             Console.WriteLine("------------------------------");
         }
     }

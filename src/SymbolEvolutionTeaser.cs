@@ -52,7 +52,7 @@ namespace BRIVATIA.Bend.Admin
         /// </summary>
         public void PrintReelAction()
         {
-            Console.Write("ReelRespin : " + $"{SpecialValue} ");
+            Console.Write("SymbolEvolutionTeaser : " + $"{SpecialValue} ");
             Console.WriteLine();
         }
     }

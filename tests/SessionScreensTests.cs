@@ -2,6 +2,7 @@ using Belvarel.Blazor.Components;
 using BRIVATIA.Bend.Admin.Pages;
 using BRIVATIA.Bend.Admin.Pages.Sessions;
 using BRIVATIA.Bend.Admin.Routing;
+using BRIVATIA.Bend.Admin.Shared.Cards;
 using BRIVATIA.Bend.Shared;
 using Bunit;
 using Microsoft.AspNetCore.Components;
@@ -97,6 +98,28 @@ public class SessionScreensTests : AppContext
     }
 
     [Fact]
+    public async Task ActiveSessionsLeftForAnotherVisitNoLongerReloadOnADialogClose()
+    {
+        await API.Login("superadmin", "Super123!", null);
+        var first = Render<SessionsOpen>();
+        first.WaitForAssertion(() => Assert.NotNull(first.Instance.BendStats_Sessions));
+        var left = first.Instance;
+        var leftSessions = left.BendStats_Sessions;
+        await DisposeComponentsAsync();
+        var second = Render<SessionsOpen>();
+        second.WaitForAssertion(() => Assert.NotNull(second.Instance.BendStats_Sessions));
+        var shownSessions = second.Instance.BendStats_Sessions;
+
+        var modal = Services.GetRequiredService<ModalService>();
+        _ = modal.ShowMessage("Note", "Closed at once.");
+        modal.Close();
+
+        // The left page would have reloaded first: it subscribed first.
+        second.WaitForAssertion(() => Assert.NotSame(shownSessions, second.Instance.BendStats_Sessions));
+        Assert.Same(leftSessions, left.BendStats_Sessions);
+    }
+
+    [Fact]
     public async Task MultiplayerTablesCountTablesAndSeatedPlayersFromSeatRows()
     {
         await API.Login("superadmin", "Super123!", null);
@@ -172,5 +195,41 @@ public class SessionsHistoryLimitTests : AppContext
         page.WaitForAssertion(() => page.FindAll("#summaryGames tbody tr")[0].Click());
         page.WaitForAssertion(() => Assert.Equal(new[] { "0", "0", "0", "0", "0", "0" },
             page.FindAll("input.knob").Select(k => k.GetAttribute("value"))));
+    }
+}
+
+/// <summary>Sessions History over one closed Abrakadabra session of two rounds, each with its own bonus matrix.</summary>
+public class AbrakadabraRoundTests : AppContext
+{
+    private const string Sid = "a0a0a0a0-1111-4222-8333-944444444444";
+
+    public AbrakadabraRoundTests() : base(dataPath: WriteData())
+    {
+    }
+
+    private static string WriteData()
+    {
+        var rounds = new[] { "[[1,2],[3,4]]", "[[5,6],[7,8]]" }.Select(matrix => $$$"""
+            {"Bet": 10, "Win": 0, "Result": {"GameName": "Abrakadabra", "Results": [{"PartResults": [{"SpinMatrix": [[1,2],[3,4]], "RyeMatrix": {{{matrix}}}, "ReelActions": [], "SpinActions": []}]}]}}
+            """);
+        var path = Path.Combine(Path.GetTempPath(), "sessions-abrakadabra.json");
+        File.WriteAllText(path, $$"""
+            {"Users": [{"Id": 1, "Login": "superadmin", "Password": "Super123!", "Role": 2}], "Casinos": [{"idCasino": 1, "casinoName": "C"}],
+             "Currencies": [{"Code": "CZK", "Rate": 1, "Amount": 1}], "Sessions": [{"idSession": "{{Sid}}", "idCasino": 1, "idPlayer": 1,
+             "gameName": "Abrakadabra", "datetimeCreated": "now-0.01:00", "datetimeClosed": "now-0.00:30", "Rounds": [{{string.Join(",", rounds)}}]}]}
+            """);
+        return path;
+    }
+
+    [Fact]
+    public async Task ClickedRoundHandsOnItsOwnBonusMatrix()
+    {
+        await API.Login("superadmin", "Super123!", null);
+        var page = Render<SessionsClosed>(p => p.Add(x => x.sid, Sid).Add(x => x.roundid, "1"));
+        page.WaitForAssertion(() => Assert.Equal(new[] { 1, 2 }, page.FindComponent<ResultCard>().Instance.BonusMatrix[0]));
+
+        page.WaitForAssertion(() => page.FindAll("#RoundsList tbody tr")[1].Click());
+
+        page.WaitForAssertion(() => Assert.Equal(new[] { 5, 6 }, page.FindComponent<ResultCard>().Instance.BonusMatrix[0]));
     }
 }

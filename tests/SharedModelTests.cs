@@ -45,6 +45,30 @@ public class SharedModelTests
         Assert.Equal(1.5m, total.Results[0].GetTotalFactorFromPartResults());
     }
 
+    [Theory]
+    [InlineData(typeof(IReelActionConverter))]
+    [InlineData(typeof(ICardGameConverter))]
+    public void ReelActionKeyWithNoPropertyIsSkipped(Type converter)
+    {
+        const string json = """{"Results":[{"PartResults":[{"ReelActions":[{"Type":"SYMBOL_STICK","Slots":[[1,0]],"WinIndex":0}]}]}]}""";
+
+        var total = JsonConvert.DeserializeObject<TotalResultWithMemory>(json, (JsonConverter)Activator.CreateInstance(converter));
+
+        var stick = Assert.IsType<SymbolStick>(Assert.Single(Assert.Single(Assert.Single(total.Results).PartResults).ReelActions));
+        Assert.Equal(new[] { 1, 0 }, Assert.Single(stick.Slots));
+    }
+
+    [Fact]
+    public void JokerPastThePacksPrintsItsName()
+    {
+        var card = new Card(40);
+        card.SetCardProperties(32, 1);
+
+        card.PrintCard();
+
+        Assert.Equal(("Joker", 4), (card.Name, card.Color));
+    }
+
     [Fact]
     public void RouletteResultTotalsComeFromItsBets()
     {

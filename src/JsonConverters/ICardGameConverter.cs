@@ -76,9 +76,15 @@ public class ICardGameConverter : JsonConverter
         //force invariant culture
         var cultureInfo = Thread.CurrentThread.CurrentCulture;
         Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-        PopulateObject(obj, ret);
-        //restore current culture
-        Thread.CurrentThread.CurrentCulture = cultureInfo;
+        try
+        {
+            PopulateObject(obj, ret);
+        }
+        finally
+        {
+            //restore current culture
+            Thread.CurrentThread.CurrentCulture = cultureInfo;
+        }
 
         return ret;
     }
@@ -111,16 +117,13 @@ public class ICardGameConverter : JsonConverter
                     JsonConvert.DeserializeObject(((JProperty)jProperty).First.ToString(), propertyInfo.PropertyType) // parse the string contents correctly
                 });
             }
-            else
+            else if (propertyInfo is not null)
             {
                 var fieldInfo = retType.GetField($"<{jProperty.Path}>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 
                 if (propertyInfo.PropertyType.IsEnum)
                 {
-                    fieldInfo?.SetValue(ret, new[]
-                    {
-                        Enum.Parse(propertyInfo.PropertyType, ((JProperty)jProperty).First.ToString()) 
-                    });
+                    fieldInfo?.SetValue(ret, Enum.Parse(propertyInfo.PropertyType, ((JProperty)jProperty).First.ToString()));
                 }
                 else
                 {

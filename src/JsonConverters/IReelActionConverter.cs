@@ -129,11 +129,15 @@ public class IReelActionConverter : JsonConverter
         //force invariant culture
         var cultureInfo = Thread.CurrentThread.CurrentCulture;
         Thread.CurrentThread.CurrentCulture = System.Globalization.CultureInfo.InvariantCulture;
-        // If PopulateObject throws, the restore below is skipped and the thread keeps the
-        // invariant culture.
-        PopulateObject(obj, ret);
-        //restore current culture
-        Thread.CurrentThread.CurrentCulture = cultureInfo;
+        try
+        {
+            PopulateObject(obj, ret);
+        }
+        finally
+        {
+            //restore current culture
+            Thread.CurrentThread.CurrentCulture = cultureInfo;
+        }
 
         return ret;
     }
@@ -171,20 +175,15 @@ public class IReelActionConverter : JsonConverter
                     JsonConvert.DeserializeObject(((JProperty)jProperty).First.ToString(), propertyInfo.PropertyType) // parse the string contents correctly
                 });
             }
-            else
+            else if (propertyInfo is not null)
             {
                 // Expression-bodied members such as Win have no backing field, so fieldInfo is
                 // null and the value is dropped.
                 var fieldInfo = retType.GetField($"<{jProperty.Path}>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance);
 
-                // Here propertyInfo can be null when the JSON key matches no property, which leads
-                // to a NullReferenceException.
                 if (propertyInfo.PropertyType.IsEnum)
                 {
-                    fieldInfo?.SetValue(ret, new[]
-                    {
-                        Enum.Parse(propertyInfo.PropertyType, ((JProperty)jProperty).First.ToString()) 
-                    });
+                    fieldInfo?.SetValue(ret, Enum.Parse(propertyInfo.PropertyType, ((JProperty)jProperty).First.ToString()));
                 }
                 else
                 {

@@ -17,7 +17,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages;
 
-public partial class SessionsClosedPage : ComponentBase
+public partial class SessionsClosedPage : ComponentBase, IDisposable
 {
     private string _selectedInterval;
 
@@ -118,7 +118,7 @@ public partial class SessionsClosedPage : ComponentBase
         await RefreshDataBase().ConfigureAwait(false);
 
         //refresh data on close
-        ModalService.OnClose += async () => await RefreshDataBase();
+        ModalService.OnClose += Reload;
 
         await base.OnInitializedAsync();
     }
@@ -270,9 +270,9 @@ public partial class SessionsClosedPage : ComponentBase
                 ChosenSession = session.FirstOrDefault() ?? new BendStats_session();
                 UpdateChosenSessionDevice();
                 BendStats_Session_Rounds = (await API.GetSessionRounds(sid).ConfigureAwait(false)).ToList();
-                // A round is opened from the URL only when roundid parses as an integer and is no
-                // larger than the round count. Otherwise the session widget is shown instead.
-                if (int.TryParse(roundid, out _) &&
+                // A round is opened from the URL only when roundid parses as an integer from 1 up
+                // to the round count. Otherwise the session widget is shown instead.
+                if (int.TryParse(roundid, out _) && int.Parse(roundid) > 0 &&
                     int.Parse(roundid) <= BendStats_Session_Rounds.Count())
                 {
                     await Js.WidgetExpand("widget-round");
@@ -348,6 +348,10 @@ public partial class SessionsClosedPage : ComponentBase
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
     }
+
+    private async void Reload() => await RefreshDataBase();
+
+    public void Dispose() => ModalService.OnClose -= Reload;
 
     /// <summary>
     /// Clears every piece of session and round state and returns to the bare list route.
@@ -480,6 +484,12 @@ public partial class SessionsClosedPage : ComponentBase
                     result.GetTotalFactorFromPartResults();
                 }
             }
+        }
+
+        if ((string)JObject.Parse(round.Resultdata)["GameName"] == ("Abrakadabra"))
+        {
+            dynamic bet = JsonConvert.DeserializeObject(round.Resultdata);
+            BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
         }
 
         ReplayLink = "";

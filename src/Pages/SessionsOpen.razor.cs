@@ -19,7 +19,7 @@ namespace BRIVATIA.Bend.Admin.Pages
     /// Code-behind for the open-sessions page. The route can carry a session id and a 1-based round
     /// number, and the matching detail widgets are opened from them on load.
     /// </summary>
-    public class SessionsOpenPage : ComponentBase
+    public class SessionsOpenPage : ComponentBase, IDisposable
     {
         private string _selectedInterval;
 
@@ -108,7 +108,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             await RefreshDataBase().ConfigureAwait(false);
 
             // Every modal close reloads the lists and any session chosen from the address.
-            ModalService.OnClose += async () => await RefreshDataBase();
+            ModalService.OnClose += Reload;
 
             await base.OnInitializedAsync();
         }
@@ -183,10 +183,10 @@ namespace BRIVATIA.Bend.Admin.Pages
                 ChosenSession.win = BendStats_Session_Rounds.Sum(x => x.Win);
                 ChosenSession.jackpotWin = BendStats_Session_Rounds.Sum(x => x.JackpotWin);
 
-                // The round from the address is used only if it parses as an integer and is not
-                // above the session's round count. For example, "3" in a session of three rounds
-                // is accepted and becomes ChosenRoundNumber 2.
-                if (int.TryParse(roundid, out _) && int.Parse(roundid) <= BendStats_Session_Rounds.Count())
+                // The round from the address is used only if it parses as an integer from 1 up to
+                // the session's round count. For example, "3" in a session of three rounds is
+                // accepted and becomes ChosenRoundNumber 2.
+                if (int.TryParse(roundid, out _) && int.Parse(roundid) > 0 && int.Parse(roundid) <= BendStats_Session_Rounds.Count())
                 {
                     await Js.WidgetExpand("widget-round");
                     await Js.WidgetCollapse("widget-session");
@@ -250,6 +250,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             var invokeAsyncResult = InvokeAsync(StateHasChanged);
             invokeAsyncResult.SafeFireAndForget();
         }
+
+        private async void Reload() => await RefreshDataBase();
+
+        public void Dispose() => ModalService.OnClose -= Reload;
 
         public async Task callModal()
         {

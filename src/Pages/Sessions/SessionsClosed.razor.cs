@@ -590,7 +590,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                     builder.AddContent(616, ChosenSession.rounds);
                     builder.CloseElement();
 
-                    AddTextCell(builder, 617, JObject.Parse(BendStats_Session_Rounds[ChosenRoundNumber ?? 1].Resultdata)["GameName"]?.ToString() ?? "");
+                    AddTextCell(builder, 617, JObject.Parse(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Resultdata)["GameName"]?.ToString() ?? "");
                     AddAmountCell(builder, 620, BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Bet);
                     AddAmountCell(builder, 630, BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Win);
 

@@ -507,10 +507,10 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                     // therefore equal its RoundNumber, or the detail shows a different round from
                     // the one clicked. A missing GameName key here gives an empty cell rather than
                     // an exception.
-                    var gameNameToken = JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber ?? 1]).Resultdata)["GameName"];
+                    var gameNameToken = JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Resultdata)["GameName"];
                     builder.AddContent(264, gameNameToken == null
                         ? ""
-                        : JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber ?? 1]).Resultdata)["GameName"].ToString());
+                        : JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Resultdata)["GameName"].ToString());
                     builder.CloseElement();
                     builder.AddMarkupContent(265, "\n                                ");
                     builder.OpenElement(266, "td");
