@@ -1577,8 +1577,10 @@ namespace BRIVATIA.Bend.Admin
             return success ? true : false;
         }
 
-        /// <summary>A random initial password, which the user must change at the first sign-in.</summary>
-        internal static string NewInitialPassword() => RandomNumberGenerator.GetString("ABCDEFGHJKLMNPQRSTUVWXYZabcdefghijkmnopqrstuvwxyz23456789", 12);
+        /// <summary>A random initial password, with upper and lower case letters and numbers as the
+        /// password rules ask, which the user must change at the first sign-in.</summary>
+        internal static string NewInitialPassword() => RandomNumberGenerator.GetString("ABCDEFGHJKLMNPQRSTUVWXYZ", 4)
+            + RandomNumberGenerator.GetString("abcdefghijkmnopqrstuvwxyz", 4) + RandomNumberGenerator.GetString("23456789", 4);
 
         internal async Task<bool> UserSetPasswordDefault(string login, bool resetTwoFa, string psswd)
         {
