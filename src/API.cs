@@ -1652,9 +1652,13 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> PluginSetVersion(Plugin req)
         {
             // The result of the delete is ignored. The return value reflects only the create, and
-            // when the create fails the plugin stays deleted.
+            // when the create fails the version that was installed is created again.
+            var installed = (await GetPlugins().ConfigureAwait(false))?.Plugins.FirstOrDefault(x => x.PackageName == req.PackageName);
             await PluginDelete(req).ConfigureAwait(false);
-            return await PluginCreate(req).ConfigureAwait(false);
+            bool created = await PluginCreate(req).ConfigureAwait(false);
+            if (!created && installed != null)
+                await PluginCreate(installed).ConfigureAwait(false);
+            return created;
         }
 
         internal async Task<GetFiltersResponse?> GetFilters()

@@ -2,6 +2,7 @@ using Belvarel.Blazor.Components;
 using BRIVATIA.Bend.Admin.Pages;
 using BRIVATIA.Bend.Admin.Shared;
 using Bunit;
+using Microsoft.Extensions.DependencyInjection;
 using Xunit;
 
 namespace BRIVATIA.Bend.Admin.Tests;
@@ -126,6 +127,22 @@ public class AdminScreensTests : AppContext
         page.WaitForAssertion(() => Assert.Equal("25", page.Find("tbody td").TextContent));
         _modal.WaitForAssertion(() => Assert.Empty(_modal.FindAll(".modal")));
         Assert.Equal(25m, Assert.Single(await API.GetTransactions(103)).Amount);
+    }
+
+    [Fact]
+    public async Task PagesLeaveNoDialogHandlerOnTheSharedServiceOnceGone()
+    {
+        var service = Services.GetRequiredService<ModalService>();
+        var onClose = typeof(ModalService).GetField(nameof(ModalService.OnClose), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+        Render<GameSettings>();
+        Render<PlayersAdmin>();
+        Render<UnhandledSpins>();
+        // Each page subscribes once its data has loaded.
+        WaitUntil(() => Assert.Equal(3, ((Delegate)onClose.GetValue(service)).GetInvocationList().Length));
+
+        await DisposeComponentsAsync();
+
+        Assert.Null(onClose.GetValue(service));
     }
 
     [Fact]

@@ -109,6 +109,23 @@ public class SessionScreensTests : AppContext
     }
 
     [Fact]
+    public async Task MultiplayerTablesStopPollingOnceGone()
+    {
+        await API.Login("superadmin", "Super123!", null);
+        var navigation = Services.GetRequiredService<NavigationManager>();
+        var page = Render<MultiplayerTables>();
+        page.WaitForAssertion(() => Assert.Equal("2", page.Find(".info-box-content span[style*='x-large']").TextContent));
+
+        await DisposeComponentsAsync();
+        await API.Logout();
+        navigation.NavigateTo("/dashboard");
+
+        // A poll (every 5 s) after the page went would be refused without a token and lead to the login page.
+        await Task.Delay(6000);
+        Assert.EndsWith("/dashboard", navigation.Uri);
+    }
+
+    [Fact]
     public async Task RefusedStatisticsLeadToAccessDenied()
     {
         await API.Login("support", "Support123!", null);

@@ -124,6 +124,9 @@ public class SupportScreensTests : AppContext
         await Click(page, "th");
         await Click(page, "th");
         Assert.StartsWith("3", page.Find("tbody tr").TextContent);
+        // Name: Mini (3) before Royal (1).
+        await Click(page, "th:nth-child(3)");
+        Assert.StartsWith("3", page.Find("tbody tr").TextContent);
 
         await Click(page, "button.btn-secondary");
         modal.WaitForAssertion(() => Assert.Contains("FruitChain;20;101;260", modal.Find(".modal-body").TextContent));
@@ -140,5 +143,35 @@ public class SupportScreensTests : AppContext
         await Click(page, "#createCampaign");
 
         page.WaitForAssertion(() => Assert.Contains("28.02.2027 22:30:00", Rows(page, "#campaignTable").Last()));
+    }
+}
+
+/// <summary>A running jackpot whose max value equals its min value.</summary>
+public class JackpotEqualRangeTests : AppContext
+{
+    public JackpotEqualRangeTests() : base(dataPath: WriteData())
+    {
+    }
+
+    private static string WriteData()
+    {
+        var path = Path.Combine(Path.GetTempPath(), "jackpot-equal-range.json");
+        File.WriteAllText(path, """
+            {"Users": [{"Id": 1, "Login": "superadmin", "Password": "Super123!", "Role": 2}], "Casinos": [{"idCasino": 1, "casinoName": "C"}],
+             "Currencies": [{"Code": "CZK", "Rate": 1, "Amount": 1}],
+             "JackpotCycles": [{"Id": 1, "Name": "Flat", "CurrentValue": 500, "MinValue": 500, "MaxValue": 500, "Contrib": 0, "ValidFrom": "now-1.00:00", "ValidTo": "now+1.00:00"}]}
+            """);
+        return path;
+    }
+
+    [Fact]
+    public void JackpotStatisticsShowAZeroContributionForAnEqualRange()
+    {
+        API.Login("superadmin", "Super123!", null).Wait();
+
+        var page = Render<RoyalJackpotStatistics>();
+
+        page.WaitForAssertion(() => Assert.Contains("Flat", page.Find("tbody tr").TextContent));
+        Assert.Contains("0,00 %", page.Find("tbody tr").TextContent);
     }
 }

@@ -8,7 +8,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public class CreateTrefaPage : ComponentBase
+    public class CreateTrefaPage : ComponentBase, IDisposable
     {
         [Inject] protected NavigationManager NavigationManager { get; set; }
         [Inject] protected API API { get; set; }
@@ -56,6 +56,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             RefreshData().SafeFireAndForget();
         }
+
+        public void Dispose() => ModalService.OnClose -= StateHasChanged;
 
         /// <summary>
         /// Created once per page instance, so form fields keep their values after a submit.

@@ -18,7 +18,7 @@ namespace BRIVATIA.Bend.Admin.Pages
     /// Code-behind for the game settings page: loads games and bet set definitions and opens the
     /// game editor in a modal.
     /// </summary>
-    public class GameSettingsBase : ComponentBase
+    public class GameSettingsBase : ComponentBase, IDisposable
     {
         [Inject] protected NavigationManager NavigationManager { get; set; }
 
@@ -79,5 +79,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 InvokeAsync(StateHasChanged).SafeFireAndForget();
             }
         }
+
+        public void Dispose() => ModalService.OnClose -= StateHasChanged;
     }
 }

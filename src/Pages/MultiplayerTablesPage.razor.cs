@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using Microsoft.AspNetCore.Components;
@@ -8,7 +9,7 @@ using BRIVATIA.Bend.Database.Model;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-	public class MultiplayerTablesPage : ComponentBase
+	public class MultiplayerTablesPage : ComponentBase, IDisposable
     {
         [Inject] private API API { get; set; }
 
@@ -52,6 +53,9 @@ namespace BRIVATIA.Bend.Admin.Pages
         }
 
         protected Dictionary<Guid, TableInfo> TableCards { get; private set; } = new Dictionary<Guid, TableInfo>();
+
+        // Cancelled when the page goes, which ends the polling loop.
+        private readonly CancellationTokenSource _stopPolling = new CancellationTokenSource();
 
         private void ParseTables()
         {
@@ -105,18 +109,23 @@ namespace BRIVATIA.Bend.Admin.Pages
         {
             // Yielding first lets OnInitializedAsync finish before the first fetch runs.
             await Task.Yield();
-            while (true)
+            while (!_stopPolling.IsCancellationRequested)
             {
-                Tables = await API.GetMultiplayerTablesOverview(true).ConfigureAwait(false);
-                ParseTables();
-                SittedPlayers = Tables.Count(x => x.PlayerId.HasValue);
+                var tables = await API.GetMultiplayerTablesOverview(true).ConfigureAwait(false);
+                // The loop resumes off the UI context after ConfigureAwait(false), so the lists the
+                // render reads are rebuilt, and the page re-rendered, through InvokeAsync.
+                await InvokeAsync(() =>
+                {
+                    Tables = tables;
+                    ParseTables();
+                    SittedPlayers = Tables.Count(x => x.PlayerId.HasValue);
+                    StateHasChanged();
+                }).ConfigureAwait(false);
 
-                // The loop resumes off the UI context after ConfigureAwait(false), so the
-                // re-render must be marshalled through InvokeAsync.
-                InvokeAsync(StateHasChanged).SafeFireAndForget();
-
-                await Task.Delay(5000).ConfigureAwait(false);
+                await Task.Delay(5000, _stopPolling.Token).ConfigureAwait(false);
             }
         }
+
+        public void Dispose() => _stopPolling.Cancel();
     }
 }

@@ -6,7 +6,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages;
 
-public class PlayersAdminPage : ComponentBase
+public class PlayersAdminPage : ComponentBase, IDisposable
 {
     [Inject] protected NavigationManager NavigationManager { get; set; }
     [Inject] protected API API { get; set; }
@@ -38,10 +38,7 @@ public class PlayersAdminPage : ComponentBase
         await RefreshData().ConfigureAwait(false);
 
         // Every modal close reloads the whole player list, whichever modal was closed.
-        ModalService.OnClose += async () =>
-        {
-            await RefreshData();
-        };
+        ModalService.OnClose += ModalService_OnClose;
 
         await base.OnInitializedAsync();
     }
@@ -66,6 +63,13 @@ public class PlayersAdminPage : ComponentBase
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
     }
+
+    private async void ModalService_OnClose()
+    {
+        await RefreshData();
+    }
+
+    public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
     protected void GoToTransactions(Player plr)
     {

@@ -74,9 +74,9 @@ namespace BRIVATIA.Bend.Admin.Pages
                 var first = Jackpots.FirstOrDefault();
                 // Derived from the first config only. The contribution is scaled by the midpoint
                 // over the half-range. Example: Min 100, Max 300, Contrib 0.01 gives half-range
-                // 100 and midpoint 200, so 0.01 * 200 / 100 = 0.02. Equal Max and Min make the
-                // divisor zero, and decimal division then throws.
-                TryOutContrib = first.Contrib * ((first.MaxValue - first.MinValue) / 2 + first.MinValue) / ((first.MaxValue - first.MinValue) / 2);
+                // 100 and midpoint 200, so 0.01 * 200 / 100 = 0.02. Equal Max and Min give 0, as
+                // the dialogs store a zero Contrib for such a range.
+                TryOutContrib = first.MaxValue == first.MinValue ? 0 : first.Contrib * ((first.MaxValue - first.MinValue) / 2 + first.MinValue) / ((first.MaxValue - first.MinValue) / 2);
                 TryOutMaxValue = first.MaxValue;
                 TryOutMinValue = first.MinValue;
             }
@@ -91,7 +91,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             {
                 API = API,
                 Jackpot = jackpot,
-                RealContrib = 100 * jackpot.Contrib * ((jackpot.MaxValue - jackpot.MinValue) / 2 + jackpot.MinValue) / ((jackpot.MaxValue - jackpot.MinValue) / 2)
+                RealContrib = jackpot.MaxValue == jackpot.MinValue ? 0 : 100 * jackpot.Contrib * ((jackpot.MaxValue - jackpot.MinValue) / 2 + jackpot.MinValue) / ((jackpot.MaxValue - jackpot.MinValue) / 2)
             }, null);
         }
 

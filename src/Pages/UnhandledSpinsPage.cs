@@ -10,7 +10,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public class UnhandledSpinsPage : ComponentBase
+    public class UnhandledSpinsPage : ComponentBase, IDisposable
     {
         [Inject] protected NavigationManager NavigationManager { get; set; }
         [Inject] protected API API { get; set; }
@@ -34,7 +34,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // Every modal close reloads the queue, including the confirmation shown before a
             // delete.
-            ModalService.OnClose += async () => { await RefreshData(); };
+            ModalService.OnClose += ModalService_OnClose;
 
             await base.OnInitializedAsync();
         }
@@ -74,6 +74,10 @@ namespace BRIVATIA.Bend.Admin.Pages
                 InvokeAsync(StateHasChanged).SafeFireAndForget();
             }
         }
+
+        private async void ModalService_OnClose() { await RefreshData(); }
+
+        public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
         protected async Task DeleteRequest(ReconQueue recon)
         {

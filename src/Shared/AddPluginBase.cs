@@ -26,17 +26,21 @@ public class AddPluginBase : ModalComponentBase, ISubmittable
         // picker holds.
         string pkg = ModeOverwriteVersion ? AvailablePlugins.First().PackageName : Model.PackageName;
         // The existing package is deleted before the new version is created. If creation fails,
-        // the package stays deleted.
+        // the version that was installed is created again, so the package is not left deleted.
+        Plugin installed = ModeOverwriteVersion ? (await API.GetPlugins().ConfigureAwait(false))?.Plugins.FirstOrDefault(x => x.PackageName == pkg) : null;
         if (ModeOverwriteVersion)
             await API.PluginDelete(new Plugin()
             {
                 PackageName = pkg,
             }).ConfigureAwait(false);
-        return await API.PluginCreate(new Plugin()
+        bool created = await API.PluginCreate(new Plugin()
         {
             PackageName = pkg,
             Version = Model.Version,
         }).ConfigureAwait(false);
+        if (!created && installed != null)
+            await API.PluginCreate(installed).ConfigureAwait(false);
+        return created;
     }
 
     /// <summary>

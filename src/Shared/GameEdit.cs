@@ -59,7 +59,7 @@ namespace BRIVATIA.Bend.Admin.Shared
 
             builder.OpenElement(25, "div");
             builder.AddAttribute(26, "class", "form-group");
-            builder.AddMarkupContent(27, "<label class=\"custom-control-label\" for=\"betset\">Filters</label>");
+            builder.AddMarkupContent(27, "<label class=\"custom-control-label\">Filters</label>");
             // EnabledFilters is indexed by each name in Filters, so every filter must already have
             // a key there or rendering throws KeyNotFoundException.
             foreach (string filter in Filters)

@@ -76,9 +76,9 @@ namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
             builder.AddAttribute(3, "SortBy", new Func<RoyalJackpotCycle, object>[]
             {
                 u => u.Id,
+                u => u.CurrentValue,
                 u => u.Name,
-                u => u.ValidFrom,
-                u => u.ValidTo
+                u => u.MinValue
             });
             builder.AddAttribute(4, "RowTemplate", (RenderFragment<RoyalJackpotCycle>)(context => row =>
             {
@@ -91,9 +91,9 @@ namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
                 var halfRange = (context.MaxValue - context.MinValue) / 2;
                 // Shows Contrib scaled by (halfRange + MinValue) / halfRange. With MinValue 100,
                 // MaxValue 300 and Contrib 0.01, halfRange is 100 and the cell shows 0.01 * 200 /
-                // 100 = "2.00%". When MaxValue equals MinValue, halfRange is zero and the decimal
-                // division throws.
-                AddCell(row, 6, (context.Contrib * (halfRange + context.MinValue) / halfRange).ToString("P2"));
+                // 100 = "2.00%". When MaxValue equals MinValue, halfRange is zero and the cell
+                // shows 0, as the dialogs store a zero Contrib for such a range.
+                AddCell(row, 6, (halfRange == 0 ? 0 : context.Contrib * (halfRange + context.MinValue) / halfRange).ToString("P2"));
                 row.CloseElement();
             }));
             builder.CloseComponent();
