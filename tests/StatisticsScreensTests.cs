@@ -1,6 +1,7 @@
 using BRIVATIA.Bend.Admin.Pages;
 using BRIVATIA.Bend.Admin.Pages.Bookkeeping;
 using BRIVATIA.Bend.Admin.Pages.GamePages;
+using Belvarel.Blazor.Components;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
@@ -148,6 +149,48 @@ public class StatisticsScreensTests : AppContext
         page.WaitForAssertion(() => Assert.Equal(months.Count, page.FindAll("table")[1].QuerySelectorAll("tbody tr").Length));
         Assert.Equal((game.Win / game.Bet).ToString("P1"), page.Find("#summaryGames tbody td:nth-child(5)").TextContent);
     }
+
+    [Fact]
+    public async Task PlayerRetentionChartsTheAverageBetInTheChosenCurrency()
+    {
+        await API.SetChosenCurrencyToLocalStorage("EUR");
+        await API.LoadTokenFromLocalStorage();
+        var page = Render<Players>(p => p.Add(x => x.ChosenPlayer, "101"));
+        page.WaitForAssertion(() => Assert.Equal("alice", page.Find("#playerID").GetAttribute("value")));
+        Act(page, () => page.Find("#selectedInterval").Change(Always));
+        page.WaitForAssertion(() => Assert.NotNull(page.Instance.PlayerRetentionData));
+
+        Act(page, () => page.Find("#playerRetentionSelect").Change(nameof(PlayersPage.PlayerRetentionType.AvgBet)));
+
+        var weeks = await API.GetPlayersRetentionBendStats(From, To.AddHours(23).AddMinutes(59), "Week", "101");
+        page.WaitForAssertion(() => Assert.Equal(weeks.Max(w => w.AvgBet) / 24.35m, page.Instance.PlayerRetentionData.Max()));
+    }
+
+    [Fact]
+    public async Task PagesLeftBehindNoLongerReloadWhenADialogCloses()
+    {
+        IRenderedComponent<Summary> Summary() => Render<Summary>(p => p.Add(x => x.SelectedCasino, "SilverMoon"));
+        var (left, leftDashboard) = (Summary(), Render<Dashboard>());
+        left.WaitForAssertion(() => Assert.False(left.Instance.IsLoadingMonths));
+        leftDashboard.WaitForAssertion(() => Assert.False(leftDashboard.Instance.IsLoading10Weeks));
+        var (summary, dashboard) = (left.Instance, leftDashboard.Instance);
+        await DisposeComponentsAsync();
+        var (openSummary, openDashboard) = (Summary(), Render<Dashboard>());
+        openSummary.WaitForAssertion(() => Assert.False(openSummary.Instance.IsLoadingMonths));
+        openDashboard.WaitForAssertion(() => Assert.False(openDashboard.Instance.IsLoading10Weeks));
+        summary.chosenCasino = openSummary.Instance.chosenCasino = null;
+        dashboard.ActiveSessions = openDashboard.Instance.ActiveSessions = -1;
+
+        var modal = Services.GetRequiredService<ModalService>();
+        _ = modal.ShowMessage("Saved", "");
+        modal.Close();
+
+        // The pages still open reload; those left behind, whose handlers would run first, do not.
+        openSummary.WaitForAssertion(() => Assert.NotNull(openSummary.Instance.chosenCasino));
+        openDashboard.WaitForAssertion(() => Assert.NotEqual(-1, openDashboard.Instance.ActiveSessions));
+        Assert.Null(summary.chosenCasino);
+        Assert.Equal(-1, dashboard.ActiveSessions);
+    }
 }
 
 /// <summary>A player's weekly rounds with a week between that has none.</summary>
@@ -184,5 +227,57 @@ public class PlayerRetentionTests : AppContext
 
         // From nothing two weeks back to last week's rounds: its whole netto, and +100 % spins.
         page.WaitForAssertion(() => Assert.Equal((30m, 100m), (page.Instance.PreviousWeekProgressRetention.Netto, page.Instance.PreviousWeekProgressRetention.Spins)));
+    }
+}
+
+/// <summary>Rounds in the last two weeks and months, but none yet in the current week or month.</summary>
+public class SummaryProgressTests : AppContext
+{
+    public SummaryProgressTests() : base(dataPath: WriteData())
+    {
+        API.Login("superadmin", "Super123!", null).Wait();
+    }
+
+    // Casino A: one round in the month two back, three in the last month; casino B: one round in the
+    // week two back, two in the last week; each a bet of 10 that won nothing.
+    private static string WriteData()
+    {
+        string Session(int casino, DateTime day, int rounds) => $$"""
+            {"idSession": "{{Guid.NewGuid()}}", "idCasino": {{casino}}, "idPlayer": 101, "gameName": "LuckyReels",
+             "datetimeCreated": "{{day.AddHours(12):s}}", "datetimeClosed": "{{day.AddHours(13):s}}",
+             "Rounds": [{{string.Join(", ", Enumerable.Repeat("""{"Bet": 10, "Win": 0}""", rounds))}}]}
+            """;
+        var path = Path.Combine(Path.GetTempPath(), "summary-progress.json");
+        File.WriteAllText(path, $$"""
+            {"Users": [{"Id": 1, "Login": "superadmin", "Password": "Super123!", "Role": 2}],
+             "Casinos": [{"idCasino": 1, "casinoName": "A"}, {"idCasino": 2, "casinoName": "B"}],
+             "Players": [{"Id": 101, "Login": "alice"}], "Currencies": [{"Code": "CZK", "Rate": 1, "Amount": 1}],
+             "Sessions": [{{Session(1, CasinosPage.ThisMonth.AddMonths(-2).AddDays(1), 1)}}, {{Session(1, CasinosPage.ThisMonth.AddMonths(-1).AddDays(1), 3)}},
+                          {{Session(2, CasinosPage.ThisWeek.AddDays(-13), 1)}}, {{Session(2, CasinosPage.ThisWeek.AddDays(-6), 2)}}]}
+            """);
+        return path;
+    }
+
+    [Fact]
+    public void BookkeepingComparesTheLastMonthWithTheOneBeforeWhicheverWeekStatisticIsChosen()
+    {
+        var page = Render<Summary>(p => p.Add(x => x.SelectedCasino, "A"));
+        // Bet from 10 to 30: +200 %.
+        page.WaitForAssertion(() => Assert.Equal(2m, page.Instance.MonthStatisticsRatio));
+
+        Act(page, () => page.Find("#casinoStatisticsSelectWeek").Change(nameof(BookkeepingSummaryPage.CasinoStatisticsType.Netto)));
+
+        page.WaitForAssertion(() => Assert.Equal("Netto", page.Instance.ChosenStatisticVisual));
+        Assert.Equal(2m, page.Instance.MonthStatisticsRatio);
+    }
+
+    [Fact]
+    public void CasinosAndDashboardCompareTheLastWeekWithTheOneBeforeAtFirstView()
+    {
+        // Bet from 10 to 20: +100 %.
+        var casinos = Render<Casinos>();
+        casinos.WaitForAssertion(() => Assert.Equal(1m, casinos.Instance.WeekStatisticsRatio));
+        var dashboard = Render<Dashboard>();
+        dashboard.WaitForAssertion(() => Assert.Equal(1m, dashboard.Instance.WeekStatisticsRatio));
     }
 }

@@ -13,7 +13,7 @@ using AsyncAwaitBestPractices;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-	public class BookkeepingSummaryPage : ComponentBase
+	public class BookkeepingSummaryPage : ComponentBase, IDisposable
 	{
 		/// <summary>
 		/// A fixed culture keeps week numbers and month names the same whatever culture the browser
@@ -48,13 +48,13 @@ namespace BRIVATIA.Bend.Admin.Pages
 		//WEEK CHART
 		public CasinoStatisticsType chosenStatisticWeek { get; set; }
 		/// <summary>
-		/// These static fields are computed once, when the type is first used. They do not move
-		/// forward while the application keeps running.
+		/// Worked out from the clock on each read, so they move forward while the application keeps
+		/// running.
 		/// </summary>
-		public static DateTime ThisWeek = GetFirstDayOfWeek(DateTime.Now.Date);
-		public static DateTime ThisMonth = GetFirstDayOfMonth(DateTime.Now.Date);
-		public static int PreviousWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
-		public static int LastWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
+		public static DateTime ThisWeek => GetFirstDayOfWeek(DateTime.Now.Date);
+		public static DateTime ThisMonth => GetFirstDayOfMonth(DateTime.Now.Date);
+		public static int PreviousWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
+		public static int LastWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
 		public decimal WeekStatisticsRatio = 0.0m;
 		public decimal MonthStatisticsRatio = 0.0m;
 
@@ -210,9 +210,9 @@ namespace BRIVATIA.Bend.Admin.Pages
 			BendStats_CasinoStatisticsRatio currentMonthProgress = new BendStats_CasinoStatisticsRatio();
 			List<BendStats_Casinos_Summary> rec = BendStats_CasinoSummary_Month.OrderBy(x => x.IntervalStartDate).ToList();
 
-			// Stops two short of the end so that rec[i + 1] always exists. It finds the month two
+			// Stops one short of the end so that rec[i + 1] always exists. It finds the month two
 			// months back and compares it with the next record in the list.
-			for (int i = 0; i < rec.Count() - 2; i++)
+			for (int i = 0; i < rec.Count() - 1; i++)
 			{
 				if (GetFirstDayOfMonth(rec[i].IntervalStartDate) == ThisMonth.AddMonths(-2))
 				{
@@ -262,8 +262,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 					chosenStatistics = GetCasinoDetailOfDate(day, BendStats_CasinoSummary_Month, timeInterval);
 				}
 
-				// The ratio field is overwritten once per calendar entry, with the same value each
-				// time. ChosenStatisticVisual is set for both weekly and monthly charts.
+				// The month ratio is overwritten once per calendar entry of the month chart, with the
+				// same value each time. ChosenStatisticVisual is set for both weekly and monthly charts.
 				switch (chosenStatistic)
 				{
 					case CasinoStatisticsType.Netto:
@@ -271,27 +271,27 @@ namespace BRIVATIA.Bend.Admin.Pages
 						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
 						// Only Netto is converted to the chosen currency, because it is an amount.
 						// The other statistics carry a fraction and are left as they are.
-						MonthStatisticsRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousMonthProgress.Netto, API.ServerCurrency, API.ChosenCurrency);
+						if (timeInterval == "Month") MonthStatisticsRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousMonthProgress.Netto, API.ServerCurrency, API.ChosenCurrency);
 						break;
 					case CasinoStatisticsType.Bet:
 						ChosenStatisticVisual = "Bet";
 						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
-						MonthStatisticsRatio = PreviousMonthProgress.Bet;
+						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Bet;
 						break;
 					case CasinoStatisticsType.Players:
 						ChosenStatisticVisual = "Players";
 						GameDataList.Add(chosenStatistics.Players);
-						MonthStatisticsRatio = PreviousMonthProgress.Players;
+						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Players;
 						break;
 					case CasinoStatisticsType.Sessions:
 						ChosenStatisticVisual = "Sessions";
 						GameDataList.Add(chosenStatistics.Sessions);
-						MonthStatisticsRatio = PreviousMonthProgress.Sessions;
+						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Sessions;
 						break;
 					case CasinoStatisticsType.Spins:
 						ChosenStatisticVisual = "Spins";
 						GameDataList.Add(chosenStatistics.Spins);
-						MonthStatisticsRatio = PreviousMonthProgress.Spins;
+						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Spins;
 						break;
 				}
 			}
@@ -330,13 +330,17 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			// Every modal close reloads the casino and its totals. The week and month charts are
 			// not rebuilt here.
-			ModalService.OnClose += async () => { await RefreshDataBase(); };
+			ModalService.OnClose += ModalService_OnClose;
 
 			await GetCasinoSummaryWeek();
 			await GetCasinoSummaryMonth();
 
 			await base.OnInitializedAsync();
 		}
+
+		private async void ModalService_OnClose() => await RefreshDataBase();
+
+		public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
 		private async Task GetCasinoSummaryWeek()
 		{

@@ -144,7 +144,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			builder.AddAttribute(7, "class", "d-flex");
 
 			builder.OpenRegion(8);
-			RenderStatisticSelect(builder, "casinoStatisticsSelectWeek", CasinoStatisticSelectMonth, value => CasinoStatisticSelectMonth = value, MonthOptions);
+			RenderStatisticSelect(builder, "casinoStatisticsSelectMonth", CasinoStatisticSelectMonth, value => CasinoStatisticSelectMonth = value, MonthOptions);
 			builder.CloseRegion();
 
 			if (!IsLoadingMonths)

@@ -12,7 +12,7 @@ using BRIVATIA.Bend.Database.Model;
 using BRIVATIA.Bend.Shared.Models;
 using Belvarel.Blazor.Components;
 namespace BRIVATIA.Bend.Admin.Pages;
-public class CasinosPage : ComponentBase
+public class CasinosPage : ComponentBase, IDisposable
 {
     [Inject]
     protected NavigationManager NavigationManager { get; set; } = default!;
@@ -36,13 +36,13 @@ public class CasinosPage : ComponentBase
     private static CalendarWeekRule myCWR = CalendarWeekRule.FirstFourDayWeek;
     private static DayOfWeek myFirstDOW = myCI.DateTimeFormat.FirstDayOfWeek;
     /// <summary>
-    /// These static values are computed once, when the type is first used, and are not recalculated
-    /// while the app keeps running.
+    /// These static values are worked out from the clock on each read, so they move forward while
+    /// the app keeps running.
     /// </summary>
-    public static DateTime ThisWeek = GetFirstDayOfWeek(DateTime.Now.Date);
-    public static DateTime ThisMonth = GetFirstDayOfMonth(DateTime.Now.Date);
-    public static int PreviousWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
-    public static int LastWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
+    public static DateTime ThisWeek => GetFirstDayOfWeek(DateTime.Now.Date);
+    public static DateTime ThisMonth => GetFirstDayOfMonth(DateTime.Now.Date);
+    public static int PreviousWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
+    public static int LastWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
     private JS Js { get; set; } = default!;
     public bool IsLoading10Weeks { get; set; }
     public bool IsLoadingMonths { get; set; }
@@ -257,7 +257,7 @@ public class CasinosPage : ComponentBase
     {
         BendStats_CasinoStatisticsRatio previousWeekProgress = new BendStats_CasinoStatisticsRatio();
         List<BendStats_Casinos_Summary> orderedList = BendStats_CasinoSummary_Week.OrderBy(x => x.IntervalStartDate).ToList();
-        for (int i = 0; i < orderedList.Count() - 2; i++)
+        for (int i = 0; i < orderedList.Count() - 1; i++)
         {
             if (GetFirstDayOfWeek(orderedList[i].IntervalStartDate) == ThisWeek.AddDays(-14))
             {
@@ -320,7 +320,7 @@ public class CasinosPage : ComponentBase
     {
         BendStats_CasinoStatisticsRatio previousMonthProgress = new BendStats_CasinoStatisticsRatio();
         List<BendStats_Casinos_Summary> orderedList = BendStats_CasinoSummary_Month.OrderBy(x => x.IntervalStartDate).ToList();
-        for (int i = 0; i < orderedList.Count() - 2; i++)
+        for (int i = 0; i < orderedList.Count() - 1; i++)
         {
             if (GetFirstDayOfMonth(orderedList[i].IntervalStartDate) == ThisMonth.AddMonths(-2))
             {
@@ -525,12 +525,16 @@ public class CasinosPage : ComponentBase
         await RefreshDataBase().ConfigureAwait(false);
 
         // Closing a modal triggers a re-render of this page.
-        ModalService.OnClose += async () => { await RefreshDataBase(); };
+        ModalService.OnClose += ModalService_OnClose;
         await GetCasinoSummaryWeek();
         await GetCasinoSummaryMonth();
         await base.OnInitializedAsync();
         
     }
+    private async void ModalService_OnClose() => await RefreshDataBase();
+
+    public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
+
     protected async override Task OnAfterRenderAsync(bool firstRender)
     {
         // The date range control needs the rendered element, so it is set up only once, after the
@@ -548,6 +552,9 @@ public class CasinosPage : ComponentBase
         var task1 = API.GetCasinosSummaryWeek();
         await Task.WhenAll(new[] { task1 }).ConfigureAwait(false);
         BendStats_CasinoSummary_Week = await task1;
+        // Computed before the chart data, because GetGameStatisticsLabelsAndData reads
+        // PreviousWeekProgress.
+        PreviousWeekProgress = GetPreviousWeekProgressStatistics();
         GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
         await InitSummaryWeekChart();
         // StateHasChanged is routed through InvokeAsync so that it runs on the renderer's

@@ -24,7 +24,7 @@ namespace BRIVATIA.Bend.Admin.Pages
     /// bet chart, then the weekly casino summary chart. Each stage re-renders through
     /// InvokeAsync(StateHasChanged) so that partial results show as soon as they arrive.
     /// </summary>
-    public class DashboardPage : ComponentBase
+    public class DashboardPage : ComponentBase, IDisposable
     {
         #region Properties
 
@@ -108,19 +108,18 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         #region Clock
         /// <summary>
-        /// These are static initializers, so they are computed once when the type is first used,
-        /// not on each visit to the page. In a long-running app session they keep the date from
-        /// that first use. Weeks start on Sunday, as GetFirstDayOfWeek works it out.
+        /// These are worked out from the clock on each read, so in a long-running app session they
+        /// move forward with the date. Weeks start on Sunday, as GetFirstDayOfWeek works it out.
         /// </summary>
-        public static DateTime ThisWeek = GetFirstDayOfWeek(DateTime.Now.Date);
-        public static DateTime ThisMonth = GetFirstDayOfMonth(DateTime.Now.Date);
-        public static DateTime LastMonth = GetFirstDayOfMonth(DateTime.Now.Date).AddMonths(-1);
+        public static DateTime ThisWeek => GetFirstDayOfWeek(DateTime.Now.Date);
+        public static DateTime ThisMonth => GetFirstDayOfMonth(DateTime.Now.Date);
+        public static DateTime LastMonth => GetFirstDayOfMonth(DateTime.Now.Date).AddMonths(-1);
         /// <summary>
         /// This is the week-of-year number of the week two weeks before ThisWeek. LastWeek is the
         /// week one week before. Both use the en-US calendar with the FirstFourDayWeek rule.
         /// </summary>
-        public static int PreviousWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
-        public static int LastWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
+        public static int PreviousWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
+        public static int LastWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
         #endregion
         /// <summary>
         /// The setter starts a refresh of the weekly chart without awaiting it, so the property
@@ -271,7 +270,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             
             var weekStats = BendStats_CasinoSummary_Week.OrderBy(x => x.IntervalStartDate).ToList();
             // The bound keeps the index i + 1 inside the list.
-            for (int i = 0; i < weekStats.Count - 2; i++)
+            for (int i = 0; i < weekStats.Count - 1; i++)
             {
                 if (GetFirstDayOfWeek(weekStats[i].IntervalStartDate) == ThisWeek.AddDays(-14))
                 {
@@ -529,16 +528,17 @@ namespace BRIVATIA.Bend.Admin.Pages
             Js = new JS(JsInterop);
             await RefreshDataBase().ConfigureAwait(false);
             // Every time the modal closes, the totals, sessions and jackpot are reloaded.
-            ModalService.OnClose += async () =>
-            {
-                await RefreshDataBase();
-            };
+            ModalService.OnClose += ModalService_OnClose;
             // GetCasinoSummaryWeek runs after the daily bet stage. It computes
             // PreviousWeekProgress before it builds the chart data that reads it.
             await GetDailyBet();
             await GetCasinoSummaryWeek();
             await base.OnInitializedAsync();
         }
+
+        private async void ModalService_OnClose() => await RefreshDataBase();
+
+        public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
         #endregion
 

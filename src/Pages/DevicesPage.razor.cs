@@ -14,7 +14,7 @@ using UAParser;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-	public partial class DevicesPage : ComponentBase
+	public partial class DevicesPage : ComponentBase, IDisposable
 	{
 		public string[] StyleLabels = new string[] { "Desktop", "Landscape", "Portrait" };
 		public string[] OnOffLabels = new string[] { "On", "Off" };
@@ -215,10 +215,14 @@ namespace BRIVATIA.Bend.Admin.Pages
 			await RefreshDataBase().ConfigureAwait(false);
 
 			// Each closed modal reloads the data with the current filters.
-			ModalService.OnClose += async () => { await RefreshData(); };
+			ModalService.OnClose += ModalService_OnClose;
 
 			await base.OnInitializedAsync();
 		}
+
+		private async void ModalService_OnClose() => await RefreshData();
+
+		public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
 		public async Task SetChosenGames()
 		{
@@ -484,16 +488,16 @@ namespace BRIVATIA.Bend.Admin.Pages
 			switch (chosenAgent)
 			{
 				case AgentSortType.Netto:
-					ChosenAgentTypeVisual = "Netto";
+					if (isMobile) ChosenAgentTypeVisual = "Netto"; else ChosenAgentTypeVisualDesktop = "Netto";
 					return generatedList.OrderByDescending(x => x.Netto).Take(10).ToList();
 				case AgentSortType.Sessions:
-					ChosenAgentTypeVisual = "Sessions";
+					if (isMobile) ChosenAgentTypeVisual = "Sessions"; else ChosenAgentTypeVisualDesktop = "Sessions";
 					return generatedList.OrderByDescending(x => x.Sessions).Take(10).ToList();
 				case AgentSortType.Bet:
-					ChosenAgentTypeVisual = "Bet";
+					if (isMobile) ChosenAgentTypeVisual = "Bet"; else ChosenAgentTypeVisualDesktop = "Bet";
 					return generatedList.OrderByDescending(x => x.Bet).Take(10).ToList();
 				case AgentSortType.Spins:
-					ChosenAgentTypeVisual = "Spins";
+					if (isMobile) ChosenAgentTypeVisual = "Spins"; else ChosenAgentTypeVisualDesktop = "Spins";
 					return generatedList.OrderByDescending(x => x.Spins).Take(10).ToList();
 			}
 			return new();

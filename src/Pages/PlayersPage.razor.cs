@@ -26,7 +26,7 @@ using AsyncAwaitBestPractices;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public partial class PlayersPage: ComponentBase
+    public partial class PlayersPage: ComponentBase, IDisposable
     {
         #region injects
         [Inject]
@@ -204,10 +204,10 @@ namespace BRIVATIA.Bend.Admin.Pages
         {
             BendStats_playersRetentionRatio previousWeekProgress = new BendStats_playersRetentionRatio();
 
-            // The loop stops two short of the end, so i + 1 is always a valid index. This assumes
+            // The loop stops one short of the end, so i + 1 is always a valid index. This assumes
             // the entry after the matched week is the following week; a week with no row would
             // shift the pairing.
-            for (int i = 0; i < BendStats_Retention_Week.Count() - 2; i++)
+            for (int i = 0; i < BendStats_Retention_Week.Count() - 1; i++)
             {
                 // GetFirstDayOfWeek counts back to Sunday, so ThisWeek is a Sunday and this
                 // matches the week starting 14 days before it.
@@ -305,17 +305,17 @@ namespace BRIVATIA.Bend.Admin.Pages
         private static DayOfWeek myFirstDOW = myCI.DateTimeFormat.FirstDayOfWeek;
 
         /// <summary>
-        /// Static fields are computed once per app load from DateTime.Now. A page left open across
-        /// a week boundary keeps comparing against the old week.
+        /// Worked out from DateTime.Now on each read, so a page left open across a week boundary
+        /// compares against the new week.
         /// </summary>
-        public static DateTime ThisWeek = GetFirstDayOfWeek(DateTime.Now.Date);
+        public static DateTime ThisWeek => GetFirstDayOfWeek(DateTime.Now.Date);
 
         /// <summary>
         /// These assume the same week rule and first day of week as the labels, so the numbers
         /// agree with what the chart shows.
         /// </summary>
-        public static int PreviousWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
-        public static int LastWeek = myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
+        public static int PreviousWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-14), myCWR, myFirstDOW);
+        public static int LastWeek => myCal.GetWeekOfYear(ThisWeek.AddDays(-7), myCWR, myFirstDOW);
 
         private string FormatDateForDisplay(PlayerTimeInterval playerTimeInterval, DateTime chosenDate)
         {
@@ -350,8 +350,8 @@ namespace BRIVATIA.Bend.Admin.Pages
                     case PlayerRetentionType.Netto:
                         ChosenRetentionVisual = "Netto";
                         DataRetentionList.Add(CurrencyCalculator.RecalculateCurrencyCZK(PlayerDetail.Netto, API.ServerCurrency, API.ChosenCurrency));
-                        // Only Netto, an absolute amount, is currency converted. The Bet and other
-                        // ratios are percentages and are shown as they are.
+                        // Of the ratios only Netto, an absolute amount, is currency converted. The Bet
+                        // and other ratios are percentages and are shown as they are.
                         WeekRetentionRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousWeekProgressRetention.Netto,
                             API.ServerCurrency, API.ChosenCurrency);
                         break;
@@ -367,7 +367,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                         break;
                     case PlayerRetentionType.AvgBet:
                         ChosenRetentionVisual = "Average Bet";
-                        DataRetentionList.Add(PlayerDetail.AvgBet);
+                        DataRetentionList.Add(CurrencyCalculator.RecalculateCurrencyCZK(PlayerDetail.AvgBet, API.ServerCurrency, API.ChosenCurrency));
                         WeekRetentionRatio = PreviousWeekProgressRetention.AvgBet;
                         break;
                     case PlayerRetentionType.Spins:
@@ -569,13 +569,14 @@ namespace BRIVATIA.Bend.Admin.Pages
             await RefreshDataBase().ConfigureAwait(false);
             // Each modal close reloads the base statistics. The handler is subscribed once per
             // page initialization.
-            ModalService.OnClose += async () =>
-                {
-                    await RefreshDataBase();
-                };
+            ModalService.OnClose += ModalService_OnClose;
 
             await base.OnInitializedAsync();
         }
+
+        private async void ModalService_OnClose() => await RefreshDataBase();
+
+        public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
         protected async Task TODO()
         {
@@ -599,10 +600,10 @@ namespace BRIVATIA.Bend.Admin.Pages
         private async Task RefreshDataBase()
         {
             var allTasks = new List<Task>();
-            // The task is added to the list but never awaited here. The render below can run
-            // before BendStats_Statistics is filled.
+            // Awaited before the render below, so it shows BendStats_Statistics filled.
             allTasks.Add(Task.Run(async () => BendStats_Statistics =  await API.GetPlayersStatisticsBendStats(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo,
                 chosenTimeIntervalStatistics.ToString()).ConfigureAwait(false)));
+            await Task.WhenAll(allTasks).ConfigureAwait(false);
             var UiRenderTask = InvokeAsync(StateHasChanged);
             UiRenderTask.SafeFireAndForget();
         }

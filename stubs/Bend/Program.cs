@@ -358,8 +358,9 @@ IEnumerable<Session> Span(string from, string to) => db.Between(Store.Date(from)
 // A "to" at midnight is the last day of a date-only range (the pages' day pickers) and counts whole.
 DateTime End(string to) => Store.Date(to) is var end && end.TimeOfDay == TimeSpan.Zero ? end.AddDays(1).AddTicks(-1) : end;
 
-// One Stat per week of the last 10 (for "Week") or month of the last 24 (for "Month"), those without
-// rounds as zeros: the pages compare each interval with the row after it.
+// One Stat per week of the last 10 (for "Week") or month of the last 24 (for "Month") up to the newest
+// with rounds (a current week or month without rounds yet is left out), those between without rounds
+// as zeros: the pages compare each interval with the row after it.
 IEnumerable<JsonObject> Recent(string interval, Func<Session, bool> which)
 {
     var rows = Store.Rows(db.Sessions.Where(which)).ToList();
@@ -367,6 +368,10 @@ IEnumerable<JsonObject> Recent(string interval, Func<Session, bool> which)
     {
         var start = interval == "Week" ? Store.Bucket(Store.Now, "Week").AddDays(-7 * i) : Store.Bucket(Store.Now, "Month").AddMonths(-i);
         var end = interval == "Week" ? start.AddDays(7) : start.AddMonths(1);
+        if (!rows.Any(x => x.S.datetimeCreated >= start))
+        {
+            yield break;
+        }
         yield return Store.Stat(rows.Where(x => x.S.datetimeCreated >= start && x.S.datetimeCreated < end)).With("IntervalStartDate", start);
     }
 }

@@ -86,7 +86,7 @@ public class Summary : BookkeepingSummaryPage
         // header row. The three after the chart close card-body, card and the column.
         OpenCardBody(builder);
 
-        RenderStatisticSelect(builder, 8, CasinoStatisticSelectWeek, value => CasinoStatisticSelectWeek = value);
+        RenderStatisticSelect(builder, 8, "casinoStatisticsSelectWeek", CasinoStatisticSelectWeek, value => CasinoStatisticSelectWeek = value);
 
         if (!IsLoading10Weeks)
             RenderTotal(builder, 9, chosenStatisticWeek, CasinoStatisticsDataWeek, "In Last 10 Weeks");
@@ -110,7 +110,7 @@ public class Summary : BookkeepingSummaryPage
         builder.OpenRegion(sequence);
         OpenCardBody(builder);
 
-        RenderStatisticSelect(builder, 8, CasinoStatisticSelectMonth, value => CasinoStatisticSelectMonth = value);
+        RenderStatisticSelect(builder, 8, "casinoStatisticsSelectMonth", CasinoStatisticSelectMonth, value => CasinoStatisticSelectMonth = value);
 
         if (!IsLoadingMonths)
             RenderTotal(builder, 9, chosenStatisticMonth, CasinoStatisticsDataMonth.Skip(18), "In Last 6 Months");
@@ -142,7 +142,7 @@ public class Summary : BookkeepingSummaryPage
         builder.AddAttribute(7, "class", "d-flex");
     }
 
-    private void RenderStatisticSelect(RenderTreeBuilder builder, int sequence, CasinoStatisticsType selected, Action<CasinoStatisticsType> setter)
+    private void RenderStatisticSelect(RenderTreeBuilder builder, int sequence, string id, CasinoStatisticsType selected, Action<CasinoStatisticsType> setter)
     {
         builder.OpenRegion(sequence);
         builder.OpenElement(0, "div");
@@ -150,7 +150,7 @@ public class Summary : BookkeepingSummaryPage
 
         builder.OpenElement(2, "select");
         builder.AddAttribute(3, "class", "form-control");
-        builder.AddAttribute(4, "id", "casinoStatisticsSelectWeek");
+        builder.AddAttribute(4, "id", id);
         builder.AddAttribute(5, "value", BindConverter.FormatValue(selected));
         // The binder writes the parsed choice back through the setter. SetUpdatesAttributeName
         // tells the diff that the browser already changed "value", so the next render does not
