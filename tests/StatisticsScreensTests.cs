@@ -84,6 +84,35 @@ public class StatisticsScreensTests : AppContext
         var fruitPack = summaries.Where(s => s.GameName is "LuckyReels" or "FruitChain").Sum(s => s.Netto);
         Assert.Equal(fruitPack, page.Instance.GameStatisticsData.Single().Sum());
         Assert.Equal("FruitPack", page.Instance.GameStatisticsDataLabels.Single());
+
+        // Unticked again, the next statistic has no series to draw.
+        Act(page, () => page.FindAll("#modal-select-games label").Single(l => l.TextContent == "Fruit Pack").PreviousElementSibling.Change(false));
+        Act(page, () => page.Find("#playerStatisticsSelect").Change("Bet"));
+        page.WaitForAssertion(() => Assert.Empty(page.Instance.GameStatisticsData));
+    }
+
+    [Fact]
+    public async Task GameCompareReloadsItsGamesWhenADialogClosesKeepingTheTicksAndNotOnceLeft()
+    {
+        var modal = Services.GetRequiredService<Belvarel.Blazor.Components.ModalService>();
+        var left = Render<GameCompare>();
+        left.WaitForAssertion(() => Assert.NotEmpty(left.Instance.MultigamesValues));
+        var (leftPage, leftGames) = (left.Instance, left.Instance.GamesList);
+        await DisposeComponentsAsync();
+
+        var page = Render<GameCompare>();
+        page.WaitForAssertion(() => Assert.Contains("Fruit Pack", page.Find("#modal-select-games").TextContent));
+        Act(page, () => page.FindAll("#modal-select-games label").Single(l => l.TextContent == "Fruit Pack").PreviousElementSibling.Change(true));
+        var multigames = page.Instance.MultigamesList;
+        Act(page, () => { modal.ShowMessage("Note", ""); modal.Close(); });
+
+        page.WaitForAssertion(() =>
+        {
+            Assert.NotSame(multigames, page.Instance.MultigamesList);
+            Assert.Equal(page.Instance.MultigamesList, page.Instance.MultigamesValues.Keys);
+            Assert.True(page.FindAll("#modal-select-games label").Single(l => l.TextContent == "Fruit Pack").PreviousElementSibling.HasAttribute("checked"));
+        });
+        Assert.Same(leftGames, leftPage.GamesList);
     }
 
     [Fact]
@@ -93,12 +122,32 @@ public class StatisticsScreensTests : AppContext
         page.WaitForElement("#gameDetailTable");
 
         Act(page, () => page.Find("#selectedIntervalNoTime").Change(AlwaysDays));
+        Assert.Equal(To.AddDays(1).AddTicks(-1), page.Instance.DateTo);
 
         var total = await API.GetGameDetailSummary(From, To, "LuckyReels");
         page.WaitForAssertion(() => Assert.Equal(Money(total.Bet - total.Netto), Row(page, "Win")));
 
         var unplayed = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "OldSlot"));
         unplayed.WaitForAssertion(() => Assert.Equal("0", Row(unplayed, "Spins per Session")));
+    }
+
+    [Fact]
+    public async Task GameDetailShowsItsGamesReloadedWhenADialogClosesAndNotOnceLeft()
+    {
+        var modal = Services.GetRequiredService<Belvarel.Blazor.Components.ModalService>();
+        var left = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "LuckyReels"));
+        left.WaitForAssertion(() => Assert.False(left.Instance.IsLoadingTotal));
+        var (leftPage, leftGames) = (left.Instance, left.Instance.GamesList);
+        await DisposeComponentsAsync();
+
+        var page = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "LuckyReels"));
+        page.WaitForAssertion(() => Assert.False(page.Instance.IsLoadingTotal));
+        // Read on the renderer's dispatcher, after the renders the loading asked for.
+        var (games, renders) = (page.Instance.GamesList, 0);
+        Act(page, () => { renders = page.RenderCount; modal.ShowMessage("Note", ""); modal.Close(); });
+
+        page.WaitForAssertion(() => Assert.True(page.Instance.GamesList != games && page.RenderCount > renders));
+        Assert.Same(leftGames, leftPage.GamesList);
     }
 
     [Fact]

@@ -9,7 +9,7 @@ using System.Globalization;
 
 namespace BRIVATIA.Bend.Admin.Pages;
 
-public partial class FreeRoundsPage : ComponentBase
+public partial class FreeRoundsPage : ComponentBase, IDisposable
 {
     [Inject]
     protected NavigationManager? NavigationManager { get; set; }
@@ -86,7 +86,7 @@ public partial class FreeRoundsPage : ComponentBase
     {
         var intervalSplitted = inter.Split('-');
         DateFrom = DateTime.ParseExact(intervalSplitted[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-        DateTo = DateTime.ParseExact(intervalSplitted[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+        DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(intervalSplitted[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
         await RefreshData().ConfigureAwait(false);
     }
 
@@ -126,9 +126,7 @@ public partial class FreeRoundsPage : ComponentBase
 
         // A game ticked both directly and through its group would otherwise be listed twice.
         ChosenGames = ChosenGames.Distinct().ToList();
-        // This appends to the existing list rather than replacing it, so a group stays in it until
-        // DeselectAll.
-        ChosenMultigames.AddRange(MultigamesValues.Where(i => i.Value).ToDictionary(i => i.Key, i => i.Value).Where(i => i.Value).Select(i => i.Key).ToList());
+        ChosenMultigames = MultigamesValues.Where(i => i.Value).ToDictionary(i => i.Key, i => i.Value).Where(i => i.Value).Select(i => i.Key).ToList();
         await RefreshData().ConfigureAwait(false);
 
     }
@@ -157,13 +155,17 @@ public partial class FreeRoundsPage : ComponentBase
 
         await RefreshDataBase().ConfigureAwait(false);
         // Each time a modal closes, all base data is reloaded.
-        ModalService!.OnClose += async () =>
-        {
-            await RefreshDataBase();
-        };
+        ModalService!.OnClose += ModalService_OnClose;
 
         await base.OnInitializedAsync();
     }
+
+    private async void ModalService_OnClose()
+    {
+        await RefreshDataBase();
+    }
+
+    public void Dispose() => ModalService!.OnClose -= ModalService_OnClose;
 
     private List<Game> GetSinglegamesFromMultigames(List<Game> multigamesChoice)
     {

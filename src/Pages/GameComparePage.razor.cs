@@ -9,7 +9,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public class GameComparePage : ComponentBase
+    public class GameComparePage : ComponentBase, IDisposable
     {
         /// <summary>
         /// en-US calendar settings are used for week-number labels.
@@ -116,7 +116,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // Expects the picker's text as "d.M.yyyy - d.M.yyyy". The dates are split on '-', so
             // they must use dots as separators.
             DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")).GetEndOfDay();
             await RefreshData()
                 .ConfigureAwait(false);
         }
@@ -230,10 +230,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             // A game picked directly and also through its selected multigame would otherwise be
             // requested twice.
             ChosenGames = ChosenGames.Distinct().ToList();
-            ChosenMultigames.AddRange(MultigamesValues
+            ChosenMultigames = MultigamesValues
             .Where(i => i.Value == true)
             .ToDictionary(i => i.Key, i => i.Value)
-            .Keys.ToList());
+            .Keys.ToList();
             await RefreshData()
                 .ConfigureAwait(false);
         }
@@ -312,7 +312,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
 
             //Cutting zero values at the beginning
-            int FirstNonZeroIndex = statistics.Select(x => x.FindIndex(a => a != 0)).ToList().Min();
+            int FirstNonZeroIndex = statistics.Select(x => x.FindIndex(a => a != 0)).DefaultIfEmpty().Min();
             this.GameStatisticsLabels = labels.Skip(FirstNonZeroIndex).ToList();
             this.GameStatisticsData = statistics.Select(x => x.Skip(FirstNonZeroIndex).ToList()).ToList();
             this.GameStatisticsDataLabels = dataLabels;
@@ -383,12 +383,17 @@ namespace BRIVATIA.Bend.Admin.Pages
             Js = new JS(JsInterop);
             await RefreshDataBase().ConfigureAwait(false);
             // Game lists are reloaded each time the modal closes.
-            this.ModalService.OnClose += async () => {
-                await this.RefreshDataBase();
-            };
+            this.ModalService.OnClose += ModalService_OnClose;
 
             await base.OnInitializedAsync();
         }
+
+        private async void ModalService_OnClose()
+        {
+            await this.RefreshDataBase();
+        }
+
+        public void Dispose() => this.ModalService.OnClose -= ModalService_OnClose;
 
         private List<Game> GetSinglegamesFromMultigames(List<Game> multigamesChoice)
         {
@@ -419,9 +424,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             try
             {
                 this.GamesList = await API.GetPlayedGames().ConfigureAwait(false);
-                this.GamesList.ForEach(g => this.GamesValues.Add(g, false));
+                // A reload keeps the ticks of the games still listed, by name.
+                this.GamesValues = this.GamesList.ToDictionary(g => g, g => this.GamesValues.Any(v => v.Key.Name == g.Name && v.Value));
                 this.MultigamesList = await API.GetPlayedMultigames().ConfigureAwait(false);
-                this.MultigamesList.ForEach(mg => this.MultigamesValues.Add(mg, false));
+                this.MultigamesValues = this.MultigamesList.ToDictionary(mg => mg, mg => this.MultigamesValues.Any(v => v.Key.Name == mg.Name && v.Value));
 
                 // Because of ConfigureAwait(false), execution may continue off the renderer's
                 // context, so the re-render is dispatched through InvokeAsync and not awaited.

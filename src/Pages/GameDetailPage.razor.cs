@@ -14,7 +14,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Pages
 {
-    public class GameDetailPage : ComponentBase
+    public class GameDetailPage : ComponentBase, IDisposable
     {
         [Inject]
         protected NavigationManager NavigationManager { get; set; }
@@ -102,7 +102,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // The range string is expected as "d.M.yyyy - d.M.yyyy" in Czech format. A missing '-'
             // makes index [1] throw, and a different format makes ParseExact throw.
             DateFrom = DateTime.ParseExact(inter.Split(new[] { '-' })[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = DateTime.ParseExact(inter.Split(new[] { '-' })[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(inter.Split(new[] { '-' })[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
 
             await RefreshData().ConfigureAwait(false);
         }
@@ -398,15 +398,18 @@ namespace BRIVATIA.Bend.Admin.Pages
             await Task.Yield();
             Js = new JS(JsInterop);
             await RefreshDataBase().ConfigureAwait(false);
-            // This handler is added on every initialization and is never removed here, so each
-            // fresh component instance adds another subscription to ModalService.
-            ModalService.OnClose += async () =>
-            {
-                await RefreshDataBase();
-            };
+            // Removed again in Dispose, so a page left behind no longer reloads.
+            ModalService.OnClose += ModalService_OnClose;
 
             await base.OnInitializedAsync();
         }
+        private async void ModalService_OnClose()
+        {
+            await RefreshDataBase();
+        }
+
+        public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
+
         protected override Task OnAfterRenderAsync(bool firstRender)
         {
             if (firstRender)
@@ -418,6 +421,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             using var loader = await Js.ShowLoader();
             var gamesList = await API.GetPlayedGames().ConfigureAwait(false);
             GamesList = gamesList;
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         private async Task GetGameDetailClusters()
