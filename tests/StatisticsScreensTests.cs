@@ -196,6 +196,13 @@ public class StatisticsScreensTests : AppContext
 
         page.WaitForAssertion(() => Assert.Equal(months.Count, page.FindAll("table")[1].QuerySelectorAll("tbody tr").Length));
         Assert.Equal((game.Win / game.Bet).ToString("P1"), page.Find("#summaryGames tbody td:nth-child(5)").TextContent);
+
+        // The RTP header sorts the months by their RTP, a second click the other way round.
+        IEnumerable<string> Rtps() => page.FindAll("table")[1].QuerySelectorAll("tbody td:nth-child(5)").Select(td => td.TextContent);
+        Act(page, () => page.FindAll("table")[1].QuerySelectorAll("th")[4].Click());
+        Assert.Equal(months.OrderBy(m => m.RTP).Select(m => m.RTP.ToString("P1")), Rtps());
+        Act(page, () => page.FindAll("table")[1].QuerySelectorAll("th")[4].Click());
+        Assert.Equal(months.OrderByDescending(m => m.RTP).Select(m => m.RTP.ToString("P1")), Rtps());
     }
 }
 
