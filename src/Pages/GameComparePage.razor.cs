@@ -116,7 +116,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // Expects the picker's text as "d.M.yyyy - d.M.yyyy". The dates are split on '-', so
             // they must use dots as separators.
             DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")).GetEndOfDay();
+            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
             await RefreshData()
                 .ConfigureAwait(false);
         }
