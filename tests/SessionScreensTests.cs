@@ -54,6 +54,8 @@ public class SessionScreensTests : AppContext
         var errors = Render<Modal>(p => p.Add(x => x.Tag, "ApiError"));
         await API.Login("superadmin", "Super123!", null);
         var page = Render<SessionsClosed>();
+        // A search before the first load has ended would be overwritten by it.
+        WaitForDialogHandlerOf(page.Instance);
         void Search(string externalId) => page.WaitForAssertion(() =>
         {
             page.Find("#externalId").Change(externalId);
@@ -101,21 +103,22 @@ public class SessionScreensTests : AppContext
     public async Task ActiveSessionsLeftForAnotherVisitNoLongerReloadOnADialogClose()
     {
         await API.Login("superadmin", "Super123!", null);
+        var modal = Services.GetRequiredService<ModalService>();
         var first = Render<SessionsOpen>();
-        first.WaitForAssertion(() => Assert.NotNull(first.Instance.BendStats_Sessions));
+        WaitForDialogHandlerOf(first.Instance);
         var left = first.Instance;
         var leftSessions = left.BendStats_Sessions;
         await DisposeComponentsAsync();
         var second = Render<SessionsOpen>();
-        second.WaitForAssertion(() => Assert.NotNull(second.Instance.BendStats_Sessions));
+        WaitForDialogHandlerOf(second.Instance);
         var shownSessions = second.Instance.BendStats_Sessions;
 
-        var modal = Services.GetRequiredService<ModalService>();
         _ = modal.ShowMessage("Note", "Closed at once.");
         modal.Close();
 
-        // The left page would have reloaded first: it subscribed first.
+        // A reload of the left page, had it started with the open one's, lands within a second.
         second.WaitForAssertion(() => Assert.NotSame(shownSessions, second.Instance.BendStats_Sessions));
+        await Task.Delay(1000);
         Assert.Same(leftSessions, left.BendStats_Sessions);
     }
 

@@ -97,12 +97,13 @@ public class StatisticsScreensTests : AppContext
     {
         var modal = Services.GetRequiredService<Belvarel.Blazor.Components.ModalService>();
         var left = Render<GameCompare>();
-        left.WaitForAssertion(() => Assert.NotEmpty(left.Instance.MultigamesValues));
+        WaitForDialogHandlerOf(left.Instance);
         var (leftPage, leftGames) = (left.Instance, left.Instance.GamesList);
         await DisposeComponentsAsync();
 
         var page = Render<GameCompare>();
         page.WaitForAssertion(() => Assert.Contains("Fruit Pack", page.Find("#modal-select-games").TextContent));
+        WaitForDialogHandlerOf(page.Instance);
         Act(page, () => page.FindAll("#modal-select-games label").Single(l => l.TextContent == "Fruit Pack").PreviousElementSibling.Change(true));
         var multigames = page.Instance.MultigamesList;
         Act(page, () => { modal.ShowMessage("Note", ""); modal.Close(); });
@@ -137,12 +138,13 @@ public class StatisticsScreensTests : AppContext
     {
         var modal = Services.GetRequiredService<Belvarel.Blazor.Components.ModalService>();
         var left = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "LuckyReels"));
-        left.WaitForAssertion(() => Assert.False(left.Instance.IsLoadingTotal));
+        WaitForDialogHandlerOf(left.Instance);
         var (leftPage, leftGames) = (left.Instance, left.Instance.GamesList);
         await DisposeComponentsAsync();
 
         var page = Render<GameDetail>(p => p.Add(x => x.SelectedGame, "LuckyReels"));
         page.WaitForAssertion(() => Assert.False(page.Instance.IsLoadingTotal));
+        WaitForDialogHandlerOf(page.Instance);
         // Read on the renderer's dispatcher, after the renders the loading asked for.
         var (games, renders) = (page.Instance.GamesList, 0);
         Act(page, () => { renders = page.RenderCount; modal.ShowMessage("Note", ""); modal.Close(); });
