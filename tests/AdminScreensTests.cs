@@ -152,16 +152,15 @@ public class AdminScreensTests : AppContext
     public async Task PagesLeaveNoDialogHandlerOnTheSharedServiceOnceGone()
     {
         var service = Services.GetRequiredService<ModalService>();
-        var onClose = typeof(ModalService).GetField(nameof(ModalService.OnClose), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
         Render<GameSettings>();
         Render<PlayersAdmin>();
         Render<UnhandledSpins>();
         // Each page subscribes once its data has loaded.
-        WaitUntil(() => Assert.Equal(3, ((Delegate)onClose.GetValue(service)).GetInvocationList().Length));
+        WaitUntil(() => Assert.Equal(3, ((Delegate)DialogHandlers.GetValue(service)).GetInvocationList().Length));
 
         await DisposeComponentsAsync();
 
-        Assert.Null(onClose.GetValue(service));
+        Assert.Null(DialogHandlers.GetValue(service));
     }
 
     [Fact]

@@ -57,12 +57,12 @@ public class AppContext : BunitContext
     // finding the element and raising its event.
     protected static void Act<T>(IRenderedComponent<T> page, Action action) where T : IComponent => page.InvokeAsync(action).Wait();
 
+    /// <summary>The dialog service's close handlers, which pages add and remove.</summary>
+    protected static readonly System.Reflection.FieldInfo DialogHandlers = typeof(ModalService).GetField(nameof(ModalService.OnClose), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
+
     /// <summary>Waits for the page's handler on the dialog service: pages subscribe once their data has loaded.</summary>
-    protected void WaitForDialogHandlerOf(object page)
-    {
-        var onClose = typeof(ModalService).GetField(nameof(ModalService.OnClose), System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
-        WaitUntil(() => Assert.Contains(page, ((Delegate)onClose.GetValue(Services.GetRequiredService<ModalService>()))?.GetInvocationList().Select(d => d.Target) ?? []));
-    }
+    protected void WaitForDialogHandlerOf(object page) => WaitUntil(() => Assert.Contains(page,
+        ((Delegate)DialogHandlers.GetValue(Services.GetRequiredService<ModalService>()))?.GetInvocationList().Select(d => d.Target) ?? []));
 
     /// <summary>Waits for what the app does besides rendering (navigating, storing) to pass the assertion.</summary>
     public static void WaitUntil(Action assertion)
