@@ -4,7 +4,6 @@ using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using System;
 using System.Globalization;
-using System.IdentityModel.Tokens.Jwt;
 using System.Net.Http.Json;
 using System.Text.Json.Serialization;
 using BRIVATIA.Bend.Admin.Routing;
@@ -68,7 +67,6 @@ namespace BRIVATIA.Bend.Admin
             var host = builder.Build();
             await Task.WhenAny(host.RunAsync(), Task.Delay(Timeout.Infinite, _cancelTokenSource.Token));
 
-            var jwt = new JwtPayload();
             // 1001 tells the caller to restart; 0 is a normal stop.
             return ShouldRestart ? 1001 : 0;
         }
