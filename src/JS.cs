@@ -49,9 +49,7 @@ public class JS
             }
         }
 
-        ValueTask r = JsInterop.InvokeVoidAsync("setChart", id, labels.ToArray(), datasets.ToArray());
-
-        return r;
+        return JsInterop.InvokeVoidAsync("setChart", id, labels.ToArray(), datasets.ToArray());
     }
 
     public ValueTask ShowToast(string title, string body = null, string icon = null,
