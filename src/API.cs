@@ -563,7 +563,6 @@ namespace BRIVATIA.Bend.Admin
                     Token = response.BearerToken;
                     var handler = new JwtSecurityTokenHandler();
                     IdentityModelEventSource.ShowPII = true;
-                    handler.ReadToken(Token);
                     if (handler.ReadToken(Token) is JwtSecurityToken token_r)
                     {
                         // A missing or non-numeric role claim leaves Role at its previous value.
@@ -622,7 +621,6 @@ namespace BRIVATIA.Bend.Admin
                 System.Globalization.CultureInfo.DefaultThreadCurrentUICulture!.NumberFormat!.CurrencySymbol = ChosenCurrency.Code ?? "¤";
 
                 Token = response.BearerToken;
-                var handler = new JwtSecurityTokenHandler();
                 IdentityModelEventSource.ShowPII = true;
                 var token = new JwtSecurityTokenHandler().ReadToken(Token) as JwtSecurityToken;
                 if (int.TryParse(token!.Claims.FirstOrDefault(x => x.Type == ClaimType.UserRole.ToString())?.Value, out int role))
@@ -642,7 +640,6 @@ namespace BRIVATIA.Bend.Admin
 
                     try
                     {
-                        handler = new JwtSecurityTokenHandler();
                         IdentityModelEventSource.ShowPII = true;
                         // Token now holds what loginTwoFA returned. If that token still carries
                         // twoFARequired, the login counts as incomplete.
@@ -772,7 +769,6 @@ namespace BRIVATIA.Bend.Admin
 
                 if (success)
                 {
-                    var handler = new JwtSecurityTokenHandler();
                     IdentityModelEventSource.ShowPII = true;
                     if (new JwtSecurityTokenHandler().ReadToken(response.BearerToken) is JwtSecurityToken token)
                     {
@@ -799,7 +795,6 @@ namespace BRIVATIA.Bend.Admin
 
                             try
                             {
-                                handler = new JwtSecurityTokenHandler();
                                 IdentityModelEventSource.ShowPII = true;
                                 var newToken = new JwtSecurityTokenHandler().ReadToken(response.BearerToken) as JwtSecurityToken;
                                 if (newToken!.Claims.Any(x => x.Type == "twoFARequired"))
