@@ -510,7 +510,7 @@ namespace BRIVATIA.Bend.Admin
                 var response = await Http.PostAsync("auth/userPasswordCheck", new StringContent(JsonConvert.SerializeObject(new LoginRequest { Login = email, Password = password }), Encoding.UTF8, "application/json"));
                 // Only 200 counts as success; any other status, including other 2xx codes, gives
                 // false. There is no 401 handling or error dialog here.
-                return response.StatusCode == HttpStatusCode.OK ? true : false;
+                return response.StatusCode == HttpStatusCode.OK;
             }
         }
 
@@ -916,7 +916,7 @@ namespace BRIVATIA.Bend.Admin
             {
                 var response = await Http.PostAsync("auth/enableTwoFA", new StringContent(JsonConvert.SerializeObject(new EnableTwoFARequest { TotpKey = totpKey, TotpVerification = totpVerification }), Encoding.UTF8, "application/json"));
                 // Only 200 counts as success.
-                return response.StatusCode == HttpStatusCode.OK ? true : false;
+                return response.StatusCode == HttpStatusCode.OK;
             }
         }
 
@@ -925,7 +925,7 @@ namespace BRIVATIA.Bend.Admin
             using (await Js.ShowLoader())
             {
                 var response = await Http.PostAsync("auth/disableTwoFA", new StringContent(JsonConvert.SerializeObject(new TwoFARequest { Totp = totpVerification }), Encoding.UTF8, "application/json"));
-                return response.StatusCode == HttpStatusCode.OK ? true : false;
+                return response.StatusCode == HttpStatusCode.OK;
             }
         }
 
@@ -1551,25 +1551,25 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> BlockUser(int id, bool block)
         {
             var (success, response, error) = await PostAsync<object>(block ? "admin/users/block" : "admin/users/unblock", new IdRequestResponse { Id = id }).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> BlockPlayer(int id, bool block)
         {
             var (success, response, error) = await PostAsync<object>(block ? "admin/players/block" : "admin/players/unblock", new IdRequestResponse { Id = id }).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> UserUpdate(int id, AccessRole role)
         {
             var (success, response, error) = await PatchAsync<object>("admin/users", new UpdateUserRequest { Id = id, Role = role }).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> UserSetPassword(string psswd, string oldPsswd)
         {
             var (success, response, error) = await PatchAsync<object>($"admin/userUpdatePassword", new ChangePasswordRequest { Password = psswd, PasswordOld = oldPsswd }).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         /// <summary>A random initial password, with upper and lower case letters and numbers as the
@@ -1580,25 +1580,25 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> UserSetPasswordDefault(string login, bool resetTwoFa, string psswd)
         {
             var (success, response, error) = await PatchAsync<object>($"admin/userUpdatePasswordDefault", new UpdateUserRequest { Login = login, Password = psswd, DisableTwoFa = resetTwoFa }).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> UserCreate(CreateUserRequest req)
         {
             var (success, response, error) = await PutAsync<object>("admin/users", req).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> RoyalJackpotCreate(RoyalJackpotConfig req)
         {
             var (success, response, error) = await PostAsync<object>("royalJackpot/create", req).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> RoyalJackpotUpdate(RoyalJackpotConfig req)
         {
             var (success, response, error) = await PostAsync<object>("royalJackpot/update", req).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<List<Game>?> GetGames()
@@ -1616,7 +1616,7 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> GameUpdate(GamePatch game)
         {
             var (success, response, error) = await PatchAsync<object>("admin/games", game).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<List<BetSetDefinition>?> GetBetSetDefinitions()
@@ -1640,13 +1640,13 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> PluginCreate(Plugin req)
         {
             var (success, response, error) = await PutAsync<object>("admin/plugins", req).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> PluginDelete(Plugin req)
         {
             var (success, response, error) = await PostAsync<object>("admin/plugins/delete", req).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         internal async Task<bool> PluginSetVersion(Plugin req)
@@ -1670,7 +1670,7 @@ namespace BRIVATIA.Bend.Admin
         internal async Task<bool> RestartServer()
         {
             var (success, _) = await GetAsync<object>("admin/restartServer").ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         public async Task<List<Transaction>?> GetTransactions(int id)
@@ -1683,7 +1683,7 @@ namespace BRIVATIA.Bend.Admin
         {
             // Player and amount travel in the path, and the body is the JSON text null.
             var (success, response, error) = await PutAsync<object>($"admin/players/{trans.PlayerId}/transactions/{trans.Amount}", null).ConfigureAwait(false);
-            return success ? true : false;
+            return success;
         }
 
         public async Task<GetReplayLinkResponse?> GetReplayLink(GetReplayLinkRequest req)
