@@ -94,7 +94,7 @@ namespace BRIVATIA.Bend.Admin
         {
             get
             {
-                var client = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+                var client = ServiceProvider.GetService<HttpClient>();
                 client.BaseAddress = new Uri(Options.BendAPIEndpoints[SelectedEndpoint].Item2);
 
                 if (!string.IsNullOrEmpty(Token))
@@ -196,9 +196,9 @@ namespace BRIVATIA.Bend.Admin
             // entry, so a gap ends the list.
             List<string?> endpoints = new();
             int index = 0;
-            for (; !string.IsNullOrEmpty(Config.GetValue(typeof(string), $"BendAPIEndpoints:{index}") as string); index++)
+            for (; !string.IsNullOrEmpty(Config.GetValue<string>($"BendAPIEndpoints:{index}")); index++)
             {
-                endpoints.Add(Config.GetValue(typeof(string), $"BendAPIEndpoints:{index}") as string);
+                endpoints.Add(Config.GetValue<string>($"BendAPIEndpoints:{index}"));
             }
 
             // Each entry is "display name|base address", split into (Item1, Item2). An entry
@@ -225,7 +225,7 @@ namespace BRIVATIA.Bend.Admin
         {
             try
             {
-                var internalHttp = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+                var internalHttp = ServiceProvider.GetService<HttpClient>();
                 internalHttp.BaseAddress = new Uri(Options.BendAPIEndpoints[selectedEndpoint].Item2);
                 internalHttp.Timeout = TimeSpan.FromSeconds(10);
 
@@ -735,7 +735,7 @@ namespace BRIVATIA.Bend.Admin
         /// </summary>
         private async Task<string?> LoginTwoFa(string uri, string totp, string token)
         {
-            using var http = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+            using var http = ServiceProvider.GetService<HttpClient>();
             http.DefaultRequestHeaders.Add("token", token);
             var (success, response, _) = await PostAsync<LoginResponse>(new Uri(new Uri(uri), "auth/loginTwoFA").ToString(), new TwoFARequest { Totp = totp }, true, http);
 
@@ -940,7 +940,7 @@ namespace BRIVATIA.Bend.Admin
 
             foreach (var session in prevSessions)
             {
-                using var http = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+                using var http = ServiceProvider.GetService<HttpClient>();
                 http.BaseAddress = new Uri(session.Item3);
                 if (!string.IsNullOrEmpty(session.Item2))
                 {
@@ -1018,7 +1018,7 @@ namespace BRIVATIA.Bend.Admin
         {
             try
             {
-                using var http = (HttpClient)ServiceProvider.GetService(typeof(HttpClient));
+                using var http = ServiceProvider.GetService<HttpClient>();
                 http.BaseAddress = new Uri(uri);
                 http.DefaultRequestHeaders.Add("token", token);
 
