@@ -62,26 +62,26 @@ namespace BRIVATIA.Bend.Admin
         {
             ServerCapabilityCache.Clear();
 
-            foreach (ServerCapability capa in Enum.GetValues(typeof(ServerCapability)))
+            foreach (ServerCapability capability in Enum.GetValues(typeof(ServerCapability)))
             {
                 try
                 {
                     // The default arm throws into the catch below, so a new enum member with no
                     // mapped path is recorded as unsupported instead of breaking the loop.
-                    var uri = capa switch
+                    var uri = capability switch
                     {
                         ServerCapability.RoyalJackpot => "royalJackpot/listConfig",
                         ServerCapability.Trefa => "/nonExistentPage",
                         ServerCapability.Tournaments => "/nonExistentPage",
-                        _ => throw new ArgumentOutOfRangeException(nameof(capa), capa, null)
+                        _ => throw new ArgumentOutOfRangeException(nameof(capability), capability, null)
                     };
 
                     var response = await Http.GetAsync(uri).ConfigureAwait(false);
-                    ServerCapabilityCache.TryAdd(capa, response.IsSuccessStatusCode);
+                    ServerCapabilityCache.TryAdd(capability, response.IsSuccessStatusCode);
                 }
                 catch
                 {
-                    ServerCapabilityCache.TryAdd(capa, false);
+                    ServerCapabilityCache.TryAdd(capability, false);
                 }
             }
         }
@@ -210,11 +210,11 @@ namespace BRIVATIA.Bend.Admin
             };
         }
 
-        public bool IsServerCapabilitySupported(ServerCapability capa)
+        public bool IsServerCapabilitySupported(ServerCapability capability)
         {
             // Capabilities that haven't been probed count as unsupported, including before the
             // first login.
-            return ServerCapabilityCache.TryGetValue(capa, out var supported) && supported;
+            return ServerCapabilityCache.TryGetValue(capability, out var supported) && supported;
         }
 
         /// <summary>
@@ -258,17 +258,17 @@ namespace BRIVATIA.Bend.Admin
         /// </summary>
         public async Task<Currency> GetCurrencyByCodeFromStorageOrCreate(string value)
         {
-            List<Currency> AllCurrencies = new();
+            List<Currency> allCurrencies = new();
             try
             {
                 if (await LocalStorage.ContainKeyAsync("Currencies"))
                 {
                     var storageValue = await LocalStorage.GetItemAsStringAsync("Currencies");
-                    AllCurrencies = JsonConvert.DeserializeObject<List<Currency>>(storageValue)!.Where(x => x.Lifespan > DateTime.Now).ToList();
-                    Currency? cr = AllCurrencies.Where(x => x.Code == value).FirstOrDefault();
-                    if (cr is not null)
+                    allCurrencies = JsonConvert.DeserializeObject<List<Currency>>(storageValue)!.Where(x => x.Lifespan > DateTime.Now).ToList();
+                    Currency? cached = allCurrencies.Where(x => x.Code == value).FirstOrDefault();
+                    if (cached is not null)
                     {
-                        return cr;
+                        return cached;
                     }
                 }
             }
@@ -276,13 +276,13 @@ namespace BRIVATIA.Bend.Admin
             {
                 // A cache that can't be read or parsed is treated as empty and is overwritten by
                 // the next write.
-                AllCurrencies = new List<Currency>();
+                allCurrencies = new List<Currency>();
             }
 
             var currencyCalculator = ServiceProvider.GetService<CurrencyCalculator>();
             var newCurrency = await currencyCalculator.CreateCurrency(value);
-            AllCurrencies.Add(newCurrency);
-            await LocalStorage.SetItemAsStringAsync("Currencies", JsonConvert.SerializeObject(AllCurrencies));
+            allCurrencies.Add(newCurrency);
+            await LocalStorage.SetItemAsStringAsync("Currencies", JsonConvert.SerializeObject(allCurrencies));
             return newCurrency;
         }
 
@@ -563,14 +563,14 @@ namespace BRIVATIA.Bend.Admin
                     Token = response.BearerToken;
                     var handler = new JwtSecurityTokenHandler();
                     IdentityModelEventSource.ShowPII = true;
-                    if (handler.ReadToken(Token) is JwtSecurityToken token_r)
+                    if (handler.ReadToken(Token) is JwtSecurityToken jwtToken)
                     {
                         // A missing or non-numeric role claim leaves Role at its previous value.
-                        if (int.TryParse(token_r.Claims.FirstOrDefault(x => x.Type == ClaimType.UserRole.ToString())?.Value, out int role))
+                        if (int.TryParse(jwtToken.Claims.FirstOrDefault(x => x.Type == ClaimType.UserRole.ToString())?.Value, out int role))
                         {
                             Role = (AccessRole)role;
                         }
-                        Username = token_r.Claims.FirstOrDefault(x => x.Type == ClaimType.UserName.ToString())?.Value ?? "Anonymous";
+                        Username = jwtToken.Claims.FirstOrDefault(x => x.Type == ClaimType.UserName.ToString())?.Value ?? "Anonymous";
                     }
 
                     // Token and endpoint are saved before GetCasinoName runs, and capabilities are
@@ -706,8 +706,8 @@ namespace BRIVATIA.Bend.Admin
 
                 if (await LocalStorage.ContainKeyAsync("PrevSessions"))
                 {
-                    var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
-                    prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
+                    var json = await LocalStorage.GetItemAsStringAsync("PrevSessions");
+                    prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(json);
                 }
 
                 if (prevSessions is null)
@@ -779,13 +779,13 @@ namespace BRIVATIA.Bend.Admin
                             // Without one, the server is skipped and nothing is stored for it.
                             if (twoFa is not null)
                             {
-                                var newtoken = await LoginTwoFa(ep.Item2, twoFa, response.BearerToken).ConfigureAwait(false);
-                                if (newtoken is null)
+                                var twoFaToken = await LoginTwoFa(ep.Item2, twoFa, response.BearerToken).ConfigureAwait(false);
+                                if (twoFaToken is null)
                                 {
                                     Console.WriteLine(ep.Item1 + " 2FA required but not entered");
                                     return;
                                 }
-                                response.BearerToken = newtoken;
+                                response.BearerToken = twoFaToken;
                             }
                             else
                             {
@@ -850,8 +850,8 @@ namespace BRIVATIA.Bend.Admin
 
             if (await LocalStorage.ContainKeyAsync("PrevSessions"))
             {
-                var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
-                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
+                var json = await LocalStorage.GetItemAsStringAsync("PrevSessions");
+                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(json);
             }
 
             if (prevSessions is null)
@@ -880,8 +880,8 @@ namespace BRIVATIA.Bend.Admin
 
             if (await LocalStorage.ContainKeyAsync("PrevSessions"))
             {
-                var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
-                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
+                var json = await LocalStorage.GetItemAsStringAsync("PrevSessions");
+                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(json);
             }
 
             if (prevSessions is null)
@@ -950,12 +950,12 @@ namespace BRIVATIA.Bend.Admin
                 yield return http;
             }
 
-            var curr = Http;
+            var current = Http;
             // Uri equality compares values, so the current server isn't queried twice when it also
             // has a saved session.
-            if (prevSessions.All(x => new Uri(x.Item3) != curr.BaseAddress))
+            if (prevSessions.All(x => new Uri(x.Item3) != current.BaseAddress))
             {
-                yield return curr;
+                yield return current;
             }
         }
 
@@ -969,8 +969,8 @@ namespace BRIVATIA.Bend.Admin
 
             if (await LocalStorage.ContainKeyAsync("PrevSessions"))
             {
-                var x = await LocalStorage.GetItemAsStringAsync("PrevSessions");
-                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(x);
+                var json = await LocalStorage.GetItemAsStringAsync("PrevSessions");
+                prevSessions = JsonConvert.DeserializeObject<List<(string, string)>>(json);
             }
             else
             {
@@ -1503,17 +1503,17 @@ namespace BRIVATIA.Bend.Admin
 
         internal async Task<DeviceInfo> GetSessionSummaryDevice(DateTime from, DateTime to, List<Game> games, int CasinoNameSelect, string SessionSelect, string PlayerSelect)
         {
-            var gn = $"[{ string.Join(",", games.Select(g => g.Name))}]";
+            var gameNames = $"[{ string.Join(",", games.Select(g => g.Name))}]";
 
-            var (success, response) = await GetAsync<DeviceResponse>($"sessionStats/summaryDevice/{from:yyyy-MM-dd HH:mm:ss}/{to:yyyy-MM-dd HH:mm:ss}/?GameNameSelect={gn}&CasinoNameSelect={CasinoNameSelect}&SessionSelect={SessionSelect}&PlayerSelect={PlayerSelect}").ConfigureAwait(false);
+            var (success, response) = await GetAsync<DeviceResponse>($"sessionStats/summaryDevice/{from:yyyy-MM-dd HH:mm:ss}/{to:yyyy-MM-dd HH:mm:ss}/?GameNameSelect={gameNames}&CasinoNameSelect={CasinoNameSelect}&SessionSelect={SessionSelect}&PlayerSelect={PlayerSelect}").ConfigureAwait(false);
             return success ? response.Device : new();
         }
 
         internal async Task<List<AgentSummary>> GetAgentsSummary(DateTime from, DateTime to, List<Game> games, int CasinoNameSelect, string SessionSelect, string PlayerSelect)
         {
-            var gn = $"[{string.Join(",", games.Select(g => g.Name))}]";
+            var gameNames = $"[{string.Join(",", games.Select(g => g.Name))}]";
 
-            var (success, response) = await GetAsync<AgentsResponse>($"sessionStats/agentsSummary/{from:yyyy-MM-dd HH:mm:ss}/{to:yyyy-MM-dd HH:mm:ss}/?GameNameSelect={gn}&CasinoNameSelect={CasinoNameSelect}&SessionSelect={SessionSelect}&PlayerSelect={PlayerSelect}").ConfigureAwait(false);
+            var (success, response) = await GetAsync<AgentsResponse>($"sessionStats/agentsSummary/{from:yyyy-MM-dd HH:mm:ss}/{to:yyyy-MM-dd HH:mm:ss}/?GameNameSelect={gameNames}&CasinoNameSelect={CasinoNameSelect}&SessionSelect={SessionSelect}&PlayerSelect={PlayerSelect}").ConfigureAwait(false);
             return success ? response.Agents.ToList() : new();
         }
 
