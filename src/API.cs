@@ -733,7 +733,7 @@ namespace BRIVATIA.Bend.Admin
         /// without the trailing slash gives /auth/loginTwoFA. Configured base addresses that have a
         /// path therefore need the trailing slash. The request carries that server's partial token.
         /// </summary>
-        private async Task<string?> LoginTwoFa(string uri, string totp, string token)
+        private async Task<string?> LoginTwoFaOnEndpoint(string uri, string totp, string token)
         {
             using var http = ServiceProvider.GetService<HttpClient>();
             http.DefaultRequestHeaders.Add("token", token);
@@ -779,7 +779,7 @@ namespace BRIVATIA.Bend.Admin
                             // Without one, the server is skipped and nothing is stored for it.
                             if (twoFa is not null)
                             {
-                                var twoFaToken = await LoginTwoFa(ep.Item2, twoFa, response.BearerToken).ConfigureAwait(false);
+                                var twoFaToken = await LoginTwoFaOnEndpoint(ep.Item2, twoFa, response.BearerToken).ConfigureAwait(false);
                                 if (twoFaToken is null)
                                 {
                                     Console.WriteLine(ep.Item1 + " 2FA required but not entered");
