@@ -115,11 +115,11 @@ public class RouteManager
         var routeList = new System.Collections.Generic.List<Route>();
         foreach (var type in pageTypes)
         {
-            var route = type.GetCustomAttributes()
+            var routeAttributes = type.GetCustomAttributes()
             .Where(a => a.GetType()
                 .IsAssignableFrom(typeof(RouteAttribute)))
             .Select(x => x as RouteAttribute);
-            foreach (var templateItem in route)
+            foreach (var templateItem in routeAttributes)
             {
                 routeList.Add(new Route(templateItem.Template, type));
             }
