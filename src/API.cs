@@ -1192,14 +1192,14 @@ namespace BRIVATIA.Bend.Admin
             }
             return "";
         }
-        internal async Task<string> GetLoginFromId(string selectedPlayer)
+        internal async Task<string> GetLoginFromId(string playerId)
         {
-            if (string.IsNullOrEmpty(selectedPlayer))
+            if (string.IsNullOrEmpty(playerId))
             {
                 return "";
             }
 
-            var (success, response) = await GetAsync<string>($"playerStats/getLoginFromId/{selectedPlayer}").ConfigureAwait(false);
+            var (success, response) = await GetAsync<string>($"playerStats/getLoginFromId/{playerId}").ConfigureAwait(false);
             if (success)
             {
                 return response.ToString();
