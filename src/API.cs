@@ -62,7 +62,7 @@ namespace BRIVATIA.Bend.Admin
         {
             ServerCapabilityCache.Clear();
 
-            foreach (ServerCapability capability in Enum.GetValues(typeof(ServerCapability)))
+            foreach (var capability in Enum.GetValues<ServerCapability>())
             {
                 try
                 {
