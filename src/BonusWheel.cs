@@ -63,7 +63,7 @@ public class BonusWheel : IReelAction
         numWilds = default(Int32?);
         Bet = default(Decimal?);
         // The int special value is kept as a decimal to fit the shared interface.
-        SpecialValue = (decimal)specialValue;
+        SpecialValue = specialValue;
     }
 
     public void PrintReelAction()

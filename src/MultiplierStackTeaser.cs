@@ -74,7 +74,7 @@ public class MultiplierStackTeaser : IReelAction
         // No slots, so anything reading Slots must handle null.
         Slots = null;
         // The reel index is stored as a decimal SpecialValue; read it back as a whole number.
-        SpecialValue = (decimal)reel;
+        SpecialValue = reel;
     }
 
     public void PrintReelAction()

@@ -14,7 +14,7 @@ namespace BRIVATIA.Bend.Admin
         /// Win is computed, not stored: Bet 2, Factor 1.5, Multiplier 3 give 9. If any of the three
         /// is null the result is null, not zero.
         /// </summary>
-        public decimal? Win => Bet.HasValue && Factor.HasValue && Multiplier.HasValue ? (decimal?)(Bet.Value * Factor.Value * Multiplier.Value) : null;
+        public decimal? Win => Bet.HasValue && Factor.HasValue && Multiplier.HasValue ? Bet.Value * Factor.Value * Multiplier.Value : null;
         public decimal? Factor => _factor;
         public int? Symbol { get; }
         public int? Multiplier => _multiplier;

@@ -18,9 +18,7 @@ public class WinLine : IReelAction
     {
         get
         {
-            var winLine = Bet * Factor;
-            var mul = (decimal?) Multiplier;
-            return winLine * mul;
+            return Bet * Factor * Multiplier;
         }
     }
 
