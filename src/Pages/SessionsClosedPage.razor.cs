@@ -234,8 +234,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
     public async Task GetReplayLink(int? roundNumber)
     {
-        var replayLink = await API.GetReplayLink(Guid.Parse(ChosenSession.idSession), roundNumber).ConfigureAwait(false);
-        ReplayLink = replayLink;
+        ReplayLink = await API.GetReplayLink(Guid.Parse(ChosenSession.idSession), roundNumber).ConfigureAwait(false);
     }
 
     private async Task RefreshDataBase()
@@ -264,10 +263,9 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
                 ChosenSessionNumber = sid;
                 // The session is looked up by sid from the origin day up to now, without the list
                 // filters, so a direct link works whatever range is selected.
-                var session = (await API.GetSessionsStatistics(GlobalFunctions.GetOriginDay(), DateTime.Now,
+                ChosenSession = (await API.GetSessionsStatistics(GlobalFunctions.GetOriginDay(), DateTime.Now,
                         null, 0, sid, null)
-                    .ConfigureAwait(false));
-                ChosenSession = session.FirstOrDefault() ?? new BendStats_session();
+                    .ConfigureAwait(false)).FirstOrDefault() ?? new BendStats_session();
                 UpdateChosenSessionDevice();
                 BendStats_Session_Rounds = (await API.GetSessionRounds(sid).ConfigureAwait(false)).ToList();
                 // A round is opened from the URL only when roundid parses as an integer from 1 up
@@ -309,8 +307,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
                         {
                             RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata,
                                 new IReelActionConverter());
-                            var roundJObject = JObject.Parse(round.Resultdata);
-                            RoundTotalResult.GameName = (string)roundJObject["GameName"];
+                            RoundTotalResult.GameName = (string)JObject.Parse(round.Resultdata)["GameName"];
                             // Part-result totals are computed from their lines first, and the
                             // round total is then built from those part totals, so this order has
                             // to stay.
@@ -475,8 +472,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
             {
                 RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata,
                     new IReelActionConverter());
-                var roundJObject = JObject.Parse(round.Resultdata);
-                RoundTotalResult.GameName = (string)roundJObject["GameName"];
+                RoundTotalResult.GameName = (string)JObject.Parse(round.Resultdata)["GameName"];
                 foreach (var result in RoundTotalResult.Results)
                 {
                     foreach (var partResult in result.PartResults)

@@ -173,9 +173,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 ChosenSessionNumber = sid;
                 ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session();
 
-                var rounds = await API.GetSessionRounds(sid).ConfigureAwait(false);
-
-                BendStats_Session_Rounds = rounds;
+                BendStats_Session_Rounds = await API.GetSessionRounds(sid).ConfigureAwait(false);
                 // The session's round count and its bet, win and jackpot totals are recomputed
                 // from the loaded rounds, replacing the values that came with the list.
                 ChosenSession.rounds = BendStats_Session_Rounds.Count();
@@ -220,8 +218,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                     {
                         RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata, new IReelActionConverter());
 
-                        var totalResult = JObject.Parse(round.Resultdata);
-                        RoundTotalResult.GameName = totalResult["GameName"].ToString();
+                        RoundTotalResult.GameName = JObject.Parse(round.Resultdata)["GameName"].ToString();
 
                         // Each part's total factor is set from its lines before the result's total
                         // is built, because the result total is taken from the part results.
@@ -247,8 +244,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // The awaits above use ConfigureAwait(false), so the re-render is queued through
             // InvokeAsync instead of being called directly. It is not awaited.
-            var invokeAsyncResult = InvokeAsync(StateHasChanged);
-            invokeAsyncResult.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         private async void Reload() => await RefreshDataBase();
@@ -275,13 +271,11 @@ namespace BRIVATIA.Bend.Admin.Pages
             // dropped. With 1001 rows, 1000 remain listed.
             if (BendStats_Sessions.Count() > 1000)
             {
-                var modalResult = InvokeAsync(callModal);
-                modalResult.SafeFireAndForget();
+                InvokeAsync(callModal).SafeFireAndForget();
                 BendStats_Sessions.RemoveAt(BendStats_Sessions.Count - 1);
             }
 
-            var invokeAsyncResult = InvokeAsync(StateHasChanged);
-            invokeAsyncResult.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         public DateTime ChosenRoundStarted { get; set; }
@@ -302,9 +296,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             ChosenSessionNumber = idSession;
             ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session() ;
 
-            var rounds = await API.GetSessionRounds(idSession).ConfigureAwait(false);
-
-            BendStats_Session_Rounds = rounds;
+            BendStats_Session_Rounds = await API.GetSessionRounds(idSession).ConfigureAwait(false);
             ChosenSession.rounds = BendStats_Session_Rounds.Count();
             ChosenSession.bet = BendStats_Session_Rounds.Sum(x => x.Bet);
             ChosenSession.win = BendStats_Session_Rounds.Sum(x => x.Win);
@@ -342,8 +334,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             {
                 RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata, new IReelActionConverter());
 
-                var totalResult = JObject.Parse(round.Resultdata);
-                RoundTotalResult.GameName = totalResult["GameName"].ToString();
+                RoundTotalResult.GameName = JObject.Parse(round.Resultdata)["GameName"].ToString();
 
                 foreach (var result in RoundTotalResult.Results)
                 {

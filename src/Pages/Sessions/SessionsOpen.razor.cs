@@ -390,56 +390,54 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.OpenElement(202, "div");
             builder.AddAttribute(203, "class", "fc-view-container");
             builder.OpenComponent<RichTableGames<RoundPlus>>(204);
-            // Headers and Sorters pair by position here as well. The sorters cast to Round to
-            // reach the stored fields; JackpotWin is read from RoundPlus itself.
+            // Headers and Sorters pair by position here as well.
             builder.AddAttribute(205, "Headers", new string[] { "Round", "GameName", "Bet", "Win", "Jackpot", "Date Started", "Date Confirmed" });
             builder.AddAttribute(206, "Items", BendStats_Session_Rounds);
             builder.AddAttribute(207, "Title", "Rounds");
             builder.AddAttribute(208, "Id", "RoundsList");
             builder.AddAttribute(209, "SortBy", new Func<RoundPlus, object>[]
             {
-                u => ((Round)u).RoundNumber,
-                u => ((Round)u).Resultdata,
-                u => ((Round)u).Bet,
-                u => ((Round)u).Win,
+                u => u.RoundNumber,
+                u => u.Resultdata,
+                u => u.Bet,
+                u => u.Win,
                 u => u.JackpotWin,
-                u => ((Round)u).Started,
-                u => ((Round)u).Confirmed
+                u => u.Started,
+                u => u.Confirmed
             });
             builder.AddAttribute(210, "RowTemplate", (RenderFragment<RoundPlus>)(context => rowBuilder =>
             {
-                Round round = context;
                 rowBuilder.OpenElement(211, "tr");
                 // RoundNumber is zero-based. It is passed unchanged to RoundDetail and shown plus
                 // one, so round 0 reads as 1.
-                rowBuilder.AddAttribute(212, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RoundDetail(round.RoundNumber)));
+                rowBuilder.AddAttribute(212, "onclick", EventCallback.Factory.Create<MouseEventArgs>(this, () => RoundDetail(context.RoundNumber)));
                 rowBuilder.OpenElement(213, "td");
-                rowBuilder.AddContent(214, round.RoundNumber + 1);
+                rowBuilder.AddContent(214, context.RoundNumber + 1);
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(215, "\n                                        ");
                 rowBuilder.OpenElement(216, "td");
                 // Every round's Resultdata must be a JSON object holding GameName, since the token
                 // is read here without a null check. It is parsed again on each render of each
                 // row.
-                rowBuilder.AddContent(217, JObject.Parse(round.Resultdata)["GameName"].ToString());
+                rowBuilder.AddContent(217, JObject.Parse(context.Resultdata)["GameName"].ToString());
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(218, "\n                                        ");
                 rowBuilder.OpenElement(219, "td");
                 // Free-bet rounds are marked green in the Bet column; the amount shown is still
-                // round.Bet.
+                // context.Bet.
                 rowBuilder.AddAttribute(220, "class", context.FreeBet > decimal.Zero ? "text-success" : "");
                 rowBuilder.AddAttribute(221, "data-toggle", "tooltip");
                 rowBuilder.AddAttribute(222, "data-placement", "top");
-                rowBuilder.AddAttribute(223, "title", round.Bet);
-                rowBuilder.AddContent(224, Money(round.Bet));
+                rowBuilder.AddAttribute(223, "title", context.Bet);
+                rowBuilder.AddContent(224, Money(context.Bet));
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(225, "\n                                        ");
                 rowBuilder.OpenElement(226, "td");
                 rowBuilder.AddAttribute(227, "data-toggle", "tooltip");
                 rowBuilder.AddAttribute(228, "data-placement", "top");
                 // Win and jackpot are split the same way as in the session totals, per round.
-                rowBuilder.AddAttribute(229, "title", round.Win - context.JackpotWin);
-                rowBuilder.AddContent(230, Money(round.Win - context.JackpotWin));
+                rowBuilder.AddAttribute(229, "title", context.Win - context.JackpotWin);
+                rowBuilder.AddContent(230, Money(context.Win - context.JackpotWin));
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(231, "\n                                        ");
                 rowBuilder.OpenElement(232, "td");
@@ -450,14 +448,14 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(237, "\n                                        ");
                 rowBuilder.OpenElement(238, "td");
-                rowBuilder.AddContent(239, round.Started);
+                rowBuilder.AddContent(239, context.Started);
                 rowBuilder.CloseElement();
                 rowBuilder.AddMarkupContent(240, "\n                                        ");
                 rowBuilder.OpenElement(241, "td");
                 // A round with no Confirmed time is flagged in red with text instead of an empty
                 // cell.
-                rowBuilder.AddAttribute(242, "class", !round.Confirmed.HasValue ? "text-danger" : "");
-                rowBuilder.AddContent(243, !round.Confirmed.HasValue ? "Not Confirmed" : round.Confirmed.ToString());
+                rowBuilder.AddAttribute(242, "class", !context.Confirmed.HasValue ? "text-danger" : "");
+                rowBuilder.AddContent(243, !context.Confirmed.HasValue ? "Not Confirmed" : context.Confirmed.ToString());
                 rowBuilder.CloseElement();
                 rowBuilder.CloseElement();
             }));
@@ -507,10 +505,10 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                     // therefore equal its RoundNumber, or the detail shows a different round from
                     // the one clicked. A missing GameName key here gives an empty cell rather than
                     // an exception.
-                    var gameNameToken = JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Resultdata)["GameName"];
+                    var gameNameToken = JObject.Parse(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Resultdata)["GameName"];
                     builder.AddContent(264, gameNameToken == null
                         ? ""
-                        : JObject.Parse(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Resultdata)["GameName"].ToString());
+                        : JObject.Parse(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Resultdata)["GameName"].ToString());
                     builder.CloseElement();
                     builder.AddMarkupContent(265, "\n                                ");
                     builder.OpenElement(266, "td");
@@ -518,15 +516,15 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                     builder.AddAttribute(268, "data-placement", "top");
                     // Bet and Win here are the whole round amounts, with no jackpot split. The
                     // tooltip shows the unconverted server amount with its code.
-                    builder.AddAttribute(269, "title", ServerMoney(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Bet));
-                    builder.AddContent(270, Money(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Bet));
+                    builder.AddAttribute(269, "title", ServerMoney(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Bet));
+                    builder.AddContent(270, Money(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Bet));
                     builder.CloseElement();
                     builder.AddMarkupContent(271, "\n                                ");
                     builder.OpenElement(272, "td");
                     builder.AddAttribute(273, "data-toggle", "tooltip");
                     builder.AddAttribute(274, "data-placement", "top");
-                    builder.AddAttribute(275, "title", ServerMoney(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Win));
-                    builder.AddContent(276, Money(((Round)BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()]).Win));
+                    builder.AddAttribute(275, "title", ServerMoney(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Win));
+                    builder.AddContent(276, Money(BendStats_Session_Rounds[ChosenRoundNumber.GetValueOrDefault()].Win));
                     builder.CloseElement();
                     builder.AddMarkupContent(277, "\n                                ");
                     builder.OpenElement(278, "td");
@@ -577,33 +575,32 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                     // tested by GameName, then roulette by GameName, and card totals are the
                     // fallback with no check of their own. The body blocks further down follow the
                     // same order.
-                    if (((TotalResultBase)RoundTotalResult).GameName != null)
+                    if (RoundTotalResult.GameName != null)
                     {
-                        var totalResult = (TotalResultBase)RoundTotalResult;
                         builder.OpenElement(301, "td");
-                        builder.AddContent(302, totalResult.GameName);
+                        builder.AddContent(302, RoundTotalResult.GameName);
                         builder.CloseElement();
                         builder.AddMarkupContent(303, "\n                                    ");
                         builder.OpenElement(304, "td");
                         builder.AddAttribute(305, "data-toggle", "tooltip");
                         builder.AddAttribute(306, "data-placement", "top");
-                        builder.AddAttribute(307, "title", ServerMoney(totalResult.TotalBet));
-                        builder.AddContent(308, Money(totalResult.TotalBet));
+                        builder.AddAttribute(307, "title", ServerMoney(RoundTotalResult.TotalBet));
+                        builder.AddContent(308, Money(RoundTotalResult.TotalBet));
                         builder.CloseElement();
                         builder.AddMarkupContent(309, "\n                                    ");
                         builder.OpenElement(310, "td");
                         builder.AddAttribute(311, "data-toggle", "tooltip");
                         builder.AddAttribute(312, "data-placement", "top");
                         // Slot Win excludes the jackpot, which is shown in the next column.
-                        builder.AddAttribute(313, "title", ServerMoney(totalResult.TotalWin - totalResult.JackpotWin));
-                        builder.AddContent(314, Money(totalResult.TotalWin - totalResult.JackpotWin));
+                        builder.AddAttribute(313, "title", ServerMoney(RoundTotalResult.TotalWin - RoundTotalResult.JackpotWin));
+                        builder.AddContent(314, Money(RoundTotalResult.TotalWin - RoundTotalResult.JackpotWin));
                         builder.CloseElement();
                         builder.AddMarkupContent(315, "\n                                    ");
                         builder.OpenElement(316, "td");
                         builder.AddAttribute(317, "data-toggle", "tooltip");
                         builder.AddAttribute(318, "data-placement", "top");
-                        builder.AddAttribute(319, "title", ServerMoney(totalResult.JackpotWin));
-                        builder.AddContent(320, Money(totalResult.JackpotWin));
+                        builder.AddAttribute(319, "title", ServerMoney(RoundTotalResult.JackpotWin));
+                        builder.AddContent(320, Money(RoundTotalResult.JackpotWin));
                         builder.CloseElement();
                     }
                     else if (RoundRouletteTotalResult.GameName != null)
@@ -696,7 +693,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             // The result bodies below depend only on the total-result objects, not on
             // ChosenRoundNumber. They render whenever those objects hold data, even while the
             // header above shows only the title.
-            if (((TotalResultBase)RoundTotalResult).GameName != null)
+            if (RoundTotalResult.GameName != null)
             {
                 builder.OpenElement(370, "div");
                 builder.AddAttribute(371, "class", "card-body");
@@ -706,10 +703,9 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                 builder.AddAttribute(375, "class", "col-12");
                 // Results[0] is the base result and every later entry is a free spin; ResultID is
                 // one-based. With three results the cards read Result 1, FreeSpin 2, FreeSpin 3.
-                for (int s = 0; s < ((TotalResult)RoundTotalResult).Results.Count(); s++)
+                for (int s = 0; s < RoundTotalResult.Results.Count(); s++)
                 {
-                    string resultGameName = ((TotalResultBase)RoundTotalResult).GameName;
-                    switch (resultGameName)
+                    switch (RoundTotalResult.GameName)
                     {
                         // Only the games listed here also pass the round's Memory to ResultCard;
                         // otherwise both cases pass the same parameters. Their different sequence
@@ -728,21 +724,21 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                         case "ValasskaCesta":
                         case "MultiChilli81":
                             builder.OpenComponent<ResultCard>(376);
-                            builder.AddAttribute(377, "ResultData", ((TotalResult)RoundTotalResult).Results[s]);
+                            builder.AddAttribute(377, "ResultData", RoundTotalResult.Results[s]);
                             builder.AddAttribute(378, "ResultID", s + 1);
                             builder.AddAttribute(379, "ResultType", s == 0 ? "Result" : "FreeSpin");
                             builder.AddAttribute(380, "Game", ChosenSession.gameName);
-                            builder.AddAttribute(381, "GameName", ((TotalResultBase)RoundTotalResult).GameName);
+                            builder.AddAttribute(381, "GameName", RoundTotalResult.GameName);
                             builder.AddAttribute(382, "Memory", RoundTotalResult.Memory);
                             builder.CloseComponent();
                             break;
                         default:
                             builder.OpenComponent<ResultCard>(383);
-                            builder.AddAttribute(384, "ResultData", ((TotalResult)RoundTotalResult).Results[s]);
+                            builder.AddAttribute(384, "ResultData", RoundTotalResult.Results[s]);
                             builder.AddAttribute(385, "ResultID", s + 1);
                             builder.AddAttribute(386, "ResultType", s == 0 ? "Result" : "FreeSpin");
                             builder.AddAttribute(387, "Game", ChosenSession.gameName);
-                            builder.AddAttribute(388, "GameName", ((TotalResultBase)RoundTotalResult).GameName);
+                            builder.AddAttribute(388, "GameName", RoundTotalResult.GameName);
                             builder.CloseComponent();
                             break;
                     }
