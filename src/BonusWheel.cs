@@ -49,12 +49,12 @@ public class BonusWheel : IReelAction
         get;
     }
 
-    public BonusWheel(decimal factor, int specialValue, List<int[]> slotsIndeces, string winLineType)
+    public BonusWheel(decimal factor, int specialValue, List<int[]> slotsIndices, string winLineType)
     {
         Type = ActionType.BONUS_STARTED;
         symbol = default(Int32?);
         Factor = factor;
-        Slots = slotsIndeces;
+        Slots = slotsIndices;
         lineIndex = default(Int32?);
         length = default(Int32?);
         // Fixed at 1, so Win equals Bet times Factor.

@@ -53,9 +53,9 @@ namespace BRIVATIA.Bend.Admin
             // A null Win compares false, so unsettled bets are not counted as winning.
             Console.WriteLine("Number of winning Results: " + CardBets.Count(res => res.Win > decimal.Zero).ToString());
 
-            foreach (CardBet cardbet in CardBets)
+            foreach (CardBet cardBet in CardBets)
             {
-                cardbet.PrintCardBet();
+                cardBet.PrintCardBet();
             }
             Console.WriteLine("------------------------------");
             Console.WriteLine($"TotalBet: {TotalBet}, TotalWin: {TotalWin}");

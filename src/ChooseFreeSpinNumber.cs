@@ -59,11 +59,11 @@ public class ChooseFreeSpinNumber : IReelAction
         get;
     }
 
-    public ChooseFreeSpinNumber(decimal value, List<int[]> slotsIndeces)
+    public ChooseFreeSpinNumber(decimal value, List<int[]> slotsIndices)
     {
         Type = ActionType.PHASE;
         SpecialValue = value;
-        Slots = slotsIndeces;
+        Slots = slotsIndices;
         symbol = default(Int32?);
         WinLineType = null;
         length = default(Int32?);

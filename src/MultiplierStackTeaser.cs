@@ -59,14 +59,14 @@ public class MultiplierStackTeaser : IReelAction
         get;
     }
 
-    public MultiplierStackTeaser(string winlineType, int symb, int multiplier, int reel)
+    public MultiplierStackTeaser(string winLineType, int symbol, int multiplier, int reel)
     {
-        Symbol = symb;
+        Symbol = symbol;
         Type = ActionType.MULTIPLIERSTACK_ACTIVATOR;
         win = default(Decimal?);
         factor = default(Decimal?);
         Multiplier = multiplier;
-        WinLineType = winlineType;
+        WinLineType = winLineType;
         length = default(Int32?);
         lineIndex = default(Int32?);
         Bet = default(Decimal?);

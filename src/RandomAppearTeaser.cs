@@ -57,14 +57,14 @@ public class RandomAppearTeaser : IReelAction
 
     public Nullable<decimal> SpecialValue => specialValue;
 
-    public RandomAppearTeaser(string winlineType, int symb, List<int[]> slots)
+    public RandomAppearTeaser(string winLineType, int symbol, List<int[]> slots)
     {
-        Symbol = symb;
+        Symbol = symbol;
         Type = ActionType.RANDOM_APPEAR_TEASER;
         win = default(Decimal?);
         factor = default(Decimal?);
         multiplier = default(Int32?);
-        WinLineType = winlineType;
+        WinLineType = winLineType;
         length = default(Int32?);
         lineIndex = default(Int32?);
         Bet = default(Decimal?);

@@ -17,7 +17,7 @@ namespace BRIVATIA.Bend.Admin
         readonly int? multiplier;
         readonly int? length;
         readonly int? lineIndex;
-        readonly int? wild;
+        readonly int? numWilds;
         readonly decimal? specialValue;
         public decimal? Bet { get; set; }
         public decimal? Win => win;
@@ -29,25 +29,25 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex => lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue => specialValue;
 
         /// <summary>
         /// Slots must hold at least one array, because printing reads Slots[0]; a null or empty
         /// list throws there.
         /// </summary>
-        public ReelExpandTeaser(string winlineType, List<int[]> dimension)
+        public ReelExpandTeaser(string winLineType, List<int[]> dimension)
         {
             this.symbol = null;
             this.Type = ActionType.ReelExpandTeaser;
             this.win = null;
             this.factor = null;
             this.multiplier = null;
-            this.WinLineType = winlineType;
+            this.WinLineType = winLineType;
             this.length = null;
             this.lineIndex = null;
             this.Bet = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Slots = dimension;
             this.specialValue = null;
         }
@@ -69,7 +69,7 @@ namespace BRIVATIA.Bend.Admin
         readonly decimal? factor;
         readonly int? symbol;
         readonly int? multiplier;
-        readonly int? wild;
+        readonly int? numWilds;
 
 
         public decimal? Bet { get; set; }
@@ -82,7 +82,7 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex { get; }
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue { get; }
 
         /// <summary>
@@ -100,7 +100,7 @@ namespace BRIVATIA.Bend.Admin
             this.Length = length;
             this.LineIndex = lineIndex;
             this.Bet = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Slots = null;
             this.SpecialValue = reel;
         }
@@ -123,7 +123,7 @@ namespace BRIVATIA.Bend.Admin
         readonly int? multiplier;
         readonly int? length;
         readonly int? lineIndex;
-        readonly int? wild;
+        readonly int? numWilds;
         readonly decimal? specialValue;
         public decimal? Bet { get; set; }
         public decimal? Win => win;
@@ -135,7 +135,7 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex => lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue => specialValue;
         public int[] StickReels { get; }
         public int[] RespinReels { get; }
@@ -155,7 +155,7 @@ namespace BRIVATIA.Bend.Admin
             this.length = null;
             this.lineIndex = null;
             this.Bet = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Slots = null;
             this.specialValue = null;
             this.StickReels = stickReels;

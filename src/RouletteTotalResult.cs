@@ -51,9 +51,9 @@ namespace BRIVATIA.Bend.Admin
             // Bets with a null Win do not count as winning.
             Console.WriteLine("Number of winning Results: " + RouletteBets.Count(res => res.Win > decimal.Zero).ToString());
 
-            foreach (RouletteBet cardbet in RouletteBets)
+            foreach (RouletteBet rouletteBet in RouletteBets)
             {
-                cardbet.PrintRouletteBet();
+                rouletteBet.PrintRouletteBet();
             }
             Console.WriteLine("------------------------------");
             Console.WriteLine($"TotalBet: {TotalBet}, TotalWin: {TotalWin}");

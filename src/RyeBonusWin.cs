@@ -30,13 +30,13 @@ namespace BRIVATIA.Bend.Admin
         /// The single line-index array is wrapped as the only entry of Slots; the result type is
         /// kept in SpecialValue.
         /// </summary>
-        public RyeBonusWin(int symbol, decimal factor, int mult, int[] linesIndeces, string winLineType, decimal resultType, int lineIndex)
+        public RyeBonusWin(int symbol, decimal factor, int multiplier, int[] linesIndices, string winLineType, decimal resultType, int lineIndex)
         {
             this.Type = ActionType.RyeBonusWin;
             this.Symbol = symbol;
             this.Factor = factor;
-            this.Slots = new List<int[]> { linesIndeces };
-            this.Multiplier = mult;
+            this.Slots = new List<int[]> { linesIndices };
+            this.Multiplier = multiplier;
             this.WinLineType = winLineType;
             this.SpecialValue = resultType;
             this.LineIndex = lineIndex;

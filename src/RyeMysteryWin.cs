@@ -11,7 +11,7 @@ namespace BRIVATIA.Bend.Admin
     /// </summary>
     public class RyeMysteryWin : IReelAction
     {
-        readonly int? wild;
+        readonly int? numWilds;
         public decimal? Bet { get; set; }
         public decimal? Win => Bet * Factor * Multiplier;
         public decimal? Factor { get; }
@@ -22,7 +22,7 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex { get; }
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue { get; }
 
         /// <summary>
@@ -30,18 +30,18 @@ namespace BRIVATIA.Bend.Admin
         /// for this type.
         /// </summary>
         public RyeMysteryWin(int symbol, decimal factor,
-            int mult,
-            List<int[]> slotsIndeces, int length, int lineIndex, string winLineType, int specialValue = 0)
+            int multiplier,
+            List<int[]> slotsIndices, int length, int lineIndex, string winLineType, int specialValue = 0)
         {
             this.Type = ActionType.RyeMysteryWin;
             this.Symbol = symbol;
             this.Factor = factor;
-            this.Slots = slotsIndeces;
+            this.Slots = slotsIndices;
             this.LineIndex = lineIndex;
             this.Length = length;
-            this.Multiplier = mult;
+            this.Multiplier = multiplier;
             this.WinLineType = winLineType;
-            this.wild = null;
+            this.numWilds = null;
             // Bet starts as null, so the caller has to set it before Win gives a number. For
             // example, Bet 1 with Factor 10 and Multiplier 2 gives 20.
             this.Bet = null;
@@ -71,7 +71,7 @@ namespace BRIVATIA.Bend.Admin
     /// </summary>
     public class RyeBonus : IReelAction
     {
-        readonly int? wild;
+        readonly int? numWilds;
         readonly decimal? specialValue;
         public decimal? Bet { get; set; }
         /// <summary>
@@ -87,22 +87,22 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex { get; }
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue => specialValue;
 
         public RyeBonus(int symbol, decimal factor,
-            int mult,
-            List<int[]> slotsIndeces, int length, int lineIndex, string winLineType)
+            int multiplier,
+            List<int[]> slotsIndices, int length, int lineIndex, string winLineType)
         {
             this.Type = ActionType.RyeBonus;
             this.Symbol = symbol;
             this.Factor = factor;
-            this.Slots = slotsIndeces;
+            this.Slots = slotsIndices;
             this.LineIndex = lineIndex;
             this.Length = length;
-            this.Multiplier = mult;
+            this.Multiplier = multiplier;
             this.WinLineType = winLineType;
-            this.wild = null;
+            this.numWilds = null;
             this.Bet = null;
             this.specialValue = null;
         }

@@ -15,7 +15,7 @@ namespace BRIVATIA.Bend.Admin
         readonly int? multiplier;
         readonly int? length;
         readonly int? lineIndex;
-        readonly int? wild;
+        readonly int? numWilds;
         public decimal? Bet { get; set; }
         /// <summary>
         /// Factor and Multiplier are always null here, so Win stays null even after Bet is set.
@@ -29,21 +29,21 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex => lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue { get; }
 
-        public ScalperWheel(int symbol, List<int[]> slotsIndeces, int specialValue)
+        public ScalperWheel(int symbol, List<int[]> slotsIndices, int specialValue)
         {
             this.Type = ActionType.ScalperWheel;
             SpecialValue = specialValue;
-            Slots = slotsIndeces;
+            Slots = slotsIndices;
             this.Symbol = symbol;
             this.factor = null;
             this.lineIndex = null;
             this.length = null;
             this.multiplier = null;
             this.WinLineType = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Bet = null;
         }
         public void PrintReelAction()

@@ -15,7 +15,7 @@ namespace BRIVATIA.Bend.Admin
         readonly int? multiplier;
         readonly int? length;
         readonly int? lineIndex;
-        readonly int? wild;
+        readonly int? numWilds;
         readonly decimal? specialValue;
 
 
@@ -29,7 +29,7 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex => lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue => specialValue;
 
 
@@ -47,7 +47,7 @@ namespace BRIVATIA.Bend.Admin
             this.length = null;
             this.lineIndex = null;
             this.Bet = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Slots = slots;
             this.specialValue = null;
         }

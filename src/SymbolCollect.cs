@@ -15,7 +15,7 @@ namespace BRIVATIA.Bend.Admin
         readonly int? multiplier;
         readonly int? length;
         readonly int? lineIndex;
-        readonly int? wild;
+        readonly int? numWilds;
         public decimal? Bet { get; set; }
         /// <summary>
         /// Factor and Multiplier are never set, so Win is always null for this type.
@@ -29,23 +29,23 @@ namespace BRIVATIA.Bend.Admin
         public int? LineIndex => lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
-        public int? NumWilds => wild;
+        public int? NumWilds => numWilds;
         public decimal? SpecialValue { get; }
 
         /// <summary>
         /// specialValue holds the count of collected symbols and is printed as Number.
         /// </summary>
-        public SymbolCollect(int symbol, List<int[]> slotsIndeces, int specialValue)
+        public SymbolCollect(int symbol, List<int[]> slotsIndices, int specialValue)
         {
             this.Type = ActionType.SymbolCount;
             this.Symbol = symbol;
             this.factor = null;
-            this.Slots = slotsIndeces;
+            this.Slots = slotsIndices;
             this.lineIndex = null;
             this.length = null;
             this.multiplier = null;
             this.WinLineType = null;
-            this.wild = null;
+            this.numWilds = null;
             this.Bet = null;
             this.SpecialValue = specialValue;
         }

@@ -30,19 +30,19 @@ namespace BRIVATIA.Bend.Admin
         private readonly int? _numWilds;
         private readonly decimal? _specialValue;
 
-        public SymbolEvolutionTeaser(string winlineType, int symb, List<int[]> subs)
+        public SymbolEvolutionTeaser(string winLineType, int symbol, List<int[]> slots)
         {
-            Symbol = symb;
+            Symbol = symbol;
             Type = ActionType.SymbolEvolutionTeaser;
             _winAmount = null;
             _factor = null;
             _multiplier = null;
-            WinLineType = winlineType;
+            WinLineType = winLineType;
             _length = null;
             _lineIndex = null;
             Bet = null;
             _numWilds = null;
-            Slots = subs;
+            Slots = slots;
             _specialValue = null;
         }
 

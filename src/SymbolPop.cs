@@ -31,9 +31,9 @@ namespace BRIVATIA.Bend.Admin
         private readonly int? _numWilds;
         private readonly decimal? _specialValue;
 
-        public SymbolPop(List<int[]> slotsIndeces)
+        public SymbolPop(List<int[]> slotsIndices)
         {
-            Slots = slotsIndeces;
+            Slots = slotsIndices;
             Type = ActionType.SymbolPop;
             _winAmount = null;
             _factor = null;

@@ -20,27 +20,27 @@ namespace BRIVATIA.Bend.Admin
         public int? Multiplier => _multiplier;
         public string WinLineType { get; }
         public int? Length { get; }
-        public int? LineIndex => _winLineIndex;
+        public int? LineIndex => _lineIndex;
         public ActionType Type { get; set; }
         public List<int[]> Slots { get; }
         public int? NumWilds => _numWilds;
         public decimal? SpecialValue => _specialValue;
 
         private readonly decimal? _factor;
-        private readonly int? _winLineIndex;
+        private readonly int? _lineIndex;
         private readonly int? _multiplier;
         private readonly int? _numWilds;
         private readonly decimal? _specialValue;
 
         //Symbol Spread 
-        public SymbolSpread(int symbol, List<int[]> slotsIndeces, int length)
+        public SymbolSpread(int symbol, List<int[]> slotsIndices, int length)
         {
             Type = ActionType.Spread;
 
             Symbol = symbol;
             _factor = null;
-            Slots = slotsIndeces;
-            _winLineIndex = null;
+            Slots = slotsIndices;
+            _lineIndex = null;
             Length = length;
             _multiplier = null;
             WinLineType = null;

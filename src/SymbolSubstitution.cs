@@ -29,7 +29,7 @@ namespace BRIVATIA.Bend.Admin
         private readonly int? _numWilds;
         private readonly decimal? _specialValue;
 
-        public SymbolSubstitution(int symbol, List<int[]> slotsIndeces)
+        public SymbolSubstitution(int symbol, List<int[]> slotsIndices)
         {
             Symbol = symbol;
             Type = ActionType.SubstituteSymbols;
@@ -41,7 +41,7 @@ namespace BRIVATIA.Bend.Admin
             _lineIndex = null;
             Bet = null;
             _numWilds = null;
-            Slots = slotsIndeces;
+            Slots = slotsIndices;
             _specialValue = null;
         }
 

@@ -36,11 +36,11 @@ namespace BRIVATIA.Bend.Admin.Models
 			public decimal? SpecialValue { get; }
 
 
-			public FreeSpinWin(int symbol, decimal value, int mult, List<int[]> slotsIndeces, int length, int lineIndex, string winLineType)
+			public FreeSpinWin(int symbol, decimal value, int multiplier, List<int[]> slotsIndices, int length, int lineIndex, string winLineType)
 			{
 				Type = ActionType.FreeSpinWin;
 				Symbol = symbol;
-				Slots = slotsIndeces;
+				Slots = slotsIndices;
 				WinLineType = winLineType;
 				Length = length;
 				LineIndex = lineIndex;

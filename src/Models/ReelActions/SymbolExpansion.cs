@@ -37,10 +37,10 @@ public class SymbolExpansion : IReelAction
     public int? NumWilds => _numWilds;
     public decimal? SpecialValue => _specialValue;
 
-    public SymbolExpansion(int symbol, List<int[]> slotsIndeces)
+    public SymbolExpansion(int symbol, List<int[]> slotsIndices)
     {
         Symbol = symbol;
-        Slots = slotsIndeces;
+        Slots = slotsIndices;
         Type = ActionType.SYMBOL_EXPANSION;
         _win = null;
         _factor = null;

@@ -36,9 +36,9 @@ public class SymbolStick : IReelAction
     /// The list is stored as passed, so a caller that keeps the reference shares it with this
     /// action.
     /// </summary>
-    public SymbolStick(List<int[]> slotsIndeces)
+    public SymbolStick(List<int[]> slotsIndices)
     {
-        Slots = slotsIndeces;
+        Slots = slotsIndices;
         Type = ActionType.SYMBOL_STICK;
         _win = null;
         _factor = null;

@@ -43,9 +43,9 @@ public class WinLine : IReelAction
     public decimal? SpecialValue => _specialValue;
 
     /// <summary>
-    /// slotsIndeces is indexed by reel, with -1 marking a reel that is not part of the line.
+    /// slotsIndices is indexed by reel, with -1 marking a reel that is not part of the line.
     /// </summary>
-    public WinLine(int symbol, decimal factor, int mult, int[] slotsIndeces, int length, int lineIndex, string winLineType, int numWilds = 0)
+    public WinLine(int symbol, decimal factor, int multiplier, int[] slotsIndices, int length, int lineIndex, string winLineType, int numWilds = 0)
     {
         Type = ActionType.WIN_LINE;
         Symbol = symbol;
@@ -53,17 +53,17 @@ public class WinLine : IReelAction
         Slots = new List<int[]>();
         // Turns per-reel rows into (reel, row) pairs. For example, {1, -1, 2} becomes (0,1) and
         // (2,2).
-        for (var a = 0; a < slotsIndeces.Length; a++)
+        for (var reel = 0; reel < slotsIndices.Length; reel++)
         {
-            if (slotsIndeces[a] != -1)
+            if (slotsIndices[reel] != -1)
             {
-                Slots.Add(new[] {a, slotsIndeces[a]});
+                Slots.Add(new[] {reel, slotsIndices[reel]});
             }
         }
 
         LineIndex = lineIndex;
         Length = length;
-        Multiplier = mult;
+        Multiplier = multiplier;
         WinLineType = winLineType;
         NumWilds = numWilds;
         _specialValue = null;
