@@ -76,13 +76,13 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
     public DateTime? ChosenRoundConfirmed { get; set; }
     public string ChosenRoundExternalId { get; set; }
 
-    public async Task IntervalChanged(string inter)
+    public async Task IntervalChanged(string interval)
     {
         // The picker text has the form "d.M.yyyy H:mm - d.M.yyyy H:mm". It is split on '-' and
         // parsed with the cs-CZ culture, so any other format throws.
-        DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy H:mm",
+        DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy H:mm",
             System.Globalization.CultureInfo.CreateSpecificCulture("cs-CZ"));
-        DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy H:mm",
+        DateTo = DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy H:mm",
             System.Globalization.CultureInfo.CreateSpecificCulture("cs-CZ"));
     }
 
@@ -326,10 +326,10 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
                     if ((string)JObject.Parse(round.Resultdata)["GameName"] != null &&
                         (string)JObject.Parse(round.Resultdata)["GameName"] == ("Abrakadabra"))
                     {
-                        dynamic bet = JsonConvert.DeserializeObject(round.Resultdata);
-                        Console.WriteLine(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
-                        Console.WriteLine(bet.Results[0].PartResults[0].RyeMatrix);
-                        BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
+                        dynamic roundResult = JsonConvert.DeserializeObject(round.Resultdata);
+                        Console.WriteLine(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
+                        Console.WriteLine(roundResult.Results[0].PartResults[0].RyeMatrix);
+                        BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
                     }
                 }
                 else
@@ -484,8 +484,8 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
         if ((string)JObject.Parse(round.Resultdata)["GameName"] == ("Abrakadabra"))
         {
-            dynamic bet = JsonConvert.DeserializeObject(round.Resultdata);
-            BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
+            dynamic roundResult = JsonConvert.DeserializeObject(round.Resultdata);
+            BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
         }
 
         ReplayLink = "";

@@ -157,10 +157,10 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // Multigames are appended to the played games, so a single list feeds the game filter.
             GamesList = await API.GetPlayedGames().ConfigureAwait(false);
-            var Multigames = await API.GetMultigames().ConfigureAwait(false);
-            foreach (var mg in Multigames)
+            var multigames = await API.GetMultigames().ConfigureAwait(false);
+            foreach (var multigame in multigames)
             {
-                GamesList.Add(mg);
+                GamesList.Add(multigame);
             }
 
             CasinosList = await API.GetCasinos().ConfigureAwait(false);
@@ -368,13 +368,13 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        public void IntervalChanged(string inter)
+        public void IntervalChanged(string interval)
         {
             // The interval text is expected as two "d.M.yyyy H:mm" values joined by a hyphen.
             // Splitting on '-' means a date part with a hyphen of its own would break parsing. The
             // Czech culture fixes how the values are read.
-            DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
         }
 
         public string ChosenSessionNumber { get; set; }

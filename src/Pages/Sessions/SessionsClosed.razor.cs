@@ -730,12 +730,12 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                 OpenCardBodyColumn(builder, 860);
                 // Results[0] is the base result and every later entry is a free spin. ResultID is
                 // 1-based for display.
-                for (int y = 0; y < RoundTotalResult.Results.Count(); y++)
+                for (int i = 0; i < RoundTotalResult.Results.Count(); i++)
                 {
                     builder.OpenComponent<ResultCard>(870);
-                    builder.AddAttribute(871, "ResultData", RoundTotalResult.Results[y]);
-                    builder.AddAttribute(872, "ResultID", y + 1);
-                    builder.AddAttribute(873, "ResultType", y == 0 ? "Result" : "FreeSpin");
+                    builder.AddAttribute(871, "ResultData", RoundTotalResult.Results[i]);
+                    builder.AddAttribute(872, "ResultID", i + 1);
+                    builder.AddAttribute(873, "ResultType", i == 0 ? "Result" : "FreeSpin");
                     builder.AddAttribute(874, "Game", ChosenSession.gameName);
                     builder.AddAttribute(875, "GameName", RoundTotalResult.GameName);
                     // Memory is passed only for the games in GamesWithMemory. Other games never

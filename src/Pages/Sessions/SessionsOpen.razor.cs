@@ -703,7 +703,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                 builder.AddAttribute(375, "class", "col-12");
                 // Results[0] is the base result and every later entry is a free spin; ResultID is
                 // one-based. With three results the cards read Result 1, FreeSpin 2, FreeSpin 3.
-                for (int s = 0; s < RoundTotalResult.Results.Count(); s++)
+                for (int i = 0; i < RoundTotalResult.Results.Count(); i++)
                 {
                     switch (RoundTotalResult.GameName)
                     {
@@ -724,9 +724,9 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                         case "ValasskaCesta":
                         case "MultiChilli81":
                             builder.OpenComponent<ResultCard>(376);
-                            builder.AddAttribute(377, "ResultData", RoundTotalResult.Results[s]);
-                            builder.AddAttribute(378, "ResultID", s + 1);
-                            builder.AddAttribute(379, "ResultType", s == 0 ? "Result" : "FreeSpin");
+                            builder.AddAttribute(377, "ResultData", RoundTotalResult.Results[i]);
+                            builder.AddAttribute(378, "ResultID", i + 1);
+                            builder.AddAttribute(379, "ResultType", i == 0 ? "Result" : "FreeSpin");
                             builder.AddAttribute(380, "Game", ChosenSession.gameName);
                             builder.AddAttribute(381, "GameName", RoundTotalResult.GameName);
                             builder.AddAttribute(382, "Memory", RoundTotalResult.Memory);
@@ -734,9 +734,9 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
                             break;
                         default:
                             builder.OpenComponent<ResultCard>(383);
-                            builder.AddAttribute(384, "ResultData", RoundTotalResult.Results[s]);
-                            builder.AddAttribute(385, "ResultID", s + 1);
-                            builder.AddAttribute(386, "ResultType", s == 0 ? "Result" : "FreeSpin");
+                            builder.AddAttribute(384, "ResultData", RoundTotalResult.Results[i]);
+                            builder.AddAttribute(385, "ResultID", i + 1);
+                            builder.AddAttribute(386, "ResultType", i == 0 ? "Result" : "FreeSpin");
                             builder.AddAttribute(387, "Game", ChosenSession.gameName);
                             builder.AddAttribute(388, "GameName", RoundTotalResult.GameName);
                             builder.CloseComponent();
