@@ -372,7 +372,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         NavigateToSessions();
     }
 
-    public async Task callModal()
+    public async Task ShowTooManySessionsMessage()
     {
         await ModalService.ShowMessage("Showing 1000 newest sessions.",
             "Selected parameters are too general. For later sessions please set up filters.").ConfigureAwait(false);
@@ -397,7 +397,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         // newest sessions" message. The notice is skipped while a session is open from the URL.
         if (BendStats_Sessions.Count() > 1000 && string.IsNullOrEmpty(sid))
         {
-            InvokeAsync(callModal).SafeFireAndForget();
+            InvokeAsync(ShowTooManySessionsMessage).SafeFireAndForget();
             BendStats_Sessions.RemoveAt(BendStats_Sessions.Count - 1);
         }
 

@@ -251,7 +251,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         public void Dispose() => ModalService.OnClose -= Reload;
 
-        public async Task callModal()
+        public async Task ShowTooManySessionsMessage()
         {
             await ModalService.ShowMessage("Showing 1000 newest sessions.", "Selected parameters are too general. For later sessions please set up filters.").ConfigureAwait(false);
         }
@@ -271,7 +271,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // dropped. With 1001 rows, 1000 remain listed.
             if (BendStats_Sessions.Count() > 1000)
             {
-                InvokeAsync(callModal).SafeFireAndForget();
+                InvokeAsync(ShowTooManySessionsMessage).SafeFireAndForget();
                 BendStats_Sessions.RemoveAt(BendStats_Sessions.Count - 1);
             }
 
