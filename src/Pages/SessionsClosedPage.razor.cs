@@ -67,7 +67,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         }
     }
 
-    public string ChosenSessionNumber { get; set; }
+    public string ChosenSessionId { get; set; }
     public BendStats_session ChosenSession { get; set; }
     public BendStats_session_device ChosenSessionDevice { get; set; }
     public bool ChosenSessionDeviceSet { get; set; }
@@ -107,7 +107,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         // -1 means that no round is selected.
         ChosenRoundNumber = -1;
         BendStats_Sessions = new List<BendStats_session>();
-        ChosenSessionNumber = "";
+        ChosenSessionId = "";
         ChosenRoundStarted = DateTime.Now;
         ChosenRoundConfirmed = DateTime.Now;
         ChosenSession = new BendStats_session();
@@ -260,7 +260,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
             // present.
             if (!string.IsNullOrEmpty(sid))
             {
-                ChosenSessionNumber = sid;
+                ChosenSessionId = sid;
                 // The session is looked up by sid from the origin day up to now, without the list
                 // filters, so a direct link works whatever range is selected.
                 ChosenSession = (await API.GetSessionsStatistics(GlobalFunctions.GetOriginDay(), DateTime.Now,
@@ -360,7 +360,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         ChosenSession = new BendStats_session();
         ChosenSessionDevice = new BendStats_session_device();
         BendStats_Session_Rounds = new List<RoundPlus>();
-        ChosenSessionNumber = "";
+        ChosenSessionId = "";
         ChosenRoundNumber = -1;
         RoundTotalResult = new TotalResultWithMemory();
         RoundCardTotalResult = new CardTotalResult();
@@ -405,9 +405,9 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         InvokeAsync(StateHasChanged).SafeFireAndForget();
     }
 
-    protected void NavigateToRound(string idSession, int idRound)
+    protected void NavigateToRound(string idSession, int roundNumber)
     {
-        NavigationManager.NavigateTo("/sessionsClosed/" + idSession + "/" + idRound, false, false);
+        NavigationManager.NavigateTo("/sessionsClosed/" + idSession + "/" + roundNumber, false, false);
     }
 
     protected void NavigateToSession(string idSession)
@@ -428,8 +428,8 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
         using (await Js.ShowLoader())
         {
-            ChosenSessionNumber = idSession;
-            ChosenSession = BendStats_Sessions.FirstOrDefault<BendStats_session>(x => x.idSession == ChosenSessionNumber)
+            ChosenSessionId = idSession;
+            ChosenSession = BendStats_Sessions.FirstOrDefault<BendStats_session>(x => x.idSession == ChosenSessionId)
                             ?? new BendStats_session();
             UpdateChosenSessionDevice();
             ReplayLink = "";
@@ -446,11 +446,11 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
     /// Expects BendStats_Session_Rounds to be loaded already. A number with no matching round falls
     /// back to an empty Round.
     /// </summary>
-    public async Task RoundDetail(int idRound)
+    public async Task RoundDetail(int roundNumber)
     {
-        ChosenRoundNumber = idRound;
+        ChosenRoundNumber = roundNumber;
 
-        var round = BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == idRound) ?? new Round();
+        var round = BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == roundNumber) ?? new Round();
         ChosenRound = round;
         ChosenRoundStarted = round.Started;
         ChosenRoundConfirmed = round.Confirmed;
@@ -491,7 +491,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         ReplayLink = "";
         // Adds one to turn the zero-based round number back into the one-based URL form that
         // RefreshDataBase reads on reload.
-        NavigateToRound(ChosenSessionNumber, idRound + 1);
+        NavigateToRound(ChosenSessionId, roundNumber + 1);
 
         await Js.WidgetExpand("widget-round");
         await Js.WidgetCollapse("widget-session");

@@ -98,7 +98,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // -1 marks that no round is selected.
             ChosenRoundNumber = -1;
-            ChosenSessionNumber = "";
+            ChosenSessionId = "";
             ChosenRoundStarted = DateTime.Now;
             ChosenRoundConfirmed = DateTime.Now;
             ChosenSession = new BendStats_session();
@@ -125,7 +125,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             ChosenSession = new BendStats_session();
             BendStats_Session_Rounds = new List<RoundPlus>();
 
-            ChosenSessionNumber = "";
+            ChosenSessionId = "";
             ChosenRoundNumber = -1;
 
             RoundTotalResult = new TotalResultWithMemory();
@@ -170,8 +170,8 @@ namespace BRIVATIA.Bend.Admin.Pages
             // A session id in the address reopens that session's details after every refresh.
             if (!string.IsNullOrEmpty(sid))
             {
-                ChosenSessionNumber = sid;
-                ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session();
+                ChosenSessionId = sid;
+                ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionId) ?? new BendStats_session();
 
                 BendStats_Session_Rounds = await API.GetSessionRounds(sid).ConfigureAwait(false);
                 // The session's round count and its bet, win and jackpot totals are recomputed
@@ -293,8 +293,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             using var loader = await Js.ShowLoader();
 
-            ChosenSessionNumber = idSession;
-            ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session() ;
+            ChosenSessionId = idSession;
+            ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionId) ?? new BendStats_session() ;
 
             BendStats_Session_Rounds = await API.GetSessionRounds(idSession).ConfigureAwait(false);
             ChosenSession.rounds = BendStats_Session_Rounds.Count();
@@ -309,11 +309,11 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// Expects a 0-based round number. It decodes the round's result data with the same branch
         /// order as the load path.
         /// </summary>
-        public async Task RoundDetail(int idRound)
+        public async Task RoundDetail(int roundNumber)
         {
-            ChosenRoundNumber = idRound;
+            ChosenRoundNumber = roundNumber;
 
-            Round round = this.BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == idRound) ?? new Round();
+            Round round = this.BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == roundNumber) ?? new Round();
             ChosenRound = round;
 
             ChosenRoundStarted = round.Started;
@@ -350,7 +350,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             await Js.WidgetCollapse("widget-session");
             await Js.WidgetCollapse("widget-session-list");
 
-            NavigateToRound(ChosenSessionNumber, idRound + 1); // + 1 because we write 1-based rounds in modal but 0-based in code
+            NavigateToRound(ChosenSessionId, roundNumber + 1); // + 1 because we write 1-based rounds in modal but 0-based in code
         }
 
         public string Selectedinterval
@@ -377,7 +377,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             DateTo = DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
         }
 
-        public string ChosenSessionNumber { get; set; }
+        public string ChosenSessionId { get; set; }
 
         public BendStats_session ChosenSession { get; set; }
 
@@ -385,10 +385,10 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         public int? ChosenRoundNumber { get; set; }
 
-        protected void NavigateToRound(string idSession, int idRound)
+        protected void NavigateToRound(string idSession, int roundNumber)
         {
             // Both false arguments keep the navigation inside the app without a full page reload.
-            NavigationManager.NavigateTo("/sessionsOpen/" + idSession + "/" + idRound, false, false);
+            NavigationManager.NavigateTo("/sessionsOpen/" + idSession + "/" + roundNumber, false, false);
         }
 
         protected void NavigateToSession(string idSession)

@@ -385,9 +385,9 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddAttribute(203, "class", "card-header");
             builder.AddMarkupContent(204, "<div class=\"card-tools\"><button id=\"widget-session\" type=\"button\" class=\"btn btn-tool\" data-card-widget=\"collapse\"><i class=\"fas fa-plus\"></i></button></div>");
 
-            // An empty ChosenSessionNumber means no session is selected yet, and only the card
+            // An empty ChosenSessionId means no session is selected yet, and only the card
             // title is shown.
-            if (!string.IsNullOrEmpty(ChosenSessionNumber))
+            if (!string.IsNullOrEmpty(ChosenSessionId))
             {
                 builder.OpenElement(205, "div");
                 builder.AddAttribute(206, "class", "col-11");

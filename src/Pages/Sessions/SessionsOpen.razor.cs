@@ -296,7 +296,7 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.AddMarkupContent(140, "<div class=\"card-tools\"><button id=\"widget-session\" type=\"button\" class=\"btn btn-tool\" data-card-widget=\"collapse\"><i class=\"fas fa-plus\"></i></button></div>");
             // The totals table appears only after a session is chosen, so ChosenSession is read
             // only inside this branch. Until then the header shows just the title.
-            if (ChosenSessionNumber != "")
+            if (ChosenSessionId != "")
             {
                 builder.OpenElement(141, "div");
                 builder.AddAttribute(142, "class", "col-11");
