@@ -69,7 +69,7 @@ namespace BRIVATIA.Bend.Admin
             }
             else
             {
-                Color = CardIndex % numCards / 8;
+                Color = CardIndex % numCards / Values.Length;
                 Value = CardIndex % Values.Length;
                 Name = $"{Values[Value]}_{Colors[Color]}";
             }
