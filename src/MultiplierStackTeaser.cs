@@ -59,14 +59,14 @@ public class MultiplierStackTeaser : IReelAction
         get;
     }
 
-    public MultiplierStackTeaser(string winlineType, int symb, int multiplier, int reel)
+    public MultiplierStackTeaser(string winLineType, int symbol, int multiplier, int reel)
     {
-        Symbol = symb;
+        Symbol = symbol;
         Type = ActionType.MULTIPLIERSTACK_ACTIVATOR;
         win = default(Decimal?);
         factor = default(Decimal?);
         Multiplier = multiplier;
-        WinLineType = winlineType;
+        WinLineType = winLineType;
         length = default(Int32?);
         lineIndex = default(Int32?);
         Bet = default(Decimal?);
@@ -74,7 +74,7 @@ public class MultiplierStackTeaser : IReelAction
         // No slots, so anything reading Slots must handle null.
         Slots = null;
         // The reel index is stored as a decimal SpecialValue; read it back as a whole number.
-        SpecialValue = (decimal)reel;
+        SpecialValue = reel;
     }
 
     public void PrintReelAction()

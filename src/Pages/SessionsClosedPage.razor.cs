@@ -67,7 +67,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         }
     }
 
-    public string ChosenSessionNumber { get; set; }
+    public string ChosenSessionId { get; set; }
     public BendStats_session ChosenSession { get; set; }
     public BendStats_session_device ChosenSessionDevice { get; set; }
     public bool ChosenSessionDeviceSet { get; set; }
@@ -76,13 +76,13 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
     public DateTime? ChosenRoundConfirmed { get; set; }
     public string ChosenRoundExternalId { get; set; }
 
-    public async Task IntervalChanged(string inter)
+    public async Task IntervalChanged(string interval)
     {
         // The picker text has the form "d.M.yyyy H:mm - d.M.yyyy H:mm". It is split on '-' and
         // parsed with the cs-CZ culture, so any other format throws.
-        DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy H:mm",
+        DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy H:mm",
             System.Globalization.CultureInfo.CreateSpecificCulture("cs-CZ"));
-        DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy H:mm",
+        DateTo = DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy H:mm",
             System.Globalization.CultureInfo.CreateSpecificCulture("cs-CZ"));
     }
 
@@ -107,7 +107,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         // -1 means that no round is selected.
         ChosenRoundNumber = -1;
         BendStats_Sessions = new List<BendStats_session>();
-        ChosenSessionNumber = "";
+        ChosenSessionId = "";
         ChosenRoundStarted = DateTime.Now;
         ChosenRoundConfirmed = DateTime.Now;
         ChosenSession = new BendStats_session();
@@ -234,8 +234,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
     public async Task GetReplayLink(int? roundNumber)
     {
-        var replayLink = await API.GetReplayLink(Guid.Parse(ChosenSession.idSession), roundNumber).ConfigureAwait(false);
-        ReplayLink = replayLink;
+        ReplayLink = await API.GetReplayLink(Guid.Parse(ChosenSession.idSession), roundNumber).ConfigureAwait(false);
     }
 
     private async Task RefreshDataBase()
@@ -261,13 +260,12 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
             // present.
             if (!string.IsNullOrEmpty(sid))
             {
-                ChosenSessionNumber = sid;
+                ChosenSessionId = sid;
                 // The session is looked up by sid from the origin day up to now, without the list
                 // filters, so a direct link works whatever range is selected.
-                var session = (await API.GetSessionsStatistics(GlobalFunctions.GetOriginDay(), DateTime.Now,
+                ChosenSession = (await API.GetSessionsStatistics(GlobalFunctions.GetOriginDay(), DateTime.Now,
                         null, 0, sid, null)
-                    .ConfigureAwait(false));
-                ChosenSession = session.FirstOrDefault() ?? new BendStats_session();
+                    .ConfigureAwait(false)).FirstOrDefault() ?? new BendStats_session();
                 UpdateChosenSessionDevice();
                 BendStats_Session_Rounds = (await API.GetSessionRounds(sid).ConfigureAwait(false)).ToList();
                 // A round is opened from the URL only when roundid parses as an integer from 1 up
@@ -309,8 +307,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
                         {
                             RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata,
                                 new IReelActionConverter());
-                            var roundJObject = JObject.Parse(round.Resultdata);
-                            RoundTotalResult.GameName = (string)roundJObject["GameName"];
+                            RoundTotalResult.GameName = (string)JObject.Parse(round.Resultdata)["GameName"];
                             // Part-result totals are computed from their lines first, and the
                             // round total is then built from those part totals, so this order has
                             // to stay.
@@ -329,10 +326,10 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
                     if ((string)JObject.Parse(round.Resultdata)["GameName"] != null &&
                         (string)JObject.Parse(round.Resultdata)["GameName"] == ("Abrakadabra"))
                     {
-                        dynamic bet = JsonConvert.DeserializeObject(round.Resultdata);
-                        Console.WriteLine(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
-                        Console.WriteLine(bet.Results[0].PartResults[0].RyeMatrix);
-                        BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
+                        dynamic roundResult = JsonConvert.DeserializeObject(round.Resultdata);
+                        Console.WriteLine(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
+                        Console.WriteLine(roundResult.Results[0].PartResults[0].RyeMatrix);
+                        BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
                     }
                 }
                 else
@@ -363,7 +360,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         ChosenSession = new BendStats_session();
         ChosenSessionDevice = new BendStats_session_device();
         BendStats_Session_Rounds = new List<RoundPlus>();
-        ChosenSessionNumber = "";
+        ChosenSessionId = "";
         ChosenRoundNumber = -1;
         RoundTotalResult = new TotalResultWithMemory();
         RoundCardTotalResult = new CardTotalResult();
@@ -375,7 +372,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         NavigateToSessions();
     }
 
-    public async Task callModal()
+    public async Task ShowTooManySessionsMessage()
     {
         await ModalService.ShowMessage("Showing 1000 newest sessions.",
             "Selected parameters are too general. For later sessions please set up filters.").ConfigureAwait(false);
@@ -400,7 +397,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         // newest sessions" message. The notice is skipped while a session is open from the URL.
         if (BendStats_Sessions.Count() > 1000 && string.IsNullOrEmpty(sid))
         {
-            InvokeAsync(callModal).SafeFireAndForget();
+            InvokeAsync(ShowTooManySessionsMessage).SafeFireAndForget();
             BendStats_Sessions.RemoveAt(BendStats_Sessions.Count - 1);
         }
 
@@ -408,9 +405,9 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
         InvokeAsync(StateHasChanged).SafeFireAndForget();
     }
 
-    protected void NavigateToRound(string idSession, int idRound)
+    protected void NavigateToRound(string idSession, int roundNumber)
     {
-        NavigationManager.NavigateTo("/sessionsClosed/" + idSession + "/" + idRound, false, false);
+        NavigationManager.NavigateTo("/sessionsClosed/" + idSession + "/" + roundNumber, false, false);
     }
 
     protected void NavigateToSession(string idSession)
@@ -431,8 +428,8 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
         using (await Js.ShowLoader())
         {
-            ChosenSessionNumber = idSession;
-            ChosenSession = BendStats_Sessions.FirstOrDefault<BendStats_session>(x => x.idSession == ChosenSessionNumber)
+            ChosenSessionId = idSession;
+            ChosenSession = BendStats_Sessions.FirstOrDefault<BendStats_session>(x => x.idSession == ChosenSessionId)
                             ?? new BendStats_session();
             UpdateChosenSessionDevice();
             ReplayLink = "";
@@ -449,11 +446,11 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
     /// Expects BendStats_Session_Rounds to be loaded already. A number with no matching round falls
     /// back to an empty Round.
     /// </summary>
-    public async Task RoundDetail(int idRound)
+    public async Task RoundDetail(int roundNumber)
     {
-        ChosenRoundNumber = idRound;
+        ChosenRoundNumber = roundNumber;
 
-        var round = BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == idRound) ?? new Round();
+        var round = BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == roundNumber) ?? new Round();
         ChosenRound = round;
         ChosenRoundStarted = round.Started;
         ChosenRoundConfirmed = round.Confirmed;
@@ -475,8 +472,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
             {
                 RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata,
                     new IReelActionConverter());
-                var roundJObject = JObject.Parse(round.Resultdata);
-                RoundTotalResult.GameName = (string)roundJObject["GameName"];
+                RoundTotalResult.GameName = (string)JObject.Parse(round.Resultdata)["GameName"];
                 foreach (var result in RoundTotalResult.Results)
                 {
                     foreach (var partResult in result.PartResults)
@@ -488,14 +484,14 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
 
         if ((string)JObject.Parse(round.Resultdata)["GameName"] == ("Abrakadabra"))
         {
-            dynamic bet = JsonConvert.DeserializeObject(round.Resultdata);
-            BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(bet.Results[0].PartResults[0].RyeMatrix));
+            dynamic roundResult = JsonConvert.DeserializeObject(round.Resultdata);
+            BonusMatrix = JsonConvert.DeserializeObject<int[][]>(JsonConvert.SerializeObject(roundResult.Results[0].PartResults[0].RyeMatrix));
         }
 
         ReplayLink = "";
         // Adds one to turn the zero-based round number back into the one-based URL form that
         // RefreshDataBase reads on reload.
-        NavigateToRound(ChosenSessionNumber, idRound + 1);
+        NavigateToRound(ChosenSessionId, roundNumber + 1);
 
         await Js.WidgetExpand("widget-round");
         await Js.WidgetCollapse("widget-session");

@@ -98,7 +98,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // -1 marks that no round is selected.
             ChosenRoundNumber = -1;
-            ChosenSessionNumber = "";
+            ChosenSessionId = "";
             ChosenRoundStarted = DateTime.Now;
             ChosenRoundConfirmed = DateTime.Now;
             ChosenSession = new BendStats_session();
@@ -125,7 +125,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             ChosenSession = new BendStats_session();
             BendStats_Session_Rounds = new List<RoundPlus>();
 
-            ChosenSessionNumber = "";
+            ChosenSessionId = "";
             ChosenRoundNumber = -1;
 
             RoundTotalResult = new TotalResultWithMemory();
@@ -157,10 +157,10 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // Multigames are appended to the played games, so a single list feeds the game filter.
             GamesList = await API.GetPlayedGames().ConfigureAwait(false);
-            var Multigames = await API.GetMultigames().ConfigureAwait(false);
-            foreach (var mg in Multigames)
+            var multigames = await API.GetMultigames().ConfigureAwait(false);
+            foreach (var multigame in multigames)
             {
-                GamesList.Add(mg);
+                GamesList.Add(multigame);
             }
 
             CasinosList = await API.GetCasinos().ConfigureAwait(false);
@@ -170,12 +170,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             // A session id in the address reopens that session's details after every refresh.
             if (!string.IsNullOrEmpty(sid))
             {
-                ChosenSessionNumber = sid;
-                ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session();
+                ChosenSessionId = sid;
+                ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionId) ?? new BendStats_session();
 
-                var rounds = await API.GetSessionRounds(sid).ConfigureAwait(false);
-
-                BendStats_Session_Rounds = rounds;
+                BendStats_Session_Rounds = await API.GetSessionRounds(sid).ConfigureAwait(false);
                 // The session's round count and its bet, win and jackpot totals are recomputed
                 // from the loaded rounds, replacing the values that came with the list.
                 ChosenSession.rounds = BendStats_Session_Rounds.Count();
@@ -220,8 +218,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                     {
                         RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata, new IReelActionConverter());
 
-                        var totalResult = JObject.Parse(round.Resultdata);
-                        RoundTotalResult.GameName = totalResult["GameName"].ToString();
+                        RoundTotalResult.GameName = JObject.Parse(round.Resultdata)["GameName"].ToString();
 
                         // Each part's total factor is set from its lines before the result's total
                         // is built, because the result total is taken from the part results.
@@ -247,15 +244,14 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // The awaits above use ConfigureAwait(false), so the re-render is queued through
             // InvokeAsync instead of being called directly. It is not awaited.
-            var invokeAsyncResult = InvokeAsync(StateHasChanged);
-            invokeAsyncResult.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         private async void Reload() => await RefreshDataBase();
 
         public void Dispose() => ModalService.OnClose -= Reload;
 
-        public async Task callModal()
+        public async Task ShowTooManySessionsMessage()
         {
             await ModalService.ShowMessage("Showing 1000 newest sessions.", "Selected parameters are too general. For later sessions please set up filters.").ConfigureAwait(false);
         }
@@ -275,13 +271,11 @@ namespace BRIVATIA.Bend.Admin.Pages
             // dropped. With 1001 rows, 1000 remain listed.
             if (BendStats_Sessions.Count() > 1000)
             {
-                var modalResult = InvokeAsync(callModal);
-                modalResult.SafeFireAndForget();
+                InvokeAsync(ShowTooManySessionsMessage).SafeFireAndForget();
                 BendStats_Sessions.RemoveAt(BendStats_Sessions.Count - 1);
             }
 
-            var invokeAsyncResult = InvokeAsync(StateHasChanged);
-            invokeAsyncResult.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         public DateTime ChosenRoundStarted { get; set; }
@@ -299,12 +293,10 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             using var loader = await Js.ShowLoader();
 
-            ChosenSessionNumber = idSession;
-            ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionNumber) ?? new BendStats_session() ;
+            ChosenSessionId = idSession;
+            ChosenSession = BendStats_Sessions.FirstOrDefault(x => x.idSession == ChosenSessionId) ?? new BendStats_session() ;
 
-            var rounds = await API.GetSessionRounds(idSession).ConfigureAwait(false);
-
-            BendStats_Session_Rounds = rounds;
+            BendStats_Session_Rounds = await API.GetSessionRounds(idSession).ConfigureAwait(false);
             ChosenSession.rounds = BendStats_Session_Rounds.Count();
             ChosenSession.bet = BendStats_Session_Rounds.Sum(x => x.Bet);
             ChosenSession.win = BendStats_Session_Rounds.Sum(x => x.Win);
@@ -317,11 +309,11 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// Expects a 0-based round number. It decodes the round's result data with the same branch
         /// order as the load path.
         /// </summary>
-        public async Task RoundDetail(int idRound)
+        public async Task RoundDetail(int roundNumber)
         {
-            ChosenRoundNumber = idRound;
+            ChosenRoundNumber = roundNumber;
 
-            Round round = this.BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == idRound) ?? new Round();
+            Round round = this.BendStats_Session_Rounds.FirstOrDefault(x => x.RoundNumber == roundNumber) ?? new Round();
             ChosenRound = round;
 
             ChosenRoundStarted = round.Started;
@@ -342,8 +334,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             {
                 RoundTotalResult = JsonConvert.DeserializeObject<TotalResultWithMemory>(round.Resultdata, new IReelActionConverter());
 
-                var totalResult = JObject.Parse(round.Resultdata);
-                RoundTotalResult.GameName = totalResult["GameName"].ToString();
+                RoundTotalResult.GameName = JObject.Parse(round.Resultdata)["GameName"].ToString();
 
                 foreach (var result in RoundTotalResult.Results)
                 {
@@ -359,7 +350,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             await Js.WidgetCollapse("widget-session");
             await Js.WidgetCollapse("widget-session-list");
 
-            NavigateToRound(ChosenSessionNumber, idRound + 1); // + 1 because we write 1-based rounds in modal but 0-based in code
+            NavigateToRound(ChosenSessionId, roundNumber + 1); // + 1 because we write 1-based rounds in modal but 0-based in code
         }
 
         public string Selectedinterval
@@ -377,16 +368,16 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        public void IntervalChanged(string inter)
+        public void IntervalChanged(string interval)
         {
             // The interval text is expected as two "d.M.yyyy H:mm" values joined by a hyphen.
             // Splitting on '-' means a date part with a hyphen of its own would break parsing. The
             // Czech culture fixes how the values are read.
-            DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("cs-CZ"));
         }
 
-        public string ChosenSessionNumber { get; set; }
+        public string ChosenSessionId { get; set; }
 
         public BendStats_session ChosenSession { get; set; }
 
@@ -394,10 +385,10 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         public int? ChosenRoundNumber { get; set; }
 
-        protected void NavigateToRound(string idSession, int idRound)
+        protected void NavigateToRound(string idSession, int roundNumber)
         {
             // Both false arguments keep the navigation inside the app without a full page reload.
-            NavigationManager.NavigateTo("/sessionsOpen/" + idSession + "/" + idRound, false, false);
+            NavigationManager.NavigateTo("/sessionsOpen/" + idSession + "/" + roundNumber, false, false);
         }
 
         protected void NavigateToSession(string idSession)
