@@ -445,7 +445,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// shown is always the rank from last month. FindIndex returns -1 for a name that is not
         /// found, and that would show as #0.
         /// </summary>
-        protected List<string> GetGamesLablesWithRankings()
+        protected List<string> GetGamesLabelsWithRankings()
         {
             var dailyBetsWithSorting = GameDailyBet.OrderByDescending(x => x.BetLastMonth).ToList();
             List<string> gameResultList = new List<string>();
@@ -469,11 +469,11 @@ namespace BRIVATIA.Bend.Admin.Pages
         }
 
         /// <summary>
-        /// This builds the same ranking labels as GetGamesLablesWithRankings. All three lists are
+        /// This builds the same ranking labels as GetGamesLabelsWithRankings. All three lists are
         /// cut to the first 20 games of GameDailyBet, so the labels and the two bet series stay
         /// lined up by index.
         /// </summary>
-        protected (List<string>, List<decimal>, List<decimal>) GetGamesLablesAndBets()
+        protected (List<string>, List<decimal>, List<decimal>) GetGamesLabelsAndBets()
         {
             var dailyBetsWithSorting = GameDailyBet.OrderByDescending(x => x.BetLastMonth).ToList();
             List<string> gameResultList = new List<string>();
@@ -556,7 +556,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             var dailyBet = API.GetDailyBet();
             await Task.WhenAll(dailyBet).ConfigureAwait(false);
             GameDailyBet = await dailyBet;
-            var (sortedLabelList, bet30, bet60) = GetGamesLablesAndBets();
+            var (sortedLabelList, bet30, bet60) = GetGamesLabelsAndBets();
             PreviousWeekProgress = GetPreviousWeekProgressStatistics();
             GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
             ThisMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetThisMonth, API.ServerCurrency, API.ChosenCurrency));
@@ -603,7 +603,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         public async Task InitDailyBetChart()
         {
-            var (sortedLabelList, bet30, bet60) = GetGamesLablesAndBets();
+            var (sortedLabelList, bet30, bet60) = GetGamesLabelsAndBets();
             Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(bet30.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(bet60.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
             IsLoadingDailyBet = false;
         }
