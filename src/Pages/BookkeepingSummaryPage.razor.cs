@@ -77,7 +77,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			set
 			{
 				chosenStatisticMonth = value;
-				UpdateChangeGameStatisticsMonth();
+				UpdateChangeCasinoStatisticsMonth();
 			}
 		}
 
@@ -87,16 +87,16 @@ namespace BRIVATIA.Bend.Admin.Pages
 			set
 			{
 				chosenStatisticWeek = value;
-				UpdateChangeGameStatisticsWeek();
+				UpdateChangeCasinoStatisticsWeek();
 			}
 		}
 
-		public async Task UpdateChangeGameStatisticsMonth()
+		public async Task UpdateChangeCasinoStatisticsMonth()
 		{
 			await RefreshDataMonth().ConfigureAwait(false);
 		}
 
-		public async Task UpdateChangeGameStatisticsWeek()
+		public async Task UpdateChangeCasinoStatisticsWeek()
 		{
 			await RefreshDataWeek().ConfigureAwait(false);
 		}
@@ -134,36 +134,36 @@ namespace BRIVATIA.Bend.Admin.Pages
 		private static DateTime GetFirstDayOfWeek(DateTime date) =>
 			date.AddDays(-(int)date.DayOfWeek);
 
-		private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> GameStats, string timeString)
+		private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> casinoStats, string timeString)
 		{
-			IEnumerable<BendStats_Casinos_Summary> x = new List<BendStats_Casinos_Summary>();
+			IEnumerable<BendStats_Casinos_Summary> matches = new List<BendStats_Casinos_Summary>();
 			switch (timeString)
 			{
 				case "Week":
 					// Matches on the interval start, reduced to its week start. If several rows
 					// match, the first one wins.
-					x = GameStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date);
+					matches = casinoStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date);
 					break;
 				case "Month":
-					x = GameStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date);
+					matches = casinoStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date);
 					break;
 			}
 
-			if (!x.Any())
+			if (!matches.Any())
 			{
 				// Intervals with no row get a default-constructed summary, so every calendar entry
 				// still yields one chart value.
 				return new BendStats_Casinos_Summary();
 			}
 
-			return x.First();
+			return matches.First();
 		}
 
-		private List<String> GetLabelsList(string gameInterval, IEnumerable<DateTime> labelsCalendar)
+		private List<String> GetLabelsList(string timeInterval, IEnumerable<DateTime> labelsCalendar)
 		{
 			List<string> labelsList = new List<String>();
 
-			switch (gameInterval)
+			switch (timeInterval)
 			{
 				case "Week":
 					// Labels read "week/year", using the calendar year of the week's Sunday.
@@ -232,24 +232,24 @@ namespace BRIVATIA.Bend.Admin.Pages
 			return (currentMonthProgress);
 		}
 
-		private void GetGameStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
+		private void GetCasinoStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
 		{
-			IEnumerable<DateTime> GameStatisticsCalendarList;
-			List<String> GameLabelsList;
-			List<decimal> GameDataList = new List<decimal>();
+			IEnumerable<DateTime> calendarList;
+			List<String> labelsList;
+			List<decimal> dataList = new List<decimal>();
 
 			if (timeInterval == "Week")
 			{
 				// A span of 63 days gives 1 + 63 / 7 = 10 week starts, oldest first, with the
 				// current week last.
-				GameStatisticsCalendarList = GetCalendarList(DateTime.Now.AddDays(-64 + 1).Date, DateTime.Now.Date, "Week");
+				calendarList = GetCalendarList(DateTime.Now.AddDays(-64 + 1).Date, DateTime.Now.Date, "Week");
 			}
 			else
-				GameStatisticsCalendarList = GetCalendarList(DateTime.Now.AddMonths(-24 + 1).Date, DateTime.Now.Date, "Month");
+				calendarList = GetCalendarList(DateTime.Now.AddMonths(-24 + 1).Date, DateTime.Now.Date, "Month");
 
-			GameLabelsList = GetLabelsList(timeInterval, GameStatisticsCalendarList);
+			labelsList = GetLabelsList(timeInterval, calendarList);
 
-			foreach (DateTime day in GameStatisticsCalendarList)
+			foreach (DateTime day in calendarList)
 			{
 				BendStats_Casinos_Summary chosenStatistics;
 
@@ -268,29 +268,29 @@ namespace BRIVATIA.Bend.Admin.Pages
 				{
 					case CasinoStatisticsType.Netto:
 						ChosenStatisticVisual = "Netto";
-						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
+						dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
 						// Only Netto is converted to the chosen currency, because it is an amount.
 						// The other statistics carry a fraction and are left as they are.
 						if (timeInterval == "Month") MonthStatisticsRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousMonthProgress.Netto, API.ServerCurrency, API.ChosenCurrency);
 						break;
 					case CasinoStatisticsType.Bet:
 						ChosenStatisticVisual = "Bet";
-						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
+						dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Bet;
 						break;
 					case CasinoStatisticsType.Players:
 						ChosenStatisticVisual = "Players";
-						GameDataList.Add(chosenStatistics.Players);
+						dataList.Add(chosenStatistics.Players);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Players;
 						break;
 					case CasinoStatisticsType.Sessions:
 						ChosenStatisticVisual = "Sessions";
-						GameDataList.Add(chosenStatistics.Sessions);
+						dataList.Add(chosenStatistics.Sessions);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Sessions;
 						break;
 					case CasinoStatisticsType.Spins:
 						ChosenStatisticVisual = "Spins";
-						GameDataList.Add(chosenStatistics.Spins);
+						dataList.Add(chosenStatistics.Spins);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Spins;
 						break;
 				}
@@ -298,13 +298,13 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			if (timeInterval == "Week")
 			{
-				CasinoStatisticsLabelsWeek = GameLabelsList;
-				CasinoStatisticsDataWeek = GameDataList;
+				CasinoStatisticsLabelsWeek = labelsList;
+				CasinoStatisticsDataWeek = dataList;
 			}
 			else
 			{
-				CasinoStatisticsLabelsMonth = GameLabelsList;
-				CasinoStatisticsDataMonth = GameDataList;
+				CasinoStatisticsLabelsMonth = labelsList;
+				CasinoStatisticsDataMonth = dataList;
 			}
 		}
 
@@ -354,7 +354,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			BendStats_CasinoSummary_Week = await task1;
 
-			GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+			GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
 			await InitSummaryWeekChart();
 
 			InvokeAsync(StateHasChanged).SafeFireAndForget();
@@ -383,7 +383,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			// value from it into MonthStatisticsRatio.
 			PreviousMonthProgress = GetPreviousMonthProgressStatistics();
 
-			GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+			GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
 			await InitSummaryMonthChart();
 
 			InvokeAsync(StateHasChanged).SafeFireAndForget();
@@ -450,7 +450,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		//Load data depending on chosen data interval
 		private async Task RefreshDataMonth()
 		{
-			GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+			GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
 			Js.InitializeDoubleChartBar(JsonConvert.SerializeObject(CasinoStatisticsLabelsMonth.Skip(18).Take(6)),
 				JsonConvert.SerializeObject(CasinoStatisticsDataMonth.Skip(18).Take(6)),
 				JsonConvert.SerializeObject(CasinoStatisticsDataMonth.Skip(6).Take(6)),
@@ -468,7 +468,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			try
 			{
-				GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+				GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
 				Js.InitializeChartBar(JsonConvert.SerializeObject(CasinoStatisticsLabelsWeek), JsonConvert.SerializeObject(CasinoStatisticsDataWeek), "chart-casino-summary-week", FormatDateForDisplay("Week", GetCurrentCalendarValue("Week")), GetLastIntervalPrediction((int)CasinoStatisticsDataWeek.Last(), "Week"));
 				InvokeAsync(StateHasChanged).SafeFireAndForget();
 			}

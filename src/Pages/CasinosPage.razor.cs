@@ -88,7 +88,7 @@ public class CasinosPage : ComponentBase, IDisposable
         set
         {
             chosenStatisticMonth = value;
-            UpdateChangeGameStatisticsMonth();
+            UpdateChangeCasinoStatisticsMonth();
         }
     }
 
@@ -101,7 +101,7 @@ public class CasinosPage : ComponentBase, IDisposable
         set
         {
             chosenStatisticWeek = value;
-            UpdateChangeGameStatisticsWeek();
+            UpdateChangeCasinoStatisticsWeek();
         }
     }
     /// <summary>
@@ -114,13 +114,13 @@ public class CasinosPage : ComponentBase, IDisposable
         DateTo = DateTime.ParseExact(inter.Split(new char[] { '-' })[1].Trim(), "d.M.yyyy H:mm", CultureInfo.CreateSpecificCulture("en-US"));
         await RefreshDataTable().ConfigureAwait(false);
     }
-    public async Task UpdateChangeGameStatisticsMonth()
+    public async Task UpdateChangeCasinoStatisticsMonth()
     {
         //Chart Data
         await RefreshDataMonth().ConfigureAwait(false);
     }
 
-    public async Task UpdateChangeGameStatisticsWeek()
+    public async Task UpdateChangeCasinoStatisticsWeek()
     {
         //Chart Data
         await RefreshDataWeek().ConfigureAwait(false);
@@ -167,51 +167,51 @@ public class CasinosPage : ComponentBase, IDisposable
     /// Adds up all rows that fall into the given week or month. When there are none, it returns a
     /// summary with default values, so the chart shows a zero bar instead of a gap.
     /// </summary>
-    private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> GameStats, string timeString)
+    private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> casinoStats, string timeString)
     {
 
-        IEnumerable<BendStats_Casinos_Summary> gameDetails = new List<BendStats_Casinos_Summary>();
+        IEnumerable<BendStats_Casinos_Summary> casinoDetails = new List<BendStats_Casinos_Summary>();
         switch (timeString)
         {
             case "Week":
-                gameDetails = GameStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date).ToList()
-                               .GroupBy(gameStat => GetFirstDayOfWeek(gameStat.IntervalStartDate),
-                               (startDate, games) => new BendStats_Casinos_Summary
+                casinoDetails = casinoStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date).ToList()
+                               .GroupBy(casinoStat => GetFirstDayOfWeek(casinoStat.IntervalStartDate),
+                               (startDate, summaries) => new BendStats_Casinos_Summary
                                {
                                    IntervalStartDate = startDate,
-                                   Bet = games.Sum(x => x.Bet),
-                                   Netto = games.Sum(x => x.Netto),
-                                   Spins = games.Sum(x => x.Spins),
-                                   Players = games.Sum(x => x.Players),
-                                   Sessions = games.Sum(x => x.Sessions),
+                                   Bet = summaries.Sum(x => x.Bet),
+                                   Netto = summaries.Sum(x => x.Netto),
+                                   Spins = summaries.Sum(x => x.Spins),
+                                   Players = summaries.Sum(x => x.Players),
+                                   Sessions = summaries.Sum(x => x.Sessions),
                                }).ToList();
                 break;
             case "Month":
-                gameDetails = GameStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date).ToList()
-                               .GroupBy(gameStat => GetFirstDayOfMonth(gameStat.IntervalStartDate),
-                               (startDate, games) => new BendStats_Casinos_Summary
+                casinoDetails = casinoStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date).ToList()
+                               .GroupBy(casinoStat => GetFirstDayOfMonth(casinoStat.IntervalStartDate),
+                               (startDate, summaries) => new BendStats_Casinos_Summary
                                {
                                    IntervalStartDate = startDate,
-                                   Bet = games.Sum(x => x.Bet),
-                                   Netto = games.Sum(x => x.Netto),
-                                   Spins = games.Sum(x => x.Spins),
-                                   Players = games.Sum(x => x.Players),
-                                   Sessions = games.Sum(x => x.Sessions),
+                                   Bet = summaries.Sum(x => x.Bet),
+                                   Netto = summaries.Sum(x => x.Netto),
+                                   Spins = summaries.Sum(x => x.Spins),
+                                   Players = summaries.Sum(x => x.Players),
+                                   Sessions = summaries.Sum(x => x.Sessions),
                                }).ToList();
                 break;
 
         }
-        if (gameDetails.Any() == false)
+        if (casinoDetails.Any() == false)
         {
             BendStats_Casinos_Summary newCasinotatistics = new();
             return newCasinotatistics;
         }
-        return gameDetails.First();
+        return casinoDetails.First();
     }
-    private List<string> GetLabelsList(string gameInterval, IEnumerable<DateTime> labelsCalendar)
+    private List<string> GetLabelsList(string timeInterval, IEnumerable<DateTime> labelsCalendar)
     {
         List<string> Labels = new List<string>();
-        switch (gameInterval)
+        switch (timeInterval)
         {
             case "Week":
                 Labels = labelsCalendar.Select(p => myCal.GetWeekOfYear(p, myCWR, myFirstDOW).ToString() + "/" + p.ToString("yyyy", new CultureInfo("en-US"))).ToList();
@@ -374,11 +374,11 @@ public class CasinosPage : ComponentBase, IDisposable
     /// also sets the comparison ratio that is shown for the chosen statistic. Money values are
     /// converted to the chosen currency, while counts are used as they are.
     /// </summary>
-    private void GetGameStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
+    private void GetCasinoStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
     {
         IEnumerable<DateTime> labelsCalendar;
         List<string> labels;
-        List<decimal> gameStatisticsData;
+        List<decimal> statisticsData;
         if (timeInterval == "Week")
         {
             // 63 days back gives 63 / 7 + 1 = 10 week starts, ending with the current week.
@@ -392,24 +392,24 @@ public class CasinosPage : ComponentBase, IDisposable
         }
 
         labels = GetLabelsList(timeInterval, labelsCalendar);
-        gameStatisticsData = new List<decimal>();
+        statisticsData = new List<decimal>();
 
         foreach (DateTime day in labelsCalendar)
         {
-            BendStats_Casinos_Summary gameStatistics;
+            BendStats_Casinos_Summary casinoStatistics;
             if (timeInterval == "Week")
             {
-                gameStatistics = GetCasinoDetailOfDate(day, BendStats_CasinoSummary_Week, timeInterval);
+                casinoStatistics = GetCasinoDetailOfDate(day, BendStats_CasinoSummary_Week, timeInterval);
             }
             else
             {
-                gameStatistics = GetCasinoDetailOfDate(day, BendStats_CasinoSummary_Month, timeInterval);
+                casinoStatistics = GetCasinoDetailOfDate(day, BendStats_CasinoSummary_Month, timeInterval);
             }
             switch (chosenStatistic)
             {
                 case CasinoStatisticsType.Netto:
                     ChosenStatisticVisual = "Netto";
-                    gameStatisticsData.Add(CurrencyCalculator.RecalculateCurrencyCZK(gameStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
+                    statisticsData.Add(CurrencyCalculator.RecalculateCurrencyCZK(casinoStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
                     if (timeInterval == "Week")
                     {
                         WeekStatisticsRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousWeekProgress.Netto, API.ServerCurrency, API.ChosenCurrency);
@@ -421,7 +421,7 @@ public class CasinosPage : ComponentBase, IDisposable
                     break;
                 case CasinoStatisticsType.Bet:
                     ChosenStatisticVisual = "Bet";
-                    gameStatisticsData.Add(CurrencyCalculator.RecalculateCurrencyCZK(gameStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
+                    statisticsData.Add(CurrencyCalculator.RecalculateCurrencyCZK(casinoStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
                     if (timeInterval == "Week")
                     {
                         WeekStatisticsRatio = PreviousWeekProgress.Bet;
@@ -433,7 +433,7 @@ public class CasinosPage : ComponentBase, IDisposable
                     break;
                 case CasinoStatisticsType.Players:
                     ChosenStatisticVisual = "Players";
-                    gameStatisticsData.Add(gameStatistics.Players);
+                    statisticsData.Add(casinoStatistics.Players);
                     if (timeInterval == "Week")
                     {
                         WeekStatisticsRatio = PreviousWeekProgress.Players;
@@ -445,7 +445,7 @@ public class CasinosPage : ComponentBase, IDisposable
                     break;
                 case CasinoStatisticsType.Sessions:
                     ChosenStatisticVisual = "Sessions";
-                    gameStatisticsData.Add(gameStatistics.Sessions);
+                    statisticsData.Add(casinoStatistics.Sessions);
                     if (timeInterval == "Week")
                     {
                         WeekStatisticsRatio = PreviousWeekProgress.Sessions;
@@ -457,7 +457,7 @@ public class CasinosPage : ComponentBase, IDisposable
                     break;
                 case CasinoStatisticsType.Spins:
                     ChosenStatisticVisual = "Spins";
-                    gameStatisticsData.Add(gameStatistics.Spins);
+                    statisticsData.Add(casinoStatistics.Spins);
                     if (timeInterval == "Week")
                     {
                         WeekStatisticsRatio = PreviousWeekProgress.Spins;
@@ -473,12 +473,12 @@ public class CasinosPage : ComponentBase, IDisposable
         if (timeInterval == "Week")
         {
             CasinoStatisticsLabelsWeek = labels;
-            CasinoStatisticsDataWeek = gameStatisticsData;
+            CasinoStatisticsDataWeek = statisticsData;
         }
         else
         {
             CasinoStatisticsLabelsMonth = labels;
-            CasinoStatisticsDataMonth = gameStatisticsData;
+            CasinoStatisticsDataMonth = statisticsData;
         }
     }
 
@@ -552,10 +552,10 @@ public class CasinosPage : ComponentBase, IDisposable
         var task1 = API.GetCasinosSummaryWeek();
         await Task.WhenAll(new[] { task1 }).ConfigureAwait(false);
         BendStats_CasinoSummary_Week = await task1;
-        // Computed before the chart data, because GetGameStatisticsLabelsAndData reads
+        // Computed before the chart data, because GetCasinoStatisticsLabelsAndData reads
         // PreviousWeekProgress.
         PreviousWeekProgress = GetPreviousWeekProgressStatistics();
-        GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+        GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
         await InitSummaryWeekChart();
         // StateHasChanged is routed through InvokeAsync so that it runs on the renderer's
         // dispatcher after the awaits above.
@@ -577,10 +577,10 @@ public class CasinosPage : ComponentBase, IDisposable
         var task1 = API.GetCasinosSummaryMonth();
         await Task.WhenAll(new[] { task1 }).ConfigureAwait(false);
         BendStats_CasinoSummary_Month = await task1;
-        // Computed before the chart data, because GetGameStatisticsLabelsAndData reads
+        // Computed before the chart data, because GetCasinoStatisticsLabelsAndData reads
         // PreviousMonthProgress.
         PreviousMonthProgress = GetPreviousMonthProgressStatistics();
-        GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+        GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
         await InitSummaryMonthChart();
         InvokeAsync(StateHasChanged).SafeFireAndForget();
     }
@@ -620,7 +620,7 @@ public class CasinosPage : ComponentBase, IDisposable
     }
     private async Task RefreshDataWeek()
     {
-        GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+        GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
         this.Js.InitializeChartBar(
             JsonConvert.SerializeObject(CasinoStatisticsLabelsWeek),
             JsonConvert.SerializeObject(CasinoStatisticsDataWeek),
@@ -661,7 +661,7 @@ public class CasinosPage : ComponentBase, IDisposable
 
     private async Task RefreshDataMonth()
     {
-        GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+        GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
         this.Js.InitializeDoubleChartBar(
             JsonConvert.SerializeObject(CasinoStatisticsLabelsMonth.Skip(18).Take(6)),
             JsonConvert.SerializeObject(CasinoStatisticsDataMonth.Skip(18).Take(6)),

@@ -130,7 +130,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             get { return chosenStatisticWeek; } 
             set {
                 chosenStatisticWeek = value;
-                UpdateChangeGameStatisticsWeek();
+                UpdateChangeCasinoStatisticsWeek();
             }
         }
 
@@ -139,7 +139,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             NavigationManager.NavigateTo("/gameDetail/" + GameName);
         }
 
-        public async Task UpdateChangeGameStatisticsWeek()
+        public async Task UpdateChangeCasinoStatisticsWeek()
         {
             await RefreshDataWeek().ConfigureAwait(false);
         }
@@ -199,16 +199,16 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// as zero rather than skipped. The match uses exact DateTime equality, so the date passed
         /// in must be the midnight start of the interval.
         /// </summary>
-        private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> GameStats, string timeString)
+        private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> casinoStats, string timeString)
         {
             var dates = new List<BendStats_Casinos_Summary>();
             switch (timeString)
             {
                 case "Week":
-                    dates = GameStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date).ToList();
+                    dates = casinoStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date).ToList();
                     break;
                 case "Month":
-                    dates = GameStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date).ToList();
+                    dates = casinoStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date).ToList();
                     break;
             }
             if (!dates.Any())
@@ -217,11 +217,11 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
             return dates.First();
         }
-        private List<string> GetLabelsList(string gameInterval, IEnumerable<DateTime> labelsCalendar)
+        private List<string> GetLabelsList(string timeInterval, IEnumerable<DateTime> labelsCalendar)
         {
             var labelsList = new List<string>();
 
-            switch (gameInterval)
+            switch (timeInterval)
             {
                 case "Week":
                     labelsList = labelsCalendar.Select(p => myCal.GetWeekOfYear(p, myCWR, myFirstDOW) + "/" + p.ToString("yyyy", new CultureInfo("en-US"))).ToList();
@@ -266,7 +266,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// </summary>
         private BendStats_CasinoStatisticsRatio GetPreviousWeekProgressStatistics()
         {
-            var GameProgress = new BendStats_CasinoStatisticsRatio();
+            var previousWeekProgress = new BendStats_CasinoStatisticsRatio();
             
             var weekStats = BendStats_CasinoSummary_Week.OrderBy(x => x.IntervalStartDate).ToList();
             // The bound keeps the index i + 1 inside the list.
@@ -276,51 +276,51 @@ namespace BRIVATIA.Bend.Admin.Pages
                 {
                     if(weekStats[i].Sessions > 0)
                     {
-                        GameProgress.Netto = Math.Round(weekStats[i + 1].Netto - weekStats[i].Netto, 2);
+                        previousWeekProgress.Netto = Math.Round(weekStats[i + 1].Netto - weekStats[i].Netto, 2);
                     }
                     else
                     {
-                        GameProgress.Netto = weekStats[i + 1].Netto;
+                        previousWeekProgress.Netto = weekStats[i + 1].Netto;
                     }
 
                     if (weekStats[i].Sessions > 0)
                     {
-                        GameProgress.Sessions = Math.Round(((decimal)weekStats[i + 1].Sessions - (decimal)weekStats[i].Sessions) / ((decimal)weekStats[i].Sessions), 2);
+                        previousWeekProgress.Sessions = Math.Round(((decimal)weekStats[i + 1].Sessions - (decimal)weekStats[i].Sessions) / ((decimal)weekStats[i].Sessions), 2);
                     }
                     else if (weekStats[i + 1].Sessions > 0)
                     {
-                        GameProgress.Sessions = 1;
+                        previousWeekProgress.Sessions = 1;
                     }
 
                     if (weekStats[i].Players > 0)
                     {
-                        GameProgress.Players = Math.Round(((decimal)weekStats[i + 1].Players - (decimal)weekStats[i].Players) / ((decimal)weekStats[i].Players), 2);
+                        previousWeekProgress.Players = Math.Round(((decimal)weekStats[i + 1].Players - (decimal)weekStats[i].Players) / ((decimal)weekStats[i].Players), 2);
                     }
                     else if (weekStats[i + 1].Players > 0)
                     {
-                        GameProgress.Players = 1;
+                        previousWeekProgress.Players = 1;
                     }
 
                     if(weekStats[i].Bet > 0)
                     {
-                        GameProgress.Bet = Math.Round((weekStats[i + 1].Bet - weekStats[i].Bet) / weekStats[i].Bet, 2);
+                        previousWeekProgress.Bet = Math.Round((weekStats[i + 1].Bet - weekStats[i].Bet) / weekStats[i].Bet, 2);
                     } 
                     else if(weekStats[i + 1].Bet > 0)
                     {
-                        GameProgress.Bet = 1;
+                        previousWeekProgress.Bet = 1;
                     }
 
                     if (weekStats[i].Spins > 0)
                     {
-                        GameProgress.Spins = Math.Round(((decimal)weekStats[i + 1].Spins - (decimal)weekStats[i].Spins) / ((decimal)weekStats[i].Spins), 2);
+                        previousWeekProgress.Spins = Math.Round(((decimal)weekStats[i + 1].Spins - (decimal)weekStats[i].Spins) / ((decimal)weekStats[i].Spins), 2);
                     }
                     else if (weekStats[i + 1].Spins > 0)
                     {
-                        GameProgress.Spins = 1;
+                        previousWeekProgress.Spins = 1;
                     }
                 }
             }
-            return GameProgress;
+            return previousWeekProgress;
         }
 
         /// <summary>
@@ -330,7 +330,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         /// PreviousMonthProgress, so that value must be computed before this runs to show current
         /// figures.
         /// </summary>
-        private void GetGameStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
+        private void GetCasinoStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
         {
             var labelsCalendar = new List<DateTime>();
             if (timeInterval == "Week")
@@ -345,20 +345,20 @@ namespace BRIVATIA.Bend.Admin.Pages
             var dataList = new List<decimal>();
             foreach (var date in labelsCalendar)
             {
-                var gameDetail = new BendStats_Casinos_Summary();
+                var casinoDetail = new BendStats_Casinos_Summary();
                 if (timeInterval == "Week")
                 {
-                    gameDetail = GetCasinoDetailOfDate(date, BendStats_CasinoSummary_Week, timeInterval);
+                    casinoDetail = GetCasinoDetailOfDate(date, BendStats_CasinoSummary_Week, timeInterval);
                 }
                 else
                 {
-                    gameDetail = GetCasinoDetailOfDate(date, BendStats_CasinoSummary_Month, timeInterval);
+                    casinoDetail = GetCasinoDetailOfDate(date, BendStats_CasinoSummary_Month, timeInterval);
                 }
                 switch (chosenStatistic)
                 {
                     case CasinoStatisticsType.Netto:
                         ChosenStatisticVisual = "Netto";
-                        dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(gameDetail.Netto, API.ServerCurrency, API.ChosenCurrency));
+                        dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(casinoDetail.Netto, API.ServerCurrency, API.ChosenCurrency));
                         if (timeInterval == "Week") 
                         { 
                             // Netto progress is an amount of money, so it is converted into the
@@ -374,7 +374,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     case CasinoStatisticsType.Bet:
                         ChosenStatisticVisual = "Bet";
-                        dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(gameDetail.Bet, API.ServerCurrency, API.ChosenCurrency));
+                        dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(casinoDetail.Bet, API.ServerCurrency, API.ChosenCurrency));
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Bet;
@@ -389,7 +389,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                         ChosenStatisticVisual = "Players";
                         // Players, sessions and spins are counts, so they are charted without
                         // currency conversion.
-                        dataList.Add((decimal)gameDetail.Players);
+                        dataList.Add((decimal)casinoDetail.Players);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Players;
@@ -402,7 +402,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     case CasinoStatisticsType.Sessions:
                         ChosenStatisticVisual = "Sessions";
-                        dataList.Add((decimal)gameDetail.Sessions);
+                        dataList.Add((decimal)casinoDetail.Sessions);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Sessions;
@@ -415,7 +415,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     case CasinoStatisticsType.Spins:
                         ChosenStatisticVisual = "Spins";
-                        dataList.Add((decimal)gameDetail.Spins);
+                        dataList.Add((decimal)casinoDetail.Spins);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Spins;
@@ -545,7 +545,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         #region Private methods
         private async Task RefreshDataWeek()
         {
-            GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+            GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
             Js.InitializeChartBar(JsonConvert.SerializeObject(CasinoStatisticsLabelsWeek), JsonConvert.SerializeObject(CasinoStatisticsDataWeek), "chart-casinos-summary-week", FormatDateForDisplay("Week", GetCurrentCalendarValue("Week")), GetLastIntervalPrediction((int)CasinoStatisticsDataWeek.Last(), "Week"));
             PreviousWeekProgress = GetPreviousWeekProgressStatistics();
             InvokeAsync(StateHasChanged).SafeFireAndForget();
@@ -558,7 +558,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             GameDailyBet = await dailyBet;
             var (sortedLabelList, bet30, bet60) = GetGamesLabelsAndBets();
             PreviousWeekProgress = GetPreviousWeekProgressStatistics();
-            GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+            GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
             ThisMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetThisMonth, API.ServerCurrency, API.ChosenCurrency));
             LastMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetLastMonth, API.ServerCurrency, API.ChosenCurrency));
             Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(bet30.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(bet60.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
@@ -567,7 +567,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         /// <summary>
         /// The progress figures are computed before the labels and data, because
-        /// GetGameStatisticsLabelsAndData copies a ratio out of PreviousWeekProgress.
+        /// GetCasinoStatisticsLabelsAndData copies a ratio out of PreviousWeekProgress.
         /// </summary>
         private async Task GetCasinoSummaryWeek()
         {
@@ -576,7 +576,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             await Task.WhenAll(summaryWeek).ConfigureAwait(false);
             BendStats_CasinoSummary_Week = await summaryWeek;
             PreviousWeekProgress = GetPreviousWeekProgressStatistics();
-            GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+            GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
             await InitSummaryWeekChart();
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
