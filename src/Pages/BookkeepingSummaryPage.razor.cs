@@ -425,22 +425,22 @@ namespace BRIVATIA.Bend.Admin.Pages
 			if (dateInterval == "Week")
 			{
 				var minutesFromStart = ((DateTime.Now - GetStartOfDay(GetFirstDayOfWeek(DateTime.Now))).TotalMinutes);
-				int daysNumber = 7 * 24 * 60;
+				int intervalMinutes = 7 * 24 * 60;
 				// Returns the amount still expected for the rest of the week, not the week total.
 				// It scales the value so far by remaining minutes over elapsed minutes. Example:
 				// 100 after 2880 of 10080 minutes gives 7200 * 100 / 2880 = 250. Math.Min stops
 				// the remaining time going negative, and Math.Max(…, 1) avoids dividing by zero in
 				// the first minute.
-				int prediction = (int)((daysNumber - Math.Min(minutesFromStart, daysNumber)) * currentValue / Math.Max(minutesFromStart, 1));
+				int prediction = (int)((intervalMinutes - Math.Min(minutesFromStart, intervalMinutes)) * currentValue / Math.Max(minutesFromStart, 1));
 				return (prediction);
 			}
 			else if (dateInterval == "Month")
 			{
 				var minutesFromStart = ((DateTime.Now - GetStartOfDay(GetFirstDayOfMonth(DateTime.Now))).TotalMinutes);
-				int daysNumber = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 24 * 60;
+				int intervalMinutes = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 24 * 60;
 				// Same scaling as the week case, with the length of the current month in minutes.
 				// A 30-day month is 43200 minutes.
-				int prediction = (int)((daysNumber - Math.Min(minutesFromStart, daysNumber)) * currentValue / Math.Max(minutesFromStart, 1));
+				int prediction = (int)((intervalMinutes - Math.Min(minutesFromStart, intervalMinutes)) * currentValue / Math.Max(minutesFromStart, 1));
 				return (prediction);
 			}
 

@@ -134,9 +134,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        protected void NavigateToGame(string GameName)
+        protected void NavigateToGame(string gameName)
         {
-            NavigationManager.NavigateTo("/gameDetail/" + GameName);
+            NavigationManager.NavigateTo("/gameDetail/" + gameName);
         }
 
         public async Task UpdateChangeCasinoStatisticsWeek()
@@ -556,12 +556,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             var dailyBet = API.GetDailyBet();
             await Task.WhenAll(dailyBet).ConfigureAwait(false);
             GameDailyBet = await dailyBet;
-            var (sortedLabelList, bet30, bet60) = GetGamesLabelsAndBets();
+            var (sortedLabelList, betThisMonth, betLastMonth) = GetGamesLabelsAndBets();
             PreviousWeekProgress = GetPreviousWeekProgressStatistics();
             GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
             ThisMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetThisMonth, API.ServerCurrency, API.ChosenCurrency));
             LastMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetLastMonth, API.ServerCurrency, API.ChosenCurrency));
-            Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(bet30.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(bet60.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
+            Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(betThisMonth.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(betLastMonth.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
@@ -603,8 +603,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         public async Task InitDailyBetChart()
         {
-            var (sortedLabelList, bet30, bet60) = GetGamesLabelsAndBets();
-            Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(bet30.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(bet60.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
+            var (sortedLabelList, betThisMonth, betLastMonth) = GetGamesLabelsAndBets();
+            Js.InitializeHorizontalChartBar(JsonConvert.SerializeObject(sortedLabelList), JsonConvert.SerializeObject(betThisMonth.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), JsonConvert.SerializeObject(betLastMonth.Select(x => Math.Round(CurrencyCalculator.RecalculateCurrencyCZK(x, API.ServerCurrency, API.ChosenCurrency)))), "chart-daily-bet", DateTime.Now.ToString("MMMM", new CultureInfo("en-US")), DateTime.Now.AddMonths(-1).ToString("MMMM", new CultureInfo("en-US")));
             IsLoadingDailyBet = false;
         }
         private async Task RefreshDataBase()

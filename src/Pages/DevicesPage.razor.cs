@@ -53,7 +53,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		[Inject]
 		private UserAgentCache UserAgentCache { get; set; } = null!;
 		protected TimeSpan AgentParseETA => UserAgentCache.GetParseETA();
-		protected int AgentParsePercentage => UserAgentCache.GetToParseCount();
+		protected int AgentsToParseCount => UserAgentCache.GetToParseCount();
 		#endregion
 
 		#region Filter
@@ -84,7 +84,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		private JS Js { get; set; } = null!;
 		#endregion
 
-		#region Chioces
+		#region Choices
 		public Dictionary<Game, bool>? GamesValues { get; set; }
 		public DateTime DateFrom { get; set; }
 		public DateTime DateTo { get; set; }
@@ -351,7 +351,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		/// </summary>
 		private List<StatsSummary> GetGroupedSummary(List<AgentParsedSummary> parsedAgents, Func<StatsSummary, IComparable?> getProp, Func<AgentParsedSummary, IComparable?> getPropClient)
 		{
-			return parsedAgents.GroupBy(agent => getPropClient.Invoke(agent), (browser, agents) => new StatsSummary { Key = browser.ToString(), Spins = agents.Sum(x => x.Spins), Bet = agents.Sum(x => x.Bet), Win = agents.Sum(x => x.Win), Netto = agents.Sum(x => x.Netto), Sessions = agents.Sum(x => x.Sessions) })
+			return parsedAgents.GroupBy(agent => getPropClient.Invoke(agent), (key, agents) => new StatsSummary { Key = key.ToString(), Spins = agents.Sum(x => x.Spins), Bet = agents.Sum(x => x.Bet), Win = agents.Sum(x => x.Win), Netto = agents.Sum(x => x.Netto), Sessions = agents.Sum(x => x.Sessions) })
 				.OrderByDescending(x => getProp.Invoke(x)).ToList();
 		}
 		/// <summary>
@@ -359,7 +359,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		/// </summary>
 		private List<StatsSummary> GetGroupedSummaryNoOrder(List<AgentParsedSummary> parsedAgents, Func<AgentParsedSummary, IComparable?> getPropClient)
 		{
-			return parsedAgents.GroupBy(agent => getPropClient.Invoke(agent), (browser, agents) => new StatsSummary { Key = browser.ToString(), Spins = agents.Sum(x => x.Spins), Bet = agents.Sum(x => x.Bet), Win = agents.Sum(x => x.Win), Netto = agents.Sum(x => x.Netto), Sessions = agents.Sum(x => x.Sessions) })
+			return parsedAgents.GroupBy(agent => getPropClient.Invoke(agent), (key, agents) => new StatsSummary { Key = key.ToString(), Spins = agents.Sum(x => x.Spins), Bet = agents.Sum(x => x.Bet), Win = agents.Sum(x => x.Win), Netto = agents.Sum(x => x.Netto), Sessions = agents.Sum(x => x.Sessions) })
 				.ToList();
 		}
 		/// <summary>

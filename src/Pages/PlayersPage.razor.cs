@@ -520,9 +520,9 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         }
 
-        private DateTime GetFirstDayOfChosenInterval(DateTime date, PlayerTimeInterval timeinter)
+        private DateTime GetFirstDayOfChosenInterval(DateTime date, PlayerTimeInterval timeInterval)
         {
-            switch (timeinter)
+            switch (timeInterval)
             {
                 case PlayerTimeInterval.Week:
                     return GetFirstDayOfWeek(date);
@@ -633,24 +633,24 @@ namespace BRIVATIA.Bend.Admin.Pages
             if (dateInterval == PlayerTimeInterval.Date)
             {
                 //hour left in the day
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now);
-                // Full is the period length in minutes.
-                var Full = 60 * 24;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now);
+                // intervalMinutes is the period length in minutes.
+                var intervalMinutes = 60 * 24;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else if (dateInterval == PlayerTimeInterval.Week)
             {
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now));
-                var Full = 60 * 24 * 7;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now));
+                var intervalMinutes = 60 * 24 * 7;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else if (dateInterval == PlayerTimeInterval.Month)
             {
                 // The month length comes from the current month, so February and 31-day months
                 // project differently.
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now));
-                var Full = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 60 * 24;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now));
+                var intervalMinutes = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 60 * 24;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else
             {

@@ -48,7 +48,7 @@ public class Summary : BookkeepingSummaryPage
     /// Must match TableHeaders one-to-one and in order, with 11 entries each. Math.Max(1, Sessions)
     /// keeps a zero-session month from dividing by zero.
     /// </summary>
-    private static readonly Func<BendStats_Casino_Statistics, object>[] TableColumns =
+    private static readonly Func<BendStats_Casino_Statistics, object>[] TableSortKeys =
     {
         u => u.IntervalStartDate,
         u => u.Netto,
@@ -277,7 +277,7 @@ public class Summary : BookkeepingSummaryPage
         builder.AddAttribute(15, "Items", BendStats_CasinoTotal);
         builder.AddAttribute(16, "Title", "Game Summaries");
         builder.AddAttribute(17, "Id", "summaryGames");
-        builder.AddAttribute(18, "SortBy", TableColumns);
+        builder.AddAttribute(18, "SortBy", TableSortKeys);
         builder.AddAttribute(19, "RowTemplate", (RenderFragment<BendStats_Casino_Statistics>)RenderRow);
         builder.CloseComponent();
         builder.CloseElement();
