@@ -349,8 +349,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			// chosenCasino is set by RefreshDataBase, which runs first in OnInitializedAsync.
 			Task<List<BendStats_Casinos_Summary>> task1 = API.GetCasinoSummaryWeek(chosenCasino.idCasino);
 
-			Task<List<BendStats_Casinos_Summary>>[] taskList = new Task<List<BendStats_Casinos_Summary>>[] { task1 };
-			await Task.WhenAll(taskList).ConfigureAwait(false);             // wait for all tasks        
+			await Task.WhenAll(task1).ConfigureAwait(false);             // wait for all tasks        
 
 			BendStats_CasinoSummary_Week = await task1;
 
@@ -374,8 +373,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			Task<List<BendStats_Casinos_Summary>> task2 = API.GetCasinoSummaryMonth(chosenCasino.idCasino);
 
-			Task<List<BendStats_Casinos_Summary>>[] taskList2 = new Task<List<BendStats_Casinos_Summary>>[] { task2 };
-			await Task.WhenAll(taskList2).ConfigureAwait(false);
+			await Task.WhenAll(task2).ConfigureAwait(false);
 
 			BendStats_CasinoSummary_Month = await task2;
 

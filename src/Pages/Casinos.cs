@@ -256,8 +256,6 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 		private void RenderSummary(RenderTreeBuilder builder)
 		{
-			Action<string> setInterval = value => Selectedinterval = value;
-
 			builder.OpenElement(0, "div");
 			builder.AddAttribute(1, "class", "row");
 			builder.OpenElement(2, "div");
@@ -274,7 +272,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			builder.AddAttribute(10, "type", "hidden");
 			builder.AddAttribute(11, "id", "selectedInterval");
 			builder.AddAttribute(12, "value", BindConverter.FormatValue(Selectedinterval));
-			builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, setInterval, Selectedinterval));
+			builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => Selectedinterval = value, Selectedinterval));
 			builder.SetUpdatesAttributeName("value");
 			builder.CloseElement();
 			builder.AddMarkupContent(14, "<button type=\"button\" class=\"btn btn-default float-right\" id=\"daterange-btn-casinos\"><i class=\"far fa-calendar-alt\"></i>&nbsp;\n                        <span></span>\n                        <i class=\"fas fa-caret-down\"></i></button>");

@@ -203,8 +203,7 @@ public class CasinosPage : ComponentBase, IDisposable
         }
         if (casinoDetails.Any() == false)
         {
-            BendStats_Casinos_Summary newCasinotatistics = new();
-            return newCasinotatistics;
+            return new BendStats_Casinos_Summary();
         }
         return casinoDetails.First();
     }

@@ -419,8 +419,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			{
 				// The player id has to be resolved first because both queries below filter by
 				// PlayerSelect.
-				var selPlayer = await API.GetSelectedPlayerId(PlayerSelectString);
-				PlayerSelect = selPlayer;
+				PlayerSelect = await API.GetSelectedPlayerId(PlayerSelectString);
 
 				DeviceInfoChoice = await API.GetSessionSummaryDevice(DateFrom, DateTo, ChosenGames, CasinoNameSelect, SessionSelect, PlayerSelect).ConfigureAwait(false);
 				CalculateDataChoice();

@@ -604,8 +604,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             allTasks.Add(Task.Run(async () => BendStats_Statistics =  await API.GetPlayersStatisticsBendStats(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo,
                 chosenTimeIntervalStatistics.ToString()).ConfigureAwait(false)));
             await Task.WhenAll(allTasks).ConfigureAwait(false);
-            var UiRenderTask = InvokeAsync(StateHasChanged);
-            UiRenderTask.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
         private async Task RefreshPlayerDetail()
         {
@@ -685,8 +684,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                       chosenRetention != PlayerRetentionType.AvgBet && chosenRetention != PlayerRetentionType.Sessions));
                 }
             }
-            var UiRenderTask = InvokeAsync(StateHasChanged);
-            UiRenderTask.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
         #endregion
 
