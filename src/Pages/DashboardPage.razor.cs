@@ -285,7 +285,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (weekStats[i].Sessions > 0)
                     {
-                        previousWeekProgress.Sessions = Math.Round(((decimal)weekStats[i + 1].Sessions - (decimal)weekStats[i].Sessions) / ((decimal)weekStats[i].Sessions), 2);
+                        previousWeekProgress.Sessions = Math.Round(((decimal)weekStats[i + 1].Sessions - weekStats[i].Sessions) / weekStats[i].Sessions, 2);
                     }
                     else if (weekStats[i + 1].Sessions > 0)
                     {
@@ -294,7 +294,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (weekStats[i].Players > 0)
                     {
-                        previousWeekProgress.Players = Math.Round(((decimal)weekStats[i + 1].Players - (decimal)weekStats[i].Players) / ((decimal)weekStats[i].Players), 2);
+                        previousWeekProgress.Players = Math.Round(((decimal)weekStats[i + 1].Players - weekStats[i].Players) / weekStats[i].Players, 2);
                     }
                     else if (weekStats[i + 1].Players > 0)
                     {
@@ -312,7 +312,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (weekStats[i].Spins > 0)
                     {
-                        previousWeekProgress.Spins = Math.Round(((decimal)weekStats[i + 1].Spins - (decimal)weekStats[i].Spins) / ((decimal)weekStats[i].Spins), 2);
+                        previousWeekProgress.Spins = Math.Round(((decimal)weekStats[i + 1].Spins - weekStats[i].Spins) / weekStats[i].Spins, 2);
                     }
                     else if (weekStats[i + 1].Spins > 0)
                     {
@@ -389,7 +389,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                         ChosenStatisticVisual = "Players";
                         // Players, sessions and spins are counts, so they are charted without
                         // currency conversion.
-                        dataList.Add((decimal)casinoDetail.Players);
+                        dataList.Add(casinoDetail.Players);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Players;
@@ -402,7 +402,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     case CasinoStatisticsType.Sessions:
                         ChosenStatisticVisual = "Sessions";
-                        dataList.Add((decimal)casinoDetail.Sessions);
+                        dataList.Add(casinoDetail.Sessions);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Sessions;
@@ -415,7 +415,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     case CasinoStatisticsType.Spins:
                         ChosenStatisticVisual = "Spins";
-                        dataList.Add((decimal)casinoDetail.Spins);
+                        dataList.Add(casinoDetail.Spins);
                         if (timeInterval == "Week")
                         {
                             WeekStatisticsRatio = PreviousWeekProgress.Spins;

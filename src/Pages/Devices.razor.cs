@@ -239,7 +239,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             foreach (var casino in CasinosList)
             {
                 builder.OpenElement(28, "option");
-                builder.AddAttribute(29, "value", (object)casino.idCasino);
+                builder.AddAttribute(29, "value", casino.idCasino);
                 builder.AddContent(30, Belvarel.Blazor.Components.Extensions.FromCamelCase(casino.casinoName));
                 builder.CloseElement();
             }
@@ -384,7 +384,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             foreach (var sortOption in SortOptions)
             {
                 builder.OpenElement(16, "option");
-                builder.AddAttribute(17, "value", (object)sortOption);
+                builder.AddAttribute(17, "value", sortOption);
                 builder.AddContent(18, sortOption.ToString());
                 builder.CloseElement();
             }

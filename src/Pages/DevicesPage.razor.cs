@@ -253,9 +253,9 @@ namespace BRIVATIA.Bend.Admin.Pages
 		{
 			if (DeviceInfoChoice.StyleInfo != null)
 			{
-				this.ChoiceStyle[0] = (int)DeviceInfoChoice.StyleInfo.desktop.GetValueOrDefault();
-				this.ChoiceStyle[1] = (int)DeviceInfoChoice.StyleInfo.mobile_landscape.GetValueOrDefault();
-				this.ChoiceStyle[2] = (int)DeviceInfoChoice.StyleInfo.mobile_portrait.GetValueOrDefault();
+				this.ChoiceStyle[0] = DeviceInfoChoice.StyleInfo.desktop.GetValueOrDefault();
+				this.ChoiceStyle[1] = DeviceInfoChoice.StyleInfo.mobile_landscape.GetValueOrDefault();
+				this.ChoiceStyle[2] = DeviceInfoChoice.StyleInfo.mobile_portrait.GetValueOrDefault();
 
 				this.ChoiceBetStyle[0] = (int)DeviceInfoChoice.StyleInfo.desktop_bet.GetValueOrDefault();
 				this.ChoiceBetStyle[1] = (int)DeviceInfoChoice.StyleInfo.mobile_landscape_bet.GetValueOrDefault();
@@ -263,26 +263,26 @@ namespace BRIVATIA.Bend.Admin.Pages
 			}
 			if (DeviceInfoChoice.AutostartInfo != null)
 			{
-				this.ChoiceAutostart[0] = (int)DeviceInfoChoice.AutostartInfo.on.GetValueOrDefault();
-				this.ChoiceAutostart[1] = (int)DeviceInfoChoice.AutostartInfo.off.GetValueOrDefault();
+				this.ChoiceAutostart[0] = DeviceInfoChoice.AutostartInfo.on.GetValueOrDefault();
+				this.ChoiceAutostart[1] = DeviceInfoChoice.AutostartInfo.off.GetValueOrDefault();
 
 				this.ChoiceBetAutostart[0] = (int)DeviceInfoChoice.AutostartInfo.on_bet.GetValueOrDefault();
 				this.ChoiceBetAutostart[1] = (int)DeviceInfoChoice.AutostartInfo.off_bet.GetValueOrDefault();
 			}
 			if (DeviceInfoChoice.ModeInfo != null)
 			{
-				this.ChoiceMode[0] = (int)DeviceInfoChoice.ModeInfo.webgl.GetValueOrDefault();
-				this.ChoiceMode[1] = (int)DeviceInfoChoice.ModeInfo.canvas.GetValueOrDefault();
+				this.ChoiceMode[0] = DeviceInfoChoice.ModeInfo.webgl.GetValueOrDefault();
+				this.ChoiceMode[1] = DeviceInfoChoice.ModeInfo.canvas.GetValueOrDefault();
 
 				this.ChoiceBetMode[0] = (int)DeviceInfoChoice.ModeInfo.webgl_bet.GetValueOrDefault();
 				this.ChoiceBetMode[1] = (int)DeviceInfoChoice.ModeInfo.canvas_bet.GetValueOrDefault();
 			}
 			if (DeviceInfoChoice.QualityInfo != null)
 			{
-				this.ChoiceQuality[0] = (int)DeviceInfoChoice.QualityInfo.nhd.GetValueOrDefault();
-				this.ChoiceQuality[1] = (int)DeviceInfoChoice.QualityInfo.hd.GetValueOrDefault();
-				this.ChoiceQuality[2] = (int)DeviceInfoChoice.QualityInfo.fhd.GetValueOrDefault();
-				this.ChoiceQuality[3] = (int)DeviceInfoChoice.QualityInfo.uhd.GetValueOrDefault();
+				this.ChoiceQuality[0] = DeviceInfoChoice.QualityInfo.nhd.GetValueOrDefault();
+				this.ChoiceQuality[1] = DeviceInfoChoice.QualityInfo.hd.GetValueOrDefault();
+				this.ChoiceQuality[2] = DeviceInfoChoice.QualityInfo.fhd.GetValueOrDefault();
+				this.ChoiceQuality[3] = DeviceInfoChoice.QualityInfo.uhd.GetValueOrDefault();
 
 				this.ChoiceBetQuality[0] = (int)DeviceInfoChoice.QualityInfo.nhd_bet.GetValueOrDefault();
 				this.ChoiceBetQuality[1] = (int)DeviceInfoChoice.QualityInfo.hd_bet.GetValueOrDefault();
@@ -291,24 +291,24 @@ namespace BRIVATIA.Bend.Admin.Pages
 			}
 			if (DeviceInfoChoice.AccelerationInfo != null)
 			{
-				this.ChoiceAccelerate[0] = (int)DeviceInfoChoice.AccelerationInfo.on.GetValueOrDefault();
-				this.ChoiceAccelerate[1] = (int)DeviceInfoChoice.AccelerationInfo.off.GetValueOrDefault();
+				this.ChoiceAccelerate[0] = DeviceInfoChoice.AccelerationInfo.on.GetValueOrDefault();
+				this.ChoiceAccelerate[1] = DeviceInfoChoice.AccelerationInfo.off.GetValueOrDefault();
 
 				this.ChoiceBetAccelerate[0] = (int)DeviceInfoChoice.AccelerationInfo.on_bet.GetValueOrDefault();
 				this.ChoiceBetAccelerate[1] = (int)DeviceInfoChoice.AccelerationInfo.off_bet.GetValueOrDefault();
 			}
 			if (DeviceInfoChoice.SkipInfo != null)
 			{
-				this.ChoiceSkip[0] = (int)DeviceInfoChoice.SkipInfo.on.GetValueOrDefault();
-				this.ChoiceSkip[1] = (int)DeviceInfoChoice.SkipInfo.off.GetValueOrDefault();
+				this.ChoiceSkip[0] = DeviceInfoChoice.SkipInfo.on.GetValueOrDefault();
+				this.ChoiceSkip[1] = DeviceInfoChoice.SkipInfo.off.GetValueOrDefault();
 
 				this.ChoiceBetSkip[0] = (int)DeviceInfoChoice.SkipInfo.on_bet.GetValueOrDefault();
 				this.ChoiceBetSkip[1] = (int)DeviceInfoChoice.SkipInfo.off_bet.GetValueOrDefault();
 			}
 			if (DeviceInfoChoice.SoundInfo != null)
 			{
-				this.ChoiceSound[0] = (int)DeviceInfoChoice.SoundInfo.on.GetValueOrDefault();
-				this.ChoiceSound[1] = (int)DeviceInfoChoice.SoundInfo.off.GetValueOrDefault();
+				this.ChoiceSound[0] = DeviceInfoChoice.SoundInfo.on.GetValueOrDefault();
+				this.ChoiceSound[1] = DeviceInfoChoice.SoundInfo.off.GetValueOrDefault();
 
 				this.ChoiceBetSound[0] = (int)DeviceInfoChoice.SoundInfo.on_bet.GetValueOrDefault();
 				this.ChoiceBetSound[1] = (int)DeviceInfoChoice.SoundInfo.off_bet.GetValueOrDefault();

@@ -228,8 +228,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Sessions > 0)
                     {
-                        previousWeekProgress.Sessions = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Sessions - BendStats_Retention_Week[i].Sessions) /
-                            (decimal)BendStats_Retention_Week[i].Sessions, 2);
+                        previousWeekProgress.Sessions = Math.Round(100m * (BendStats_Retention_Week[i + 1].Sessions - BendStats_Retention_Week[i].Sessions) /
+                            BendStats_Retention_Week[i].Sessions, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Sessions > 0)
                     {
@@ -238,7 +238,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Bet > 0)
                     {
-                        previousWeekProgress.Bet = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Bet - BendStats_Retention_Week[i].Bet) /
+                        previousWeekProgress.Bet = Math.Round(100m * (BendStats_Retention_Week[i + 1].Bet - BendStats_Retention_Week[i].Bet) /
                             BendStats_Retention_Week[i].Bet, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Bet > 0)
@@ -248,7 +248,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].AvgBet > 0)
                     {
-                        previousWeekProgress.AvgBet = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].AvgBet - BendStats_Retention_Week[i].AvgBet) /
+                        previousWeekProgress.AvgBet = Math.Round(100m * (BendStats_Retention_Week[i + 1].AvgBet - BendStats_Retention_Week[i].AvgBet) /
                             BendStats_Retention_Week[i].AvgBet, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].AvgBet > 0)
@@ -258,8 +258,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Spins > 0)
                     {
-                        previousWeekProgress.Spins = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Spins - BendStats_Retention_Week[i].Spins) /
-                            (decimal)BendStats_Retention_Week[i].Spins, 2);
+                        previousWeekProgress.Spins = Math.Round(100m * (BendStats_Retention_Week[i + 1].Spins - BendStats_Retention_Week[i].Spins) /
+                            BendStats_Retention_Week[i].Spins, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Spins > 0)
                     {
