@@ -182,9 +182,8 @@ public class Summary : BookkeepingSummaryPage
 
         builder.OpenElement(2, "span");
         builder.AddAttribute(3, "class", "text-bold text-lg");
-        // The default enum value 0 is formatted like Netto, as currency. All other metrics show as
-        // whole numbers.
-        builder.AddContent(4, chosen == CasinoStatisticsType.Netto || chosen == 0
+        // Bet, like Netto, is formatted as currency. All other metrics show as whole numbers.
+        builder.AddContent(4, chosen == CasinoStatisticsType.Netto || chosen == CasinoStatisticsType.Bet
             ? total.ToString(CurrencyCalculator.GetCurrencyString(API.ChosenCurrency))
             : total.ToString("N0"));
         builder.CloseElement();
