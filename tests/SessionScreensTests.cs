@@ -19,7 +19,7 @@ public class SessionScreensTests : AppContext
     {
         await API.Login("superadmin", "Super123!", null);
         var cache = Services.GetRequiredService<UserAgentCache>();
-        var page = Render<Devices>();
+        var page = Render<Device>();
         // The first load finds the agents unparsed; the cache parses them in the background.
         page.WaitForAssertion(() => Assert.Contains("Other", page.Find("#desktop_devices").TextContent));
         for (var i = 0; i < 100 && cache.GetToParseCount() > 0; i++)
@@ -156,7 +156,7 @@ public class SessionScreensTests : AppContext
     {
         await API.Login("support", "Support123!", null);
 
-        Render<Devices>();
+        Render<Device>();
 
         var navigation = Services.GetRequiredService<NavigationManager>();
         await Task.Run(() => SpinWait.SpinUntil(() => navigation.Uri.EndsWith("/accessDenied"), 5000));

@@ -18,7 +18,7 @@ namespace BRIVATIA.Bend.Admin.Pages
     /// come from the DevicesPage base class.
     /// </summary>
     [Route("/devices")]
-    public class Devices : DevicesPage
+    public class Device : DevicesPage
     {
         /// <summary>
         /// Api
