@@ -77,7 +77,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			set
 			{
 				chosenStatisticMonth = value;
-				UpdateChangeGameStatisticsMonth();
+				UpdateChangeCasinoStatisticsMonth();
 			}
 		}
 
@@ -87,16 +87,16 @@ namespace BRIVATIA.Bend.Admin.Pages
 			set
 			{
 				chosenStatisticWeek = value;
-				UpdateChangeGameStatisticsWeek();
+				UpdateChangeCasinoStatisticsWeek();
 			}
 		}
 
-		public async Task UpdateChangeGameStatisticsMonth()
+		public async Task UpdateChangeCasinoStatisticsMonth()
 		{
 			await RefreshDataMonth().ConfigureAwait(false);
 		}
 
-		public async Task UpdateChangeGameStatisticsWeek()
+		public async Task UpdateChangeCasinoStatisticsWeek()
 		{
 			await RefreshDataWeek().ConfigureAwait(false);
 		}
@@ -134,36 +134,36 @@ namespace BRIVATIA.Bend.Admin.Pages
 		private static DateTime GetFirstDayOfWeek(DateTime date) =>
 			date.AddDays(-(int)date.DayOfWeek);
 
-		private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> GameStats, string timeString)
+		private BendStats_Casinos_Summary GetCasinoDetailOfDate(DateTime date, IEnumerable<BendStats_Casinos_Summary> casinoStats, string timeString)
 		{
-			IEnumerable<BendStats_Casinos_Summary> x = new List<BendStats_Casinos_Summary>();
+			IEnumerable<BendStats_Casinos_Summary> matches = new List<BendStats_Casinos_Summary>();
 			switch (timeString)
 			{
 				case "Week":
 					// Matches on the interval start, reduced to its week start. If several rows
 					// match, the first one wins.
-					x = GameStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date);
+					matches = casinoStats.Where(x => GetFirstDayOfWeek(x.IntervalStartDate) == date);
 					break;
 				case "Month":
-					x = GameStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date);
+					matches = casinoStats.Where(x => GetFirstDayOfMonth(x.IntervalStartDate) == date);
 					break;
 			}
 
-			if (!x.Any())
+			if (!matches.Any())
 			{
 				// Intervals with no row get a default-constructed summary, so every calendar entry
 				// still yields one chart value.
 				return new BendStats_Casinos_Summary();
 			}
 
-			return x.First();
+			return matches.First();
 		}
 
-		private List<String> GetLabelsList(string gameInterval, IEnumerable<DateTime> labelsCalendar)
+		private List<String> GetLabelsList(string timeInterval, IEnumerable<DateTime> labelsCalendar)
 		{
 			List<string> labelsList = new List<String>();
 
-			switch (gameInterval)
+			switch (timeInterval)
 			{
 				case "Week":
 					// Labels read "week/year", using the calendar year of the week's Sunday.
@@ -232,24 +232,24 @@ namespace BRIVATIA.Bend.Admin.Pages
 			return (currentMonthProgress);
 		}
 
-		private void GetGameStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
+		private void GetCasinoStatisticsLabelsAndData(string timeInterval, CasinoStatisticsType chosenStatistic)
 		{
-			IEnumerable<DateTime> GameStatisticsCalendarList;
-			List<String> GameLabelsList;
-			List<decimal> GameDataList = new List<decimal>();
+			IEnumerable<DateTime> calendarList;
+			List<String> labelsList;
+			List<decimal> dataList = new List<decimal>();
 
 			if (timeInterval == "Week")
 			{
 				// A span of 63 days gives 1 + 63 / 7 = 10 week starts, oldest first, with the
 				// current week last.
-				GameStatisticsCalendarList = GetCalendarList(DateTime.Now.AddDays(-64 + 1).Date, DateTime.Now.Date, "Week");
+				calendarList = GetCalendarList(DateTime.Now.AddDays(-64 + 1).Date, DateTime.Now.Date, "Week");
 			}
 			else
-				GameStatisticsCalendarList = GetCalendarList(DateTime.Now.AddMonths(-24 + 1).Date, DateTime.Now.Date, "Month");
+				calendarList = GetCalendarList(DateTime.Now.AddMonths(-24 + 1).Date, DateTime.Now.Date, "Month");
 
-			GameLabelsList = GetLabelsList(timeInterval, GameStatisticsCalendarList);
+			labelsList = GetLabelsList(timeInterval, calendarList);
 
-			foreach (DateTime day in GameStatisticsCalendarList)
+			foreach (DateTime day in calendarList)
 			{
 				BendStats_Casinos_Summary chosenStatistics;
 
@@ -268,29 +268,29 @@ namespace BRIVATIA.Bend.Admin.Pages
 				{
 					case CasinoStatisticsType.Netto:
 						ChosenStatisticVisual = "Netto";
-						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
+						dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Netto, API.ServerCurrency, API.ChosenCurrency));
 						// Only Netto is converted to the chosen currency, because it is an amount.
 						// The other statistics carry a fraction and are left as they are.
 						if (timeInterval == "Month") MonthStatisticsRatio = CurrencyCalculator.RecalculateCurrencyCZK(PreviousMonthProgress.Netto, API.ServerCurrency, API.ChosenCurrency);
 						break;
 					case CasinoStatisticsType.Bet:
 						ChosenStatisticVisual = "Bet";
-						GameDataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
+						dataList.Add(CurrencyCalculator.RecalculateCurrencyCZK(chosenStatistics.Bet, API.ServerCurrency, API.ChosenCurrency));
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Bet;
 						break;
 					case CasinoStatisticsType.Players:
 						ChosenStatisticVisual = "Players";
-						GameDataList.Add(chosenStatistics.Players);
+						dataList.Add(chosenStatistics.Players);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Players;
 						break;
 					case CasinoStatisticsType.Sessions:
 						ChosenStatisticVisual = "Sessions";
-						GameDataList.Add(chosenStatistics.Sessions);
+						dataList.Add(chosenStatistics.Sessions);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Sessions;
 						break;
 					case CasinoStatisticsType.Spins:
 						ChosenStatisticVisual = "Spins";
-						GameDataList.Add(chosenStatistics.Spins);
+						dataList.Add(chosenStatistics.Spins);
 						if (timeInterval == "Month") MonthStatisticsRatio = PreviousMonthProgress.Spins;
 						break;
 				}
@@ -298,13 +298,13 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			if (timeInterval == "Week")
 			{
-				CasinoStatisticsLabelsWeek = GameLabelsList;
-				CasinoStatisticsDataWeek = GameDataList;
+				CasinoStatisticsLabelsWeek = labelsList;
+				CasinoStatisticsDataWeek = dataList;
 			}
 			else
 			{
-				CasinoStatisticsLabelsMonth = GameLabelsList;
-				CasinoStatisticsDataMonth = GameDataList;
+				CasinoStatisticsLabelsMonth = labelsList;
+				CasinoStatisticsDataMonth = dataList;
 			}
 		}
 
@@ -349,12 +349,11 @@ namespace BRIVATIA.Bend.Admin.Pages
 			// chosenCasino is set by RefreshDataBase, which runs first in OnInitializedAsync.
 			Task<List<BendStats_Casinos_Summary>> task1 = API.GetCasinoSummaryWeek(chosenCasino.idCasino);
 
-			Task<List<BendStats_Casinos_Summary>>[] taskList = new Task<List<BendStats_Casinos_Summary>>[] { task1 };
-			await Task.WhenAll(taskList).ConfigureAwait(false);             // wait for all tasks        
+			await Task.WhenAll(task1).ConfigureAwait(false);             // wait for all tasks        
 
 			BendStats_CasinoSummary_Week = await task1;
 
-			GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+			GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
 			await InitSummaryWeekChart();
 
 			InvokeAsync(StateHasChanged).SafeFireAndForget();
@@ -374,8 +373,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			Task<List<BendStats_Casinos_Summary>> task2 = API.GetCasinoSummaryMonth(chosenCasino.idCasino);
 
-			Task<List<BendStats_Casinos_Summary>>[] taskList2 = new Task<List<BendStats_Casinos_Summary>>[] { task2 };
-			await Task.WhenAll(taskList2).ConfigureAwait(false);
+			await Task.WhenAll(task2).ConfigureAwait(false);
 
 			BendStats_CasinoSummary_Month = await task2;
 
@@ -383,7 +381,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			// value from it into MonthStatisticsRatio.
 			PreviousMonthProgress = GetPreviousMonthProgressStatistics();
 
-			GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+			GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
 			await InitSummaryMonthChart();
 
 			InvokeAsync(StateHasChanged).SafeFireAndForget();
@@ -425,22 +423,22 @@ namespace BRIVATIA.Bend.Admin.Pages
 			if (dateInterval == "Week")
 			{
 				var minutesFromStart = ((DateTime.Now - GetStartOfDay(GetFirstDayOfWeek(DateTime.Now))).TotalMinutes);
-				int daysNumber = 7 * 24 * 60;
+				int intervalMinutes = 7 * 24 * 60;
 				// Returns the amount still expected for the rest of the week, not the week total.
 				// It scales the value so far by remaining minutes over elapsed minutes. Example:
 				// 100 after 2880 of 10080 minutes gives 7200 * 100 / 2880 = 250. Math.Min stops
 				// the remaining time going negative, and Math.Max(…, 1) avoids dividing by zero in
 				// the first minute.
-				int prediction = (int)((daysNumber - Math.Min(minutesFromStart, daysNumber)) * currentValue / Math.Max(minutesFromStart, 1));
+				int prediction = (int)((intervalMinutes - Math.Min(minutesFromStart, intervalMinutes)) * currentValue / Math.Max(minutesFromStart, 1));
 				return (prediction);
 			}
 			else if (dateInterval == "Month")
 			{
 				var minutesFromStart = ((DateTime.Now - GetStartOfDay(GetFirstDayOfMonth(DateTime.Now))).TotalMinutes);
-				int daysNumber = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 24 * 60;
+				int intervalMinutes = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 24 * 60;
 				// Same scaling as the week case, with the length of the current month in minutes.
 				// A 30-day month is 43200 minutes.
-				int prediction = (int)((daysNumber - Math.Min(minutesFromStart, daysNumber)) * currentValue / Math.Max(minutesFromStart, 1));
+				int prediction = (int)((intervalMinutes - Math.Min(minutesFromStart, intervalMinutes)) * currentValue / Math.Max(minutesFromStart, 1));
 				return (prediction);
 			}
 
@@ -450,7 +448,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		//Load data depending on chosen data interval
 		private async Task RefreshDataMonth()
 		{
-			GetGameStatisticsLabelsAndData("Month", chosenStatisticMonth);
+			GetCasinoStatisticsLabelsAndData("Month", chosenStatisticMonth);
 			Js.InitializeDoubleChartBar(JsonConvert.SerializeObject(CasinoStatisticsLabelsMonth.Skip(18).Take(6)),
 				JsonConvert.SerializeObject(CasinoStatisticsDataMonth.Skip(18).Take(6)),
 				JsonConvert.SerializeObject(CasinoStatisticsDataMonth.Skip(6).Take(6)),
@@ -468,7 +466,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
 			try
 			{
-				GetGameStatisticsLabelsAndData("Week", chosenStatisticWeek);
+				GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
 				Js.InitializeChartBar(JsonConvert.SerializeObject(CasinoStatisticsLabelsWeek), JsonConvert.SerializeObject(CasinoStatisticsDataWeek), "chart-casino-summary-week", FormatDateForDisplay("Week", GetCurrentCalendarValue("Week")), GetLastIntervalPrediction((int)CasinoStatisticsDataWeek.Last(), "Week"));
 				InvokeAsync(StateHasChanged).SafeFireAndForget();
 			}

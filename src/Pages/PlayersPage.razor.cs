@@ -228,8 +228,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Sessions > 0)
                     {
-                        previousWeekProgress.Sessions = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Sessions - BendStats_Retention_Week[i].Sessions) /
-                            (decimal)BendStats_Retention_Week[i].Sessions, 2);
+                        previousWeekProgress.Sessions = Math.Round(100m * (BendStats_Retention_Week[i + 1].Sessions - BendStats_Retention_Week[i].Sessions) /
+                            BendStats_Retention_Week[i].Sessions, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Sessions > 0)
                     {
@@ -238,7 +238,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Bet > 0)
                     {
-                        previousWeekProgress.Bet = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Bet - BendStats_Retention_Week[i].Bet) /
+                        previousWeekProgress.Bet = Math.Round(100m * (BendStats_Retention_Week[i + 1].Bet - BendStats_Retention_Week[i].Bet) /
                             BendStats_Retention_Week[i].Bet, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Bet > 0)
@@ -248,7 +248,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].AvgBet > 0)
                     {
-                        previousWeekProgress.AvgBet = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].AvgBet - BendStats_Retention_Week[i].AvgBet) /
+                        previousWeekProgress.AvgBet = Math.Round(100m * (BendStats_Retention_Week[i + 1].AvgBet - BendStats_Retention_Week[i].AvgBet) /
                             BendStats_Retention_Week[i].AvgBet, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].AvgBet > 0)
@@ -258,8 +258,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
                     if (BendStats_Retention_Week[i].Spins > 0)
                     {
-                        previousWeekProgress.Spins = Math.Round(((decimal)100) * (BendStats_Retention_Week[i + 1].Spins - BendStats_Retention_Week[i].Spins) /
-                            (decimal)BendStats_Retention_Week[i].Spins, 2);
+                        previousWeekProgress.Spins = Math.Round(100m * (BendStats_Retention_Week[i + 1].Spins - BendStats_Retention_Week[i].Spins) /
+                            BendStats_Retention_Week[i].Spins, 2);
                     }
                     else if (BendStats_Retention_Week[i + 1].Spins > 0)
                     {
@@ -520,9 +520,9 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         }
 
-        private DateTime GetFirstDayOfChosenInterval(DateTime date, PlayerTimeInterval timeinter)
+        private DateTime GetFirstDayOfChosenInterval(DateTime date, PlayerTimeInterval timeInterval)
         {
-            switch (timeinter)
+            switch (timeInterval)
             {
                 case PlayerTimeInterval.Week:
                     return GetFirstDayOfWeek(date);
@@ -604,8 +604,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             allTasks.Add(Task.Run(async () => BendStats_Statistics =  await API.GetPlayersStatisticsBendStats(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo,
                 chosenTimeIntervalStatistics.ToString()).ConfigureAwait(false)));
             await Task.WhenAll(allTasks).ConfigureAwait(false);
-            var UiRenderTask = InvokeAsync(StateHasChanged);
-            UiRenderTask.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
         private async Task RefreshPlayerDetail()
         {
@@ -633,24 +632,24 @@ namespace BRIVATIA.Bend.Admin.Pages
             if (dateInterval == PlayerTimeInterval.Date)
             {
                 //hour left in the day
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now);
-                // Full is the period length in minutes.
-                var Full = 60 * 24;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now);
+                // intervalMinutes is the period length in minutes.
+                var intervalMinutes = 60 * 24;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else if (dateInterval == PlayerTimeInterval.Week)
             {
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now));
-                var Full = 60 * 24 * 7;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now));
+                var intervalMinutes = 60 * 24 * 7;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else if (dateInterval == PlayerTimeInterval.Month)
             {
                 // The month length comes from the current month, so February and 31-day months
                 // project differently.
-                var Last = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now));
-                var Full = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 60 * 24;
-                return (int)((Full - Math.Min(Last.TotalMinutes, Full)) * currentValue / Math.Max(Last.TotalMinutes, 1));
+                var elapsed = DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now));
+                var intervalMinutes = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 60 * 24;
+                return (int)((intervalMinutes - Math.Min(elapsed.TotalMinutes, intervalMinutes)) * currentValue / Math.Max(elapsed.TotalMinutes, 1));
             }
             else
             {
@@ -685,8 +684,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                       chosenRetention != PlayerRetentionType.AvgBet && chosenRetention != PlayerRetentionType.Sessions));
                 }
             }
-            var UiRenderTask = InvokeAsync(StateHasChanged);
-            UiRenderTask.SafeFireAndForget();
+            InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
         #endregion
 
