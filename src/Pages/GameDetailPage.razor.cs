@@ -257,10 +257,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
             return retList;
         }
-        private DateTime GetCurrentCalendarValue(GameTimeInterval playerInterval)
+        private DateTime GetCurrentCalendarValue(GameTimeInterval gameInterval)
         {
             var date = DateTime.Now;
-            switch (playerInterval)
+            switch (gameInterval)
             {
                 case GameTimeInterval.Date:
                     return date;
@@ -272,9 +272,9 @@ namespace BRIVATIA.Bend.Admin.Pages
                     return date;
             }
         }
-        private string FormatDateForDisplay(GameTimeInterval playerTimeInterval, DateTime chosenDate)
+        private string FormatDateForDisplay(GameTimeInterval gameInterval, DateTime chosenDate)
         {
-            switch (playerTimeInterval)
+            switch (gameInterval)
             {
                 case GameTimeInterval.Date:
                     return chosenDate.ToString("dd/MM/yy");
