@@ -159,7 +159,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         private BendStats_GameStatisticsRatio GetPreviousWeekProgressStatistics()
         {
-            BendStats_GameStatisticsRatio ENKRatio = new();
+            BendStats_GameStatisticsRatio ratio = new();
             // The loop stops two short of the end, so when i matches the week two back, i + 1
             // (last week) is always in range. The week list must be ordered by date, one entry per
             // week, for i + 1 to be the following week.
@@ -171,35 +171,35 @@ namespace BRIVATIA.Bend.Admin.Pages
                     // can be zero or negative. When the earlier week has no sessions, last week's
                     // Netto is taken whole.
                     if (BendStats_Game_Statistics_Week[i].Sessions > 0)
-                        ENKRatio.Netto = Math.Round(BendStats_Game_Statistics_Week[i + 1].Netto - BendStats_Game_Statistics_Week[i].Netto, 2);
+                        ratio.Netto = Math.Round(BendStats_Game_Statistics_Week[i + 1].Netto - BendStats_Game_Statistics_Week[i].Netto, 2);
                     else
-                        ENKRatio.Netto = BendStats_Game_Statistics_Week[i + 1].Netto;
+                        ratio.Netto = BendStats_Game_Statistics_Week[i + 1].Netto;
 
                     // The percentage change is relative to the earlier week. With a zero base it
                     // is set to 100 when the later week has activity, and otherwise left at the
                     // default.
                     if (BendStats_Game_Statistics_Week[i].Sessions > 0)
-                        ENKRatio.Sessions = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Sessions - BendStats_Game_Statistics_Week[i].Sessions) / (decimal)BendStats_Game_Statistics_Week[i].Sessions, 2);
+                        ratio.Sessions = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Sessions - BendStats_Game_Statistics_Week[i].Sessions) / (decimal)BendStats_Game_Statistics_Week[i].Sessions, 2);
                     else if (BendStats_Game_Statistics_Week[i + 1].Sessions > 0)
-                        ENKRatio.Sessions = 100;
+                        ratio.Sessions = 100;
 
                     if (BendStats_Game_Statistics_Week[i].Players > 0)
-                        ENKRatio.Players = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Players - BendStats_Game_Statistics_Week[i].Players) / (decimal)BendStats_Game_Statistics_Week[i].Players, 2);
+                        ratio.Players = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Players - BendStats_Game_Statistics_Week[i].Players) / (decimal)BendStats_Game_Statistics_Week[i].Players, 2);
                     else if (BendStats_Game_Statistics_Week[i + 1].Players > 0)
-                        ENKRatio.Players = 100;
+                        ratio.Players = 100;
 
                     if (BendStats_Game_Statistics_Week[i].Bet > 0)
-                        ENKRatio.Bet = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Bet - BendStats_Game_Statistics_Week[i].Bet) / BendStats_Game_Statistics_Week[i].Bet, 2);
+                        ratio.Bet = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Bet - BendStats_Game_Statistics_Week[i].Bet) / BendStats_Game_Statistics_Week[i].Bet, 2);
                     else if (BendStats_Game_Statistics_Week[i + 1].Bet > 0)
-                        ENKRatio.Bet = 100;
+                        ratio.Bet = 100;
 
                     if (BendStats_Game_Statistics_Week[i].Spins > 0)
-                        ENKRatio.Spins = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Spins - BendStats_Game_Statistics_Week[i].Spins) / (decimal)BendStats_Game_Statistics_Week[i].Spins, 2);
+                        ratio.Spins = Math.Round(100 * (BendStats_Game_Statistics_Week[i + 1].Spins - BendStats_Game_Statistics_Week[i].Spins) / (decimal)BendStats_Game_Statistics_Week[i].Spins, 2);
                     else if (BendStats_Game_Statistics_Week[i + 1].Spins > 0)
-                        ENKRatio.Spins = 100;
+                        ratio.Spins = 100;
                 }
             }
-            return ENKRatio;
+            return ratio;
         }
 
         private static DateTime GetFirstDayOfMonth(DateTime date)
@@ -315,32 +315,32 @@ namespace BRIVATIA.Bend.Admin.Pages
         private void GetGameStatisticsLabelsAndData()
         {
             var labelsCalendarList = GetCalendarList(DateFrom, DateTo, chosenTimeIntervalStatistics);
-            var retLabelsList = GetLabelsList(chosenTimeIntervalStatistics, labelsCalendarList);
-            var retList = new List<decimal>();
-            foreach (var c in labelsCalendarList)
+            var labels = GetLabelsList(chosenTimeIntervalStatistics, labelsCalendarList);
+            var data = new List<decimal>();
+            foreach (var date in labelsCalendarList)
             {
-                var Stat = GetGameDetailOfDate(c, this.BendStats_GameDetailStatistics);
+                var Stat = GetGameDetailOfDate(date, this.BendStats_GameDetailStatistics);
                 switch (chosenStatistic)
                 {
                     case GameStatisticsType.Netto:
                         ChosenStatisticVisual = "Netto";
-                        retList.Add(CurrencyCalculator.RecalculateCurrencyCZK(Stat.Netto, API.ServerCurrency, API.ChosenCurrency));
+                        data.Add(CurrencyCalculator.RecalculateCurrencyCZK(Stat.Netto, API.ServerCurrency, API.ChosenCurrency));
                         break;
                     case GameStatisticsType.Bet:
                         ChosenStatisticVisual = "Bet";
-                        retList.Add(CurrencyCalculator.RecalculateCurrencyCZK(Stat.Bet, API.ServerCurrency, API.ChosenCurrency));
+                        data.Add(CurrencyCalculator.RecalculateCurrencyCZK(Stat.Bet, API.ServerCurrency, API.ChosenCurrency));
                         break;
                     case GameStatisticsType.Players:
                         ChosenStatisticVisual = "Players";
-                        retList.Add(Stat.Players);
+                        data.Add(Stat.Players);
                         break;
                     case GameStatisticsType.Sessions:
                         ChosenStatisticVisual = "Sessions";
-                        retList.Add(Stat.Sessions);
+                        data.Add(Stat.Sessions);
                         break;
                     case GameStatisticsType.Spins:
                         ChosenStatisticVisual = "Spins";
-                        retList.Add(Stat.Spins);
+                        data.Add(Stat.Spins);
                         break;
                 }
 
@@ -348,9 +348,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             // FindIndex returns -1 when every value is zero, so Skip(-1) keeps the whole list.
             // Otherwise the leading zero buckets are trimmed. Labels and data are skipped by the
             // same index so they stay paired one to one.
-            var retInd = retList.FindIndex(a => a != 0);
-            GameStatisticsLabels = retLabelsList.Skip(retInd).ToList();
-            GameStatisticsData = retList.Skip(retInd).ToList();
+            var firstNonZeroIndex = data.FindIndex(a => a != 0);
+            GameStatisticsLabels = labels.Skip(firstNonZeroIndex).ToList();
+            GameStatisticsData = data.Skip(firstNonZeroIndex).ToList();
         }
 
         private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeinter)
@@ -493,29 +493,29 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
             if (dateInterval == GameTimeInterval.Date)
             {
-                var ActualMinute = (DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now)).TotalMinutes;
+                var elapsedMinutes = (DateTime.Now - GlobalFunctions.GetStartOfDay(DateTime.Now)).TotalMinutes;
                 var maximum = 24 * 60;
                 // Math.Min caps the elapsed minutes at the period length, so the remainder never
                 // goes negative. Math.Max(…, 1) avoids dividing by zero in the first minute.
-                return (int)((maximum - Math.Min(ActualMinute, maximum)) * currentValue / Math.Max(ActualMinute, 1));
+                return (int)((maximum - Math.Min(elapsedMinutes, maximum)) * currentValue / Math.Max(elapsedMinutes, 1));
             }
             else if (dateInterval == GameTimeInterval.Week)
             {
                 // Weeks start on Sunday here (GetFirstDayOfWeek uses DayOfWeek, where Sunday is
                 // 0), so the week's elapsed minutes are counted from Sunday 00:00.
-                var ActualMinute = (DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now))).TotalMinutes;
+                var elapsedMinutes = (DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfWeek(DateTime.Now))).TotalMinutes;
                 var maximum = 7 * 24 * 60;
 
-                return (int)((maximum - Math.Min(ActualMinute, maximum)) * currentValue / Math.Max(ActualMinute, 1));
+                return (int)((maximum - Math.Min(elapsedMinutes, maximum)) * currentValue / Math.Max(elapsedMinutes, 1));
             }
             else if (dateInterval == GameTimeInterval.Month)
             {
-                var ActualMinute = (DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now))).TotalMinutes;
+                var elapsedMinutes = (DateTime.Now - GlobalFunctions.GetStartOfDay(GetFirstDayOfMonth(DateTime.Now))).TotalMinutes;
                 // The month length comes from the current month, so the same elapsed time projects
                 // differently in February and in a 31-day month.
                 var maximum = DateTime.DaysInMonth(DateTime.Now.Year, DateTime.Now.Month) * 24 * 60;
 
-                return (int)((maximum - Math.Min(ActualMinute, maximum)) * currentValue / Math.Max(ActualMinute, 1));
+                return (int)((maximum - Math.Min(elapsedMinutes, maximum)) * currentValue / Math.Max(elapsedMinutes, 1));
             }
             else
                 return 0;
