@@ -452,8 +452,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                     // The request starts on the first day of the chosen interval, so the first
                     // week or month is complete and lines up with the calendar buckets.
                     this.BendStats_GameCompareStatistics = await API.GetGamesCompareStatistics(GetFirstDayOfChosenInterval(this.DateFrom, chosenTimeIntervalStatistics), this.DateTo, chosenTimeIntervalStatistics.ToString(), ChosenGames).ConfigureAwait(false);
-                    var debugCompare = GroupMultigamesCompare();
-                    this.BendStats_GameCompareStatistics.AddRange(debugCompare);
+                    this.BendStats_GameCompareStatistics.AddRange(GroupMultigamesCompare());
                     this.GetGameStatisticsLabelsAndData();
                     Js.InitializeGameCompareChart(JsonConvert.SerializeObject(this.GameStatisticsLabels),
                                              JsonConvert.SerializeObject(this.GameStatisticsData),
@@ -482,8 +481,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 if (ChosenGames.Count() > 0 || ChosenMultigames.Count() > 0)
                 {
                     this.BendStats_GameCompareStatistics = await API.GetGamesCompareStatistics(GetFirstDayOfChosenInterval(this.DateFrom, chosenTimeIntervalStatistics), this.DateTo, chosenTimeIntervalStatistics.ToString(), ChosenGames).ConfigureAwait(false);
-                    var debugCompare = GroupMultigamesCompare();
-                    this.BendStats_GameCompareStatistics.AddRange(debugCompare);
+                    this.BendStats_GameCompareStatistics.AddRange(GroupMultigamesCompare());
                     this.GetGameStatisticsLabelsAndData();
                     Js.InitializeGameCompareChart(JsonConvert.SerializeObject(this.GameStatisticsLabels),
                                              JsonConvert.SerializeObject(this.GameStatisticsData),

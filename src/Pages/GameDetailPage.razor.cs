@@ -419,16 +419,14 @@ namespace BRIVATIA.Bend.Admin.Pages
         private async Task RefreshDataBase()
         {
             using var loader = await Js.ShowLoader();
-            var gamesList = await API.GetPlayedGames().ConfigureAwait(false);
-            GamesList = gamesList;
+            GamesList = await API.GetPlayedGames().ConfigureAwait(false);
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
 
         private async Task GetGameDetailClusters()
         {
             IsLoadingClusters = true;
-            var GameClusters = await API.GetGameDetailClusters(DateFrom, DateTo, SelectedGame).ConfigureAwait(false);
-            BendStats_GameDetailClusters = GameClusters;
+            BendStats_GameDetailClusters = await API.GetGameDetailClusters(DateFrom, DateTo, SelectedGame).ConfigureAwait(false);
             IsLoadingClusters = false;
         }
 
@@ -437,9 +435,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             IsLoadingGraph = true;
             // The request starts at the aligned interval start, so the first bucket holds a full
             // week or month of data, not just a partial one.
-            var gamesBendStats_GameDetailStatistics = await API.GetGameDetailStatistics(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo, chosenTimeIntervalStatistics.ToString(), SelectedGame).ConfigureAwait(false);
-
-            this.BendStats_GameDetailStatistics = gamesBendStats_GameDetailStatistics;
+            this.BendStats_GameDetailStatistics = await API.GetGameDetailStatistics(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo, chosenTimeIntervalStatistics.ToString(), SelectedGame).ConfigureAwait(false);
 
             GetGameStatisticsLabelsAndData();
             await InitGameDetailChart().ConfigureAwait(false);
@@ -462,8 +458,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         private async Task GetGameDetailSummary()
         {
             IsLoadingTotal = true;
-            var GameStats = await API.GetGameDetailSummary(DateFrom, DateTo, SelectedGame).ConfigureAwait(false);
-            ChosenGameSummary = GameStats;
+            ChosenGameSummary = await API.GetGameDetailSummary(DateFrom, DateTo, SelectedGame).ConfigureAwait(false);
             IsLoadingTotal = false;
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
@@ -524,9 +519,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         private async Task RefreshDataStatistics()
         {
             IsLoadingGraph = true;
-            var gamesBendStats_GameDetailStatistics = await API.GetGameDetailStatistics(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo, chosenTimeIntervalStatistics.ToString(), SelectedGame).ConfigureAwait(false);
-
-            BendStats_GameDetailStatistics = gamesBendStats_GameDetailStatistics;
+            BendStats_GameDetailStatistics = await API.GetGameDetailStatistics(GetFirstDayOfChosenInterval(DateFrom, chosenTimeIntervalStatistics), DateTo, chosenTimeIntervalStatistics.ToString(), SelectedGame).ConfigureAwait(false);
 
             GetGameStatisticsLabelsAndData();
             // Same chart call as InitGameDetailChart. Keep the two in step when changing
