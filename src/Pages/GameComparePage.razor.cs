@@ -328,20 +328,20 @@ namespace BRIVATIA.Bend.Admin.Pages
             List<BendStats_GameDetail_Statistics> convertedData = new List<BendStats_GameDetail_Statistics>();
             if (MultigamesValues.Where(i => i.Value == true).Count() > 0)
             {
-                var convertedObjectsToLower = new List<BendStats_GameDetail_Statistics>();
+                var rowCopies = new List<BendStats_GameDetail_Statistics>();
                 foreach (var item in BendStats_GameCompareStatistics){
                     // The JSON round-trip builds new objects, so renaming GameName below does not
                     // change the rows already in BendStats_GameCompareStatistics.
-                    convertedObjectsToLower.Add(JsonConvert.DeserializeObject <BendStats_GameDetail_Statistics>(JsonConvert.SerializeObject(item)));
+                    rowCopies.Add(JsonConvert.DeserializeObject <BendStats_GameDetail_Statistics>(JsonConvert.SerializeObject(item)));
                 }
                 // Rename each row to its game's GroupName so the rows of one multigame can be
                 // summed. Rows whose game has no GroupName, or is not in GamesList, keep their own
                 // name.
-                convertedObjectsToLower.ForEach(x => x.GameName = GamesList.Where(y => y.Name == x.GameName)?.FirstOrDefault()?.GroupName ?? x.GameName);
+                rowCopies.ForEach(x => x.GameName = GamesList.Where(y => y.Name == x.GameName)?.FirstOrDefault()?.GroupName ?? x.GameName);
                 // Produces one summed row per name and interval start. These rows are appended
                 // after the API rows, and GetSingleGameDetailOfDate takes the first match, so for
                 // an ungrouped game the API row is found before its regrouped copy.
-                convertedData = convertedObjectsToLower
+                convertedData = rowCopies
                 .GroupBy(game => new { game.GameName, game.IntervalStartDate })
                 .Select(games => new BendStats_GameDetail_Statistics
                 {
