@@ -67,18 +67,18 @@ namespace BRIVATIA.Bend.Admin.Pages.GamePages
 
                                     // GamesList must not be null here, or the loop throws during
                                     // render. An empty list leaves only the "Choose game" option.
-                                    foreach (Game c in GamesList)
+                                    foreach (Game game in GamesList)
                                     {
                                         // Only the entry equal to SelectedGame gets the selected
                                         // attribute. If no name matches exactly (case-sensitive),
                                         // nothing is preselected.
-                                        if (c.Name != SelectedGame)
+                                        if (game.Name != SelectedGame)
                                         {
     builder.OpenElement(27, "option");
-    builder.AddAttribute(28, "value", c.Name);
+    builder.AddAttribute(28, "value", game.Name);
     // The option value keeps the raw name, which GameNameSelect receives. Only the visible label
     // is reformatted by FromCamelCase.
-    builder.AddContent(29, Belvarel.Blazor.Components.Extensions.FromCamelCase(c.Name));
+    builder.AddContent(29, Belvarel.Blazor.Components.Extensions.FromCamelCase(game.Name));
     builder.CloseElement();
                                             }
                                             else
