@@ -45,7 +45,7 @@ public class FreeRounds : FreeRoundsPage
         // The hidden input holds the selected interval as a string. A change event raised on it
         // writes the new value back into Selectedinterval.
         builder.AddAttribute(14, "value", BindConverter.FormatValue(Selectedinterval));
-        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, new Action<string>(value => Selectedinterval = value), Selectedinterval));
+        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, value => Selectedinterval = value, Selectedinterval));
         // This tells the renderer that the onchange binder updates "value", so it keeps the
         // attribute in step with the element.
         builder.SetUpdatesAttributeName("value");
