@@ -33,7 +33,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     private static readonly Calendar myCal = myCI.Calendar;
     private static CalendarWeekRule myCWR = CalendarWeekRule.FirstFourDayWeek;
     private static DayOfWeek myFirstDOW = myCI.DateTimeFormat.FirstDayOfWeek;
-    public List<BendStats_GameDetail_Summary> BendStats_GameCompareSummary { get; private set; } = default!;
+    public List<BendStats_GameDetail_Summary> BendStats_FreeRoundsSummary { get; private set; } = default!;
 
     public List<BendStats_Casino_Statistics> BendStats_CasinoTotal { get; private set; } = default!;
 
@@ -199,7 +199,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
         using (await Js.ShowLoader())
         {
             // Rows with no bet are dropped from the summary.
-            BendStats_GameCompareSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
+            BendStats_FreeRoundsSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
             // Draws the summary at once instead of waiting for the slower calls below.
             InvokeAsync(StateHasChanged).SafeFireAndForget();
 
@@ -231,7 +231,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     {
         using (await Js.ShowLoader())
         {
-            BendStats_GameCompareSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
+            BendStats_FreeRoundsSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
     }

@@ -67,7 +67,7 @@ public class FreeRounds : FreeRoundsPage
 
         builder.OpenComponent<RichTableGames<BendStats_GameDetail_Summary>>(28);
         builder.AddAttribute(29, "Headers", new string[] { "Game", "Spins", "Bet", "Win", "RTP", "Sessions", "AvgBet" });
-        builder.AddAttribute(30, "Items", BendStats_GameCompareSummary);
+        builder.AddAttribute(30, "Items", BendStats_FreeRoundsSummary);
         builder.AddAttribute(31, "Title", "Game Summaries");
         builder.AddAttribute(32, "Id", "summaryGames");
         builder.AddAttribute(33, "SortBy", new Func<BendStats_GameDetail_Summary, object>[]
