@@ -82,9 +82,9 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     /// Expects "d.M.yyyy - d.M.yyyy", e.g. "1.3.2024 - 31.3.2024". Text without a '-' throws on the
     /// second index.
     /// </summary>
-    public async Task IntervalChanged(string inter)
+    public async Task IntervalChanged(string interval)
     {
-        var intervalSplitted = inter.Split('-');
+        var intervalSplitted = interval.Split('-');
         DateFrom = DateTime.ParseExact(intervalSplitted[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
         DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(intervalSplitted[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
         await RefreshData().ConfigureAwait(false);

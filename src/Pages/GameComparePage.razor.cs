@@ -111,12 +111,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        public async Task IntervalChanged(string inter)
+        public async Task IntervalChanged(string interval)
         {
             // Expects the picker's text as "d.M.yyyy - d.M.yyyy". The dates are split on '-', so
             // they must use dots as separators.
-            DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
+            DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
             await RefreshData()
                 .ConfigureAwait(false);
         }
@@ -194,9 +194,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             return returnValue.First();
         }
 
-        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeinter)
+        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeInterval)
         {
-            switch (timeinter)
+            switch (timeInterval)
             {
                 case GameTimeInterval.Week:
                     return GetFirstDayOfWeek(date);

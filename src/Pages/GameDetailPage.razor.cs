@@ -97,12 +97,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        public async Task IntervalChanged(string inter)
+        public async Task IntervalChanged(string interval)
         {
             // The range string is expected as "d.M.yyyy - d.M.yyyy" in Czech format. A missing '-'
             // makes index [1] throw, and a different format makes ParseExact throw.
-            DateFrom = DateTime.ParseExact(inter.Split(new[] { '-' })[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(inter.Split(new[] { '-' })[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
+            DateFrom = DateTime.ParseExact(interval.Split(new[] { '-' })[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(interval.Split(new[] { '-' })[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
 
             await RefreshData().ConfigureAwait(false);
         }
@@ -353,9 +353,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             GameStatisticsData = data.Skip(firstNonZeroIndex).ToList();
         }
 
-        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeinter)
+        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeInterval)
         {
-            switch (timeinter)
+            switch (timeInterval)
             {
                 case GameTimeInterval.Date:
                     return date;
