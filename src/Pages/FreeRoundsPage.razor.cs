@@ -33,7 +33,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     private static readonly Calendar myCal = myCI.Calendar;
     private static CalendarWeekRule myCWR = CalendarWeekRule.FirstFourDayWeek;
     private static DayOfWeek myFirstDOW = myCI.DateTimeFormat.FirstDayOfWeek;
-    public List<BendStats_GameDetail_Summary> BendStats_GameCompareSummary { get; private set; } = default!;
+    public List<BendStats_GameDetail_Summary> BendStats_FreeRoundsSummary { get; private set; } = default!;
 
     public List<BendStats_Casino_Statistics> BendStats_CasinoTotal { get; private set; } = default!;
 
@@ -82,9 +82,9 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     /// Expects "d.M.yyyy - d.M.yyyy", e.g. "1.3.2024 - 31.3.2024". Text without a '-' throws on the
     /// second index.
     /// </summary>
-    public async Task IntervalChanged(string inter)
+    public async Task IntervalChanged(string interval)
     {
-        var intervalSplitted = inter.Split('-');
+        var intervalSplitted = interval.Split('-');
         DateFrom = DateTime.ParseExact(intervalSplitted[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
         DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(intervalSplitted[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
         await RefreshData().ConfigureAwait(false);
@@ -199,7 +199,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
         using (await Js.ShowLoader())
         {
             // Rows with no bet are dropped from the summary.
-            BendStats_GameCompareSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
+            BendStats_FreeRoundsSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
             // Draws the summary at once instead of waiting for the slower calls below.
             InvokeAsync(StateHasChanged).SafeFireAndForget();
 
@@ -231,7 +231,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
     {
         using (await Js.ShowLoader())
         {
-            BendStats_GameCompareSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
+            BendStats_FreeRoundsSummary = (await API!.GetGameDetailSummariesFreeRounds(DateFrom, DateTo).ConfigureAwait(false)).Where(x => x.Bet > 0).ToList();
             InvokeAsync(StateHasChanged).SafeFireAndForget();
         }
     }

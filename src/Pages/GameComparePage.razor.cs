@@ -111,12 +111,12 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        public async Task IntervalChanged(string inter)
+        public async Task IntervalChanged(string interval)
         {
             // Expects the picker's text as "d.M.yyyy - d.M.yyyy". The dates are split on '-', so
             // they must use dots as separators.
-            DateFrom = DateTime.ParseExact(inter.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
-            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(inter.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
+            DateFrom = DateTime.ParseExact(interval.Split('-')[0].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ"));
+            DateTo = GlobalFunctions.GetEndOfDay(DateTime.ParseExact(interval.Split('-')[1].Trim(), "d.M.yyyy", CultureInfo.CreateSpecificCulture("cs-CZ")));
             await RefreshData()
                 .ConfigureAwait(false);
         }
@@ -194,9 +194,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             return returnValue.First();
         }
 
-        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeinter)
+        private DateTime GetFirstDayOfChosenInterval(DateTime date, GameTimeInterval timeInterval)
         {
-            switch (timeinter)
+            switch (timeInterval)
             {
                 case GameTimeInterval.Week:
                     return GetFirstDayOfWeek(date);
@@ -328,20 +328,20 @@ namespace BRIVATIA.Bend.Admin.Pages
             List<BendStats_GameDetail_Statistics> convertedData = new List<BendStats_GameDetail_Statistics>();
             if (MultigamesValues.Where(i => i.Value == true).Count() > 0)
             {
-                var convertedObjectsToLower = new List<BendStats_GameDetail_Statistics>();
+                var rowCopies = new List<BendStats_GameDetail_Statistics>();
                 foreach (var item in BendStats_GameCompareStatistics){
                     // The JSON round-trip builds new objects, so renaming GameName below does not
                     // change the rows already in BendStats_GameCompareStatistics.
-                    convertedObjectsToLower.Add(JsonConvert.DeserializeObject <BendStats_GameDetail_Statistics>(JsonConvert.SerializeObject(item)));
+                    rowCopies.Add(JsonConvert.DeserializeObject <BendStats_GameDetail_Statistics>(JsonConvert.SerializeObject(item)));
                 }
                 // Rename each row to its game's GroupName so the rows of one multigame can be
                 // summed. Rows whose game has no GroupName, or is not in GamesList, keep their own
                 // name.
-                convertedObjectsToLower.ForEach(x => x.GameName = GamesList.Where(y => y.Name == x.GameName)?.FirstOrDefault()?.GroupName ?? x.GameName);
+                rowCopies.ForEach(x => x.GameName = GamesList.Where(y => y.Name == x.GameName)?.FirstOrDefault()?.GroupName ?? x.GameName);
                 // Produces one summed row per name and interval start. These rows are appended
                 // after the API rows, and GetSingleGameDetailOfDate takes the first match, so for
                 // an ungrouped game the API row is found before its regrouped copy.
-                convertedData = convertedObjectsToLower
+                convertedData = rowCopies
                 .GroupBy(game => new { game.GameName, game.IntervalStartDate })
                 .Select(games => new BendStats_GameDetail_Statistics
                 {
@@ -452,8 +452,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                     // The request starts on the first day of the chosen interval, so the first
                     // week or month is complete and lines up with the calendar buckets.
                     this.BendStats_GameCompareStatistics = await API.GetGamesCompareStatistics(GetFirstDayOfChosenInterval(this.DateFrom, chosenTimeIntervalStatistics), this.DateTo, chosenTimeIntervalStatistics.ToString(), ChosenGames).ConfigureAwait(false);
-                    var debugCompare = GroupMultigamesCompare();
-                    this.BendStats_GameCompareStatistics.AddRange(debugCompare);
+                    this.BendStats_GameCompareStatistics.AddRange(GroupMultigamesCompare());
                     this.GetGameStatisticsLabelsAndData();
                     Js.InitializeGameCompareChart(JsonConvert.SerializeObject(this.GameStatisticsLabels),
                                              JsonConvert.SerializeObject(this.GameStatisticsData),
@@ -482,8 +481,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                 if (ChosenGames.Count() > 0 || ChosenMultigames.Count() > 0)
                 {
                     this.BendStats_GameCompareStatistics = await API.GetGamesCompareStatistics(GetFirstDayOfChosenInterval(this.DateFrom, chosenTimeIntervalStatistics), this.DateTo, chosenTimeIntervalStatistics.ToString(), ChosenGames).ConfigureAwait(false);
-                    var debugCompare = GroupMultigamesCompare();
-                    this.BendStats_GameCompareStatistics.AddRange(debugCompare);
+                    this.BendStats_GameCompareStatistics.AddRange(GroupMultigamesCompare());
                     this.GetGameStatisticsLabelsAndData();
                     Js.InitializeGameCompareChart(JsonConvert.SerializeObject(this.GameStatisticsLabels),
                                              JsonConvert.SerializeObject(this.GameStatisticsData),

@@ -45,7 +45,7 @@ public class FreeRounds : FreeRoundsPage
         // The hidden input holds the selected interval as a string. A change event raised on it
         // writes the new value back into Selectedinterval.
         builder.AddAttribute(14, "value", BindConverter.FormatValue(Selectedinterval));
-        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, new Action<string>(value => Selectedinterval = value), Selectedinterval));
+        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, value => Selectedinterval = value, Selectedinterval));
         // This tells the renderer that the onchange binder updates "value", so it keeps the
         // attribute in step with the element.
         builder.SetUpdatesAttributeName("value");
@@ -67,7 +67,7 @@ public class FreeRounds : FreeRoundsPage
 
         builder.OpenComponent<RichTableGames<BendStats_GameDetail_Summary>>(28);
         builder.AddAttribute(29, "Headers", new string[] { "Game", "Spins", "Bet", "Win", "RTP", "Sessions", "AvgBet" });
-        builder.AddAttribute(30, "Items", BendStats_GameCompareSummary);
+        builder.AddAttribute(30, "Items", BendStats_FreeRoundsSummary);
         builder.AddAttribute(31, "Title", "Game Summaries");
         builder.AddAttribute(32, "Id", "summaryGames");
         builder.AddAttribute(33, "SortBy", new Func<BendStats_GameDetail_Summary, object>[]
