@@ -266,13 +266,13 @@ namespace BRIVATIA.Bend.Admin.Pages
 			builder.OpenElement(6, "div");
 			builder.AddAttribute(7, "class", "card-header");
 			builder.AddMarkupContent(8, "<h3 class=\"card-title\">Summary</h3>");
-			// A hidden input gets no user input, so Selectedinterval only changes when script
+			// A hidden input gets no user input, so SelectedInterval only changes when script
 			// raises a change event on this element.
 			builder.OpenElement(9, "input");
 			builder.AddAttribute(10, "type", "hidden");
 			builder.AddAttribute(11, "id", "selectedInterval");
-			builder.AddAttribute(12, "value", BindConverter.FormatValue(Selectedinterval));
-			builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => Selectedinterval = value, Selectedinterval));
+			builder.AddAttribute(12, "value", BindConverter.FormatValue(SelectedInterval));
+			builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => SelectedInterval = value, SelectedInterval));
 			builder.SetUpdatesAttributeName("value");
 			builder.CloseElement();
 			builder.AddMarkupContent(14, "<button type=\"button\" class=\"btn btn-default float-right\" id=\"daterange-btn-casinos\"><i class=\"far fa-calendar-alt\"></i>&nbsp;\n                        <span></span>\n                        <i class=\"fas fa-caret-down\"></i></button>");

@@ -65,7 +65,7 @@ public class CasinosPage : ComponentBase, IDisposable
     public BendStats_CasinoGrowth InfoBox_CasinoRocket { get; set; } = default!;
     public BendStats_CasinoGrowth InfoBox_CasinoFlop { get; set; } = default!;
     private string _selectedInterval = default!;
-    public string Selectedinterval
+    public string SelectedInterval
     {
         get
         {

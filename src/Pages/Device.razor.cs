@@ -208,12 +208,12 @@ namespace BRIVATIA.Bend.Admin.Pages
                 + "<button type=\"button\" class=\"btn btn-default float-right\" id=\"daterange-btn-sessions\"><i class=\"far fa-calendar-alt\"></i>&nbsp;\n"
                 + "<span></span>\n<i class=\"fas fa-caret-down\"></i></button></div>");
             // Hidden input that carries the picked time interval; the date range button fills it
-            // from outside Blazor, and onchange copies it into Selectedinterval.
+            // from outside Blazor, and onchange copies it into SelectedInterval.
             builder.OpenElement(9, "input");
             builder.AddAttribute(10, "type", "hidden");
             builder.AddAttribute(11, "id", "selectedInterval");
-            builder.AddAttribute(12, "value", BindConverter.FormatValue(Selectedinterval));
-            builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => Selectedinterval = value, Selectedinterval));
+            builder.AddAttribute(12, "value", BindConverter.FormatValue(SelectedInterval));
+            builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => SelectedInterval = value, SelectedInterval));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
 

@@ -98,7 +98,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		/// Setting this parses the range straight away, so an unparsable value throws from the
 		/// setter.
 		/// </summary>
-		public string Selectedinterval
+		public string SelectedInterval
 		{
 			get { return _selectedInterval; }
 			set

@@ -56,7 +56,7 @@ public partial class FreeRoundsPage : ComponentBase, IDisposable
 
     private string _selectedInterval { get; set; } = default!;
 
-    public string Selectedinterval
+    public string SelectedInterval
     {
         get
         {

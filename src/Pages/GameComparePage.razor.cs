@@ -80,7 +80,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         public BendStats_Game_Growth InfoBox_GameRocket { get; set; }
         public BendStats_Game_Growth InfoBox_GameFlop { get; set; }
         //End Infobox
-        public string Selectedinterval
+        public string SelectedInterval
         {
             get => _selectedInterval;
             set

@@ -85,7 +85,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         }
         private string _selectedInterval;
 
-        public string Selectedinterval
+        public string SelectedInterval
         {
             get { return _selectedInterval; }
             set

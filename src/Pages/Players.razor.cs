@@ -38,13 +38,13 @@ namespace BRIVATIA.Bend.Admin.Pages
             builder.OpenElement(11, "div");
             builder.AddAttribute(12, "class", "d-flex flex-column float-right");
             // A hidden input gets no user interaction and fires no change event of its own.
-            // Selectedinterval only updates when something else sets the value and dispatches
+            // SelectedInterval only updates when something else sets the value and dispatches
             // "change" on #selectedInterval.
             builder.OpenElement(13, "input");
             builder.AddAttribute(14, "type", "hidden");
             builder.AddAttribute(15, "id", "selectedInterval");
-            builder.AddAttribute(16, "value", BindConverter.FormatValue(Selectedinterval));
-            builder.AddAttribute(17, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => Selectedinterval = value, Selectedinterval));
+            builder.AddAttribute(16, "value", BindConverter.FormatValue(SelectedInterval));
+            builder.AddAttribute(17, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => SelectedInterval = value, SelectedInterval));
             // This tells the renderer that the browser may change "value" itself, so the bound
             // value stays in sync with the DOM after user edits.
             builder.SetUpdatesAttributeName("value");

@@ -90,7 +90,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         #region public properties
 
         private string _selectedInterval = ""; 
-        public string Selectedinterval
+        public string SelectedInterval
         {
             get
             {

@@ -57,7 +57,7 @@ public partial class SessionsClosedPage : ComponentBase, IDisposable
     /// Setting the interval updates DateFrom and DateTo at once. The list is not reloaded until
     /// RefreshData runs.
     /// </summary>
-    public string Selectedinterval
+    public string SelectedInterval
     {
         get => _selectedInterval;
         set

@@ -353,7 +353,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             NavigateToRound(ChosenSessionId, roundNumber + 1); // + 1 because we write 1-based rounds in modal but 0-based in code
         }
 
-        public string Selectedinterval
+        public string SelectedInterval
         {
             get
             {

@@ -43,9 +43,9 @@ public class FreeRounds : FreeRoundsPage
         builder.AddAttribute(12, "type", "hidden");
         builder.AddAttribute(13, "id", "selectedInterval");
         // The hidden input holds the selected interval as a string. A change event raised on it
-        // writes the new value back into Selectedinterval.
-        builder.AddAttribute(14, "value", BindConverter.FormatValue(Selectedinterval));
-        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, value => Selectedinterval = value, Selectedinterval));
+        // writes the new value back into SelectedInterval.
+        builder.AddAttribute(14, "value", BindConverter.FormatValue(SelectedInterval));
+        builder.AddAttribute(15, "onchange", EventCallback.Factory.CreateBinder(this, value => SelectedInterval = value, SelectedInterval));
         // This tells the renderer that the onchange binder updates "value", so it keeps the
         // attribute in step with the element.
         builder.SetUpdatesAttributeName("value");

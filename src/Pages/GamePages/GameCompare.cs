@@ -158,14 +158,14 @@ public class GameCompare : GameComparePage
         builder.AddAttribute(7, "class", "card-header");
         builder.AddMarkupContent(8, "<div class=\"card-title\">Compare Games</div>\n<div class=\"d-flex flex-column float-right\"></div>\n");
         // The hidden input is the hook for the date-range picker; its script is expected to set
-        // the value and raise change, which updates Selectedinterval.
+        // the value and raise change, which updates SelectedInterval.
         builder.OpenElement(9, "input");
         builder.AddAttribute(10, "type", "hidden");
         builder.AddAttribute(11, "id", "selectedInterval");
-        builder.AddAttribute(12, "value", BindConverter.FormatValue(Selectedinterval));
-        // Selectedinterval only changes through this binder, so an element without this id never
+        builder.AddAttribute(12, "value", BindConverter.FormatValue(SelectedInterval));
+        // SelectedInterval only changes through this binder, so an element without this id never
         // updates the interval.
-        builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, value => { Selectedinterval = value; }, Selectedinterval));
+        builder.AddAttribute(13, "onchange", EventCallback.Factory.CreateBinder(this, value => { SelectedInterval = value; }, SelectedInterval));
         builder.SetUpdatesAttributeName("value");
         builder.CloseElement();
         builder.AddMarkupContent(14, "\n");

@@ -42,10 +42,10 @@ namespace BRIVATIA.Bend.Admin.Pages.GamePages
     builder.OpenElement(10, "input");
     builder.AddAttribute(11, "type", "hidden");
     builder.AddAttribute(12, "id", "selectedIntervalNoTime");
-    // This hidden input has no visible control of its own. Selectedinterval only changes when a
+    // This hidden input has no visible control of its own. SelectedInterval only changes when a
     // change event fires on this input, so code that writes the value must also raise that event.
-    builder.AddAttribute(13, "value", Microsoft.AspNetCore.Components.BindConverter.FormatValue(Selectedinterval));
-    builder.AddAttribute(14, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder(this, value => Selectedinterval = value, Selectedinterval));
+    builder.AddAttribute(13, "value", Microsoft.AspNetCore.Components.BindConverter.FormatValue(SelectedInterval));
+    builder.AddAttribute(14, "onchange", Microsoft.AspNetCore.Components.EventCallback.Factory.CreateBinder(this, value => SelectedInterval = value, SelectedInterval));
     // Tells the diff that the "value" attribute is updated by the element itself. This keeps user
     // or script edits from being overwritten until the bound property changes.
     builder.SetUpdatesAttributeName("value");

@@ -242,10 +242,10 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.OpenElement(76, "input");
             builder.AddAttribute(77, "type", "hidden");
             builder.AddAttribute(78, "id", "selectedInterval");
-            builder.AddAttribute(79, "value", BindConverter.FormatValue(Selectedinterval));
-            // Hidden input is the only binding for Selectedinterval. The value is kept as a string
+            builder.AddAttribute(79, "value", BindConverter.FormatValue(SelectedInterval));
+            // Hidden input is the only binding for SelectedInterval. The value is kept as a string
             // here.
-            builder.AddAttribute(80, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => Selectedinterval = value, Selectedinterval));
+            builder.AddAttribute(80, "onchange", EventCallback.Factory.CreateBinder(this, (string value) => SelectedInterval = value, SelectedInterval));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
 

@@ -138,11 +138,11 @@ namespace BRIVATIA.Bend.Admin.Pages.Sessions
             builder.OpenElement(56, "input");
             builder.AddAttribute(57, "type", "hidden");
             builder.AddAttribute(58, "id", "selectedInterval");
-            builder.AddAttribute(59, "value", BindConverter.FormatValue(Selectedinterval));
-            // Selectedinterval changes only when a change event fires on this hidden input.
+            builder.AddAttribute(59, "value", BindConverter.FormatValue(SelectedInterval));
+            // SelectedInterval changes only when a change event fires on this hidden input.
             // Assigning an input's value from script raises no event, so whatever sets it has to
             // dispatch change itself.
-            builder.AddAttribute(60, "onchange", EventCallback.Factory.CreateBinder(this, value => Selectedinterval = value, Selectedinterval));
+            builder.AddAttribute(60, "onchange", EventCallback.Factory.CreateBinder(this, value => SelectedInterval = value, SelectedInterval));
             builder.SetUpdatesAttributeName("value");
             builder.CloseElement();
             builder.AddMarkupContent(61, "\n\n\n                                ");
