@@ -11,7 +11,7 @@ namespace BRIVATIA.Bend.Admin.Shared
     /// Page frame with top navbar, sidebar, content area, modals and footer; the base class
     /// supplies ChosenCurrencySelect and version.
     /// </summary>
-    public class MainLayout : MainLayout2
+    public class MainLayout : MainLayoutBase
     {
         [Inject]
         private API API { get; set; }

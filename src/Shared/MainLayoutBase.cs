@@ -5,7 +5,7 @@ using Belvarel.Blazor.Components;
 
 namespace BRIVATIA.Bend.Admin.Shared;
 
-public class MainLayout2 : LayoutComponentBase, ISubmittable
+public class MainLayoutBase : LayoutComponentBase, ISubmittable
 {
     [Inject] protected API API { get; set; }
 
