@@ -70,7 +70,7 @@ namespace BRIVATIA.Bend.Admin.Pages
         async Task RefreshData()
         {
             // Disposing the loader hides it even if a request throws.
-            using (var l = await Js.ShowLoader())
+            using (var loader = await Js.ShowLoader())
             {
                 Games = await API.GetGames().ConfigureAwait(false);
                 BetSetDefinitions = await API.GetBetSetDefinitions().ConfigureAwait(false);

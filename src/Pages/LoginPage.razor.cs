@@ -80,9 +80,9 @@ namespace BRIVATIA.Bend.Admin.Pages
             await base.OnInitializedAsync();
         }
 
-        protected List<PrevSess> PreviousSessions { get; private set; } = new();
+        protected List<PreviousSession> PreviousSessions { get; private set; } = new();
 
-        protected class PrevSess
+        protected class PreviousSession
         {
             public string Endpoint { get; set; }
             public string Token { get; set; }
@@ -100,17 +100,17 @@ namespace BRIVATIA.Bend.Admin.Pages
             NavigationManager.LocationChanged += stop;
             while (!end)
             {
-                var sess = await API.GetPreviousSessions().ConfigureAwait(false);
-                Console.WriteLine($"API.GetPreviousSessions(): {string.Join(", ", sess.Select(x => x.Item1))}");
+                var sessions = await API.GetPreviousSessions().ConfigureAwait(false);
+                Console.WriteLine($"API.GetPreviousSessions(): {string.Join(", ", sessions.Select(x => x.Item1))}");
                 // A copy is edited and then swapped in, so a render never sees the list
                 // half-changed.
                 var newList = PreviousSessions.Select(x => x).ToList();
                 // Sessions no longer reported are dropped; matching is by token only.
-                newList.RemoveAll(x => !sess.Any(s => s.Item2 == x.Token));
+                newList.RemoveAll(x => !sessions.Any(s => s.Item2 == x.Token));
 
                 // Only new tokens are added with Valid unknown, so known sessions keep their last
                 // result until re-checked.
-                newList.AddRange(sess.Where(s => !newList.Any(x => x.Token == s.Item2)).Select(s => new PrevSess()
+                newList.AddRange(sessions.Where(s => !newList.Any(x => x.Token == s.Item2)).Select(s => new PreviousSession()
                 {
                     Endpoint = s.Item1,
                     Login = s.Item4,
@@ -160,19 +160,19 @@ namespace BRIVATIA.Bend.Admin.Pages
                 _ = CheckServerAvailability();
 
                 // Go directly on the profile tab.
-                var para = QueryHelpers.ParseQuery(NavigationManager.ToAbsoluteUri(NavigationManager.Uri).Query);
+                var query = QueryHelpers.ParseQuery(NavigationManager.ToAbsoluteUri(NavigationManager.Uri).Query);
                 // Only a "switch" query value that parses as true opens the profile tab; a missing
                 // or unparsable value leaves the default tab.
-                if (para.TryGetValue("switch", out var vals) && bool.TryParse(vals.First(), out var val) && val)
+                if (query.TryGetValue("switch", out var values) && bool.TryParse(values.First(), out var switchTab) && switchTab)
                     await Js.Click("#custom-tabs-two-profile-tab");
 
                 await base.OnAfterRenderAsync(firstRender);
             }
         }
 
-        protected async Task DoLogin(PrevSess sess)
+        protected async Task DoLogin(PreviousSession session)
         {
-            if (await API.Login(sess.Uri, sess.Token))
+            if (await API.Login(session.Uri, session.Token))
                 NavigationManager.NavigateTo("/dashboard", false, false);
             else
             {

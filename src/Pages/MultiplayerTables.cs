@@ -370,21 +370,21 @@ namespace BRIVATIA.Bend.Admin.Pages
             return retval;
         }
 
-        private static string? GetPlayerStatusIcon(PlayerInfo.PositionStatus? playerStatus, int playerLastActiveRound, int tableTableRoundNumber)
+        private static string? GetPlayerStatusIcon(PlayerInfo.PositionStatus? playerStatus, int playerLastActiveRound, int tableRoundNumber)
         {
             // An Idle player who already acted in the current round shows the same check as a
             // confirmed bet. An Idle player who has not acted yet shows the waiting bubble.
             return playerStatus switch
             {
                 null => null,
-                PlayerInfo.PositionStatus.Idle => playerLastActiveRound == tableTableRoundNumber ? "fas fa-check" : "far fa-comment-dots",
+                PlayerInfo.PositionStatus.Idle => playerLastActiveRound == tableRoundNumber ? "fas fa-check" : "far fa-comment-dots",
                 PlayerInfo.PositionStatus.BetConfirmed => "fas fa-check",
                 PlayerInfo.PositionStatus.LeaveRequested => "fas fa-sign-out-alt",
                 _ => "fas fa-question"
             };
         }
 
-        private static string? GetPlayerActivityIcon(int? playerLastActiveRound, int tableTableRoundNumber)
+        private static string? GetPlayerActivityIcon(int? playerLastActiveRound, int tableRoundNumber)
         {
             if (playerLastActiveRound is null)
             {
@@ -395,7 +395,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // round 10 with last active round 7 the gap is 3, which gives the half battery. A gap
             // of 0 or 1 still counts as fully active. A negative gap, or one of 5 or more, falls
             // to the empty battery.
-            return (tableTableRoundNumber - playerLastActiveRound) switch
+            return (tableRoundNumber - playerLastActiveRound) switch
             {
                 0 or 1 => "fas fa-battery-full",
                 2 => "fas fa-battery-three-quarters",

@@ -71,18 +71,18 @@ public class PlayersAdminPage : ComponentBase, IDisposable
 
     public void Dispose() => ModalService.OnClose -= ModalService_OnClose;
 
-    protected void GoToTransactions(Player plr)
+    protected void GoToTransactions(Player player)
     {
-        NavigationManager.NavigateTo($"/playersadmin/{plr.Id}/transactions/{plr.Login}");
+        NavigationManager.NavigateTo($"/playersadmin/{player.Id}/transactions/{player.Login}");
     }
 
-    protected async Task BlockPlayer(Player plr, bool block)
+    protected async Task BlockPlayer(Player player, bool block)
     {
-        if (await API.BlockPlayer(plr.Id, block))
+        if (await API.BlockPlayer(player.Id, block))
         {
             // The local row only changes after the server confirms the block, so the list never
             // shows a state the server refused.
-            plr.IsBlocked = block;
+            player.IsBlocked = block;
         }
     }
 }

@@ -45,10 +45,10 @@ namespace BRIVATIA.Bend.Admin.Pages
             TryOutMaxValue = 0;
             TryOutMinValue = 0;
 
-            var XGameDailyBet = API.GetDailyBet();
+            var gameDailyBetTask = API.GetDailyBet();
             // The page reads GameDailyBet only after this fetch has completed.
-            await Task.WhenAll(new Task[] { XGameDailyBet }).ConfigureAwait(false);
-            GameDailyBet = await XGameDailyBet;
+            await Task.WhenAll(new Task[] { gameDailyBetTask }).ConfigureAwait(false);
+            GameDailyBet = await gameDailyBetTask;
             // Each game's BetThisMonth is converted from the server currency to the chosen
             // currency before summing. An empty list gives 0.
             ThisMonthAverage = GameDailyBet.Sum(x => CurrencyCalculator.RecalculateCurrencyCZK(x.BetThisMonth, API.ServerCurrency, API.ChosenCurrency));

@@ -75,16 +75,16 @@ namespace BRIVATIA.Bend.Admin.Pages
             return;
         }
 
-        protected async Task ExportMonthlyStats(RoyalJackpotSummary royal)
+        protected async Task ExportMonthlyStats(RoyalJackpotSummary summary)
         {
-            int month = royal.Month;
-            int year = royal.Year;
+            int month = summary.Month;
+            int year = summary.Year;
 
             Console.WriteLine(month);
             Console.WriteLine(year);
 
             // Value is safe here because HistoryJackpots holds only cycles with WinTime set.
-            var filteredInJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == royal.Month && x.WinTime.Value.Year == royal.Year).ToList();
+            var filteredInJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == summary.Month && x.WinTime.Value.Year == summary.Year).ToList();
 
             // Fields are separated by ';' and rows by CR LF (a bare CR shows no line break in the dialog).
             string output = "WinTime;GameName;Bet;PlayerId;Value;\r\n";
@@ -101,7 +101,7 @@ namespace BRIVATIA.Bend.Admin.Pages
                             jackpot.CurrentValue.ToString() + "\r\n";
             }
 
-            await ModalService.ShowMessage(royal.DateStamp.ToString("MMMM-yyyy"), output).ConfigureAwait(false);
+            await ModalService.ShowMessage(summary.DateStamp.ToString("MMMM-yyyy"), output).ConfigureAwait(false);
 
 
         }
@@ -111,13 +111,13 @@ namespace BRIVATIA.Bend.Admin.Pages
             return HistoryJackpots
                 .GroupBy(
                     x => new { month = x.WinTime?.Month ?? 0, year = x.WinTime?.Year ?? 0 },
-                    (singleJackpot, jackpots) =>
+                    (key, jackpots) =>
                     new RoyalJackpotSummary
                     {
-                        Month = singleJackpot.month,
+                        Month = key.month,
                         Count = jackpots.Count(),
                         TotalValue = jackpots.Sum(x => x.CurrentValue),
-                        Year = singleJackpot.year
+                        Year = key.year
                     }
                 )
                 .OrderByDescending(x => x.Year)

@@ -24,18 +24,18 @@ public class AddPluginBase : ModalComponentBase, ISubmittable
     {
         // In overwrite mode the package always comes from the first available plugin, whatever the
         // picker holds.
-        string pkg = ModeOverwriteVersion ? AvailablePlugins.First().PackageName : Model.PackageName;
+        string packageName = ModeOverwriteVersion ? AvailablePlugins.First().PackageName : Model.PackageName;
         // The existing package is deleted before the new version is created. If creation fails,
         // the version that was installed is created again, so the package is not left deleted.
-        Plugin installed = ModeOverwriteVersion ? (await API.GetPlugins().ConfigureAwait(false))?.Plugins.FirstOrDefault(x => x.PackageName == pkg) : null;
+        Plugin installed = ModeOverwriteVersion ? (await API.GetPlugins().ConfigureAwait(false))?.Plugins.FirstOrDefault(x => x.PackageName == packageName) : null;
         if (ModeOverwriteVersion)
             await API.PluginDelete(new Plugin()
             {
-                PackageName = pkg,
+                PackageName = packageName,
             }).ConfigureAwait(false);
         bool created = await API.PluginCreate(new Plugin()
         {
-            PackageName = pkg,
+            PackageName = packageName,
             Version = Model.Version,
         }).ConfigureAwait(false);
         if (!created && installed != null)

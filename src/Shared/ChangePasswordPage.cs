@@ -68,12 +68,12 @@ public class ChangePasswordPage : ComponentBase
         // Digits sit in the same set as the symbols, so a single digit meets the "special
         // character or number" rule.
         char[] specialChars = "%!@#$%^&*()?/>.<,:;'\\|}]{[_~`+=-0123456789\"".ToCharArray();
-        bool containsNum=false;
+        bool containsSpecial=false;
         foreach (var c in specialChars)
         {
-            if (passwordNew.Contains(c)) containsNum = true;
+            if (passwordNew.Contains(c)) containsSpecial = true;
         }
-        if (!containsNum)
+        if (!containsSpecial)
         {
             message = $"Week Password - Password must contain at least 1 special character or number.";
             return false;

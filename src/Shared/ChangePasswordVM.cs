@@ -61,12 +61,12 @@ public class ChangePasswordVM : ModalComponentBase, ISubmittable
         }
         // Digits count as special characters here, so "Abcdefg1" passes.
         char[] specialChars = "%!@#$%^&*()?/>.<,:;'\\|}]{[_~`+=-0123456789\"".ToCharArray();
-        bool containsNum=false;
+        bool containsSpecial=false;
         foreach (var c in specialChars)
         {
-            if (passwordNew.Contains(c)) containsNum = true;
+            if (passwordNew.Contains(c)) containsSpecial = true;
         }
-        if (!containsNum)
+        if (!containsSpecial)
         {
             message = $"Week Password - Password must contain at least 1 special character or number.";
             return false;

@@ -30,10 +30,10 @@ public class EnableTwoFAVM : ModalComponentBase, ISubmittable
         // so it can be sent when 2FA is enabled.
         TotpKey =Convert.ToBase64String(RandomNumberGenerator.GetBytes(32));
         // Authenticator apps expect the secret in Base32 in the otpauth URI.
-        var chars = Base32.ToBase32String(Convert.FromBase64String(TotpKey), false);
-        string QRText = $"otpauth://totp/BETIS - {API.Options.BendAPIEndpoints[API.SelectedEndpoint].Item1}?secret={chars}&algorithm=SHA1&digits=6&period=30";
+        var secret = Base32.ToBase32String(Convert.FromBase64String(TotpKey), false);
+        string qrText = $"otpauth://totp/BETIS - {API.Options.BendAPIEndpoints[API.SelectedEndpoint].Item1}?secret={secret}&algorithm=SHA1&digits=6&period=30";
         QRCodeGenerator qrGenerator = new QRCodeGenerator();
-        QRCodeData qrCodeData = qrGenerator.CreateQrCode(QRText, QRCodeGenerator.ECCLevel.M);
+        QRCodeData qrCodeData = qrGenerator.CreateQrCode(qrText, QRCodeGenerator.ECCLevel.M);
         PngByteQRCode qrCode = new PngByteQRCode(qrCodeData);
         var byteArray = qrCode.GetGraphic(15, false);
         // The image is cached so that repeated renders don't make a new key, which would stop
