@@ -47,7 +47,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             }
         }
 
-        protected async Task BlockPlayer(AdminUser user, bool block)
+        protected async Task BlockUser(AdminUser user, bool block)
         {
             if (await API.BlockUser(user.Id, block))
             {
