@@ -7,13 +7,12 @@ namespace BRIVATIA.Bend.Admin.Shared;
 public class EnterTwoFAVM : ModalComponentBase, ISubmittable
 {
     public API API;
-    public ModalService TheModalService { get; set; }
+    public ModalService ModalService { get; set; }
     public string Token;
     protected string Message;
     protected string TotpVerification;
     private int InvalidCount;
     public ElementReference Box;
-    public ModalService ModService;
     public async Task<bool> SubmitAsync()
     {
         Message = "";
@@ -22,7 +21,7 @@ public class EnterTwoFAVM : ModalComponentBase, ISubmittable
         InvalidCount++;
         // The modal closes after the third wrong code. The count resets only when a new instance
         // is created.
-        if (InvalidCount == 3) TheModalService.Close();
+        if (InvalidCount == 3) ModalService.Close();
         Message = "Wrong 2FA code. Check the code and try again";
         return status;
     }
