@@ -340,13 +340,11 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         private static string GetTableColor(TableInfo table)
         {
-            var retval = "bg-light";
-
             // A table whose seats are all null counts as empty and stays neutral. This also covers
             // an empty Players list, because All returns true on an empty sequence.
             if (table.Players.All(x => x is null))
             {
-                return retval;
+                return "bg-light";
             }
 
             // A timer more than 25 seconds in the past turns the header red. For example, at
@@ -365,9 +363,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // A null NextTimer makes both comparisons false, so an occupied table with no timer
             // also lands here as bg-success.
-            retval = "bg-success";
-
-            return retval;
+            return "bg-success";
         }
 
         private static string? GetPlayerStatusIcon(PlayerInfo.PositionStatus? playerStatus, int playerLastActiveRound, int tableRoundNumber)

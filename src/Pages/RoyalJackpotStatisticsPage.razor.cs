@@ -77,11 +77,8 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         protected async Task ExportMonthlyStats(RoyalJackpotSummary summary)
         {
-            int month = summary.Month;
-            int year = summary.Year;
-
-            Console.WriteLine(month);
-            Console.WriteLine(year);
+            Console.WriteLine(summary.Month);
+            Console.WriteLine(summary.Year);
 
             // Value is safe here because HistoryJackpots holds only cycles with WinTime set.
             var filteredInJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == summary.Month && x.WinTime.Value.Year == summary.Year).ToList();

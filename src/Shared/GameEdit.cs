@@ -49,7 +49,7 @@ namespace BRIVATIA.Bend.Admin.Shared
             foreach (BetSetDefinition betSet in BetSets)
             {
                 builder.OpenElement(21, "option");
-                builder.AddAttribute(22, "value", (object)betSet.Id);
+                builder.AddAttribute(22, "value", betSet.Id);
                 builder.AddContent(23, betSet.Name);
                 builder.CloseElement();
             }

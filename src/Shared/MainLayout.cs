@@ -127,7 +127,7 @@ namespace BRIVATIA.Bend.Admin.Shared
             builder.CloseComponent();
             builder.AddMarkupContent(68, "\n        ");
             builder.OpenComponent<Modal>(69);
-            builder.AddAttribute(70, "Tag", (object)"ApiError");
+            builder.AddAttribute(70, "Tag", "ApiError");
             builder.AddAttribute(71, "SingleButton", true);
             builder.CloseComponent();
             builder.CloseElement();

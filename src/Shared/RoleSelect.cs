@@ -43,7 +43,7 @@ namespace BRIVATIA.Bend.Admin.Shared
                 if (role != ChosenRole)
                 {
                     builder.OpenElement(18, "option");
-                    builder.AddAttribute(19, "value", (object)role);
+                    builder.AddAttribute(19, "value", role);
                     builder.AddContent(20, role.ToString());
                     builder.CloseElement();
                 }
@@ -51,7 +51,7 @@ namespace BRIVATIA.Bend.Admin.Shared
                 {
                     builder.OpenElement(21, "option");
                     builder.AddAttribute(22, "selected", "selected");
-                    builder.AddAttribute(23, "value", (object)ChosenRole);
+                    builder.AddAttribute(23, "value", ChosenRole);
                     builder.AddContent(24, ChosenRole.ToString());
                     builder.CloseElement();
                 }

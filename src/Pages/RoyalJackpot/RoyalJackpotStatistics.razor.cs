@@ -13,7 +13,7 @@ namespace BRIVATIA.Bend.Admin.Pages.RoyalJackpot
     /// Page with three cards, Current, Summary and History, each wrapping one RichTable. The items
     /// and export come from RoyalJackpotStatisticsPage.
     /// </summary>
-    [Route($"/royalJackpotStatistics")]
+    [Route("/royalJackpotStatistics")]
     public class RoyalJackpotStatistics : RoyalJackpotStatisticsPage
     {
         /// <summary>
