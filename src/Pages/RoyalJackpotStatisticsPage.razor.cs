@@ -81,11 +81,11 @@ namespace BRIVATIA.Bend.Admin.Pages
             Console.WriteLine(summary.Year);
 
             // Value is safe here because HistoryJackpots holds only cycles with WinTime set.
-            var filteredInJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == summary.Month && x.WinTime.Value.Year == summary.Year).ToList();
+            var monthJackpots = HistoryJackpots.Where(x => x.WinTime.Value.Month == summary.Month && x.WinTime.Value.Year == summary.Year).ToList();
 
             // Fields are separated by ';' and rows by CR LF (a bare CR shows no line break in the dialog).
             string output = "WinTime;GameName;Bet;PlayerId;Value;\r\n";
-            foreach (var jackpot in filteredInJackpots)
+            foreach (var jackpot in monthJackpots)
             {
                 // One session request is made per win, awaited in turn. First throws if a session
                 // returns no rows.
