@@ -340,13 +340,11 @@ namespace BRIVATIA.Bend.Admin.Pages
 
         private static string GetTableColor(TableInfo table)
         {
-            var retval = "bg-light";
-
             // A table whose seats are all null counts as empty and stays neutral. This also covers
             // an empty Players list, because All returns true on an empty sequence.
             if (table.Players.All(x => x is null))
             {
-                return retval;
+                return "bg-light";
             }
 
             // A timer more than 25 seconds in the past turns the header red. For example, at
@@ -365,26 +363,24 @@ namespace BRIVATIA.Bend.Admin.Pages
 
             // A null NextTimer makes both comparisons false, so an occupied table with no timer
             // also lands here as bg-success.
-            retval = "bg-success";
-
-            return retval;
+            return "bg-success";
         }
 
-        private static string? GetPlayerStatusIcon(PlayerInfo.PositionStatus? playerStatus, int playerLastActiveRound, int tableTableRoundNumber)
+        private static string? GetPlayerStatusIcon(PlayerInfo.PositionStatus? playerStatus, int playerLastActiveRound, int tableRoundNumber)
         {
             // An Idle player who already acted in the current round shows the same check as a
             // confirmed bet. An Idle player who has not acted yet shows the waiting bubble.
             return playerStatus switch
             {
                 null => null,
-                PlayerInfo.PositionStatus.Idle => playerLastActiveRound == tableTableRoundNumber ? "fas fa-check" : "far fa-comment-dots",
+                PlayerInfo.PositionStatus.Idle => playerLastActiveRound == tableRoundNumber ? "fas fa-check" : "far fa-comment-dots",
                 PlayerInfo.PositionStatus.BetConfirmed => "fas fa-check",
                 PlayerInfo.PositionStatus.LeaveRequested => "fas fa-sign-out-alt",
                 _ => "fas fa-question"
             };
         }
 
-        private static string? GetPlayerActivityIcon(int? playerLastActiveRound, int tableTableRoundNumber)
+        private static string? GetPlayerActivityIcon(int? playerLastActiveRound, int tableRoundNumber)
         {
             if (playerLastActiveRound is null)
             {
@@ -395,7 +391,7 @@ namespace BRIVATIA.Bend.Admin.Pages
             // round 10 with last active round 7 the gap is 3, which gives the half battery. A gap
             // of 0 or 1 still counts as fully active. A negative gap, or one of 5 or more, falls
             // to the empty battery.
-            return (tableTableRoundNumber - playerLastActiveRound) switch
+            return (tableRoundNumber - playerLastActiveRound) switch
             {
                 0 or 1 => "fas fa-battery-full",
                 2 => "fas fa-battery-three-quarters",

@@ -11,7 +11,7 @@ namespace BRIVATIA.Bend.Admin.Shared
     /// Page frame with top navbar, sidebar, content area, modals and footer; the base class
     /// supplies ChosenCurrencySelect and version.
     /// </summary>
-    public class MainLayout : MainLayout2
+    public class MainLayout : MainLayoutBase
     {
         [Inject]
         private API API { get; set; }
@@ -127,7 +127,7 @@ namespace BRIVATIA.Bend.Admin.Shared
             builder.CloseComponent();
             builder.AddMarkupContent(68, "\n        ");
             builder.OpenComponent<Modal>(69);
-            builder.AddAttribute(70, "Tag", (object)"ApiError");
+            builder.AddAttribute(70, "Tag", "ApiError");
             builder.AddAttribute(71, "SingleButton", true);
             builder.CloseComponent();
             builder.CloseElement();
