@@ -9,15 +9,15 @@ namespace BRIVATIA.Bend.Admin;
 /// </summary>
 public class BonusWheel : IReelAction
 {
-    private readonly Nullable<int> symbol;
+    private readonly int? symbol;
     
-    private readonly Nullable<int> length;
+    private readonly int? length;
     
-    private readonly Nullable<int> lineIndex;
+    private readonly int? lineIndex;
     
-    private readonly Nullable<int> numWilds;
+    private readonly int? numWilds;
     
-    public Nullable<decimal> Bet
+    public decimal? Bet
     {
         get;
         set;
@@ -27,24 +27,24 @@ public class BonusWheel : IReelAction
     /// Null until Bet is set, since any null operand makes the product null; e.g. Bet 2, Factor 5,
     /// Multiplier 1 gives 10.
     /// </summary>
-    public Nullable<decimal> Win => Bet * Factor * Multiplier;
+    public decimal? Win => Bet * Factor * Multiplier;
 
-    public Nullable<decimal> Factor { get; }
+    public decimal? Factor { get; }
 
-    public Nullable<int> Symbol => symbol;
-    public Nullable<int> Multiplier { get; }
+    public int? Symbol => symbol;
+    public int? Multiplier { get; }
     public string WinLineType { get; }
-    public Nullable<int> Length => length;
+    public int? Length => length;
 
-    public Nullable<int> LineIndex => lineIndex;
+    public int? LineIndex => lineIndex;
 
     public ActionType Type { get; set; }
 
     public List<int[]> Slots { get; }
 
-    public Nullable<int> NumWilds => numWilds;
+    public int? NumWilds => numWilds;
 
-    public Nullable<decimal> SpecialValue
+    public decimal? SpecialValue
     {
         get;
     }
@@ -52,16 +52,16 @@ public class BonusWheel : IReelAction
     public BonusWheel(decimal factor, int specialValue, List<int[]> slotsIndices, string winLineType)
     {
         Type = ActionType.BONUS_STARTED;
-        symbol = default(Int32?);
+        symbol = null;
         Factor = factor;
         Slots = slotsIndices;
-        lineIndex = default(Int32?);
-        length = default(Int32?);
+        lineIndex = null;
+        length = null;
         // Fixed at 1, so Win equals Bet times Factor.
         Multiplier = 1;
         WinLineType = winLineType;
-        numWilds = default(Int32?);
-        Bet = default(Decimal?);
+        numWilds = null;
+        Bet = null;
         // The int special value is kept as a decimal to fit the shared interface.
         SpecialValue = specialValue;
     }

@@ -9,19 +9,19 @@ namespace BRIVATIA.Bend.Admin;
 /// </summary>
 public class ChooseFreeSpinNumber : IReelAction
 {
-    private readonly Nullable<decimal> factor;
+    private readonly decimal? factor;
     
-    private readonly Nullable<int> symbol;
+    private readonly int? symbol;
     
-    private readonly Nullable<int> multiplier;
+    private readonly int? multiplier;
     
-    private readonly Nullable<int> length;
+    private readonly int? length;
     
-    private readonly Nullable<int> lineIndex;
+    private readonly int? lineIndex;
     
-    private readonly Nullable<int> numWilds;
+    private readonly int? numWilds;
     
-    public Nullable<decimal> Bet
+    public decimal? Bet
     {
         get;
         set;
@@ -30,31 +30,31 @@ public class ChooseFreeSpinNumber : IReelAction
     /// <summary>
     /// The only settable result besides Bet; it starts null and nothing here fills it.
     /// </summary>
-    public Nullable<decimal> Win
+    public decimal? Win
     {
         get;
         set;
     }
 
-    public Nullable<decimal> Factor => factor;
+    public decimal? Factor => factor;
 
-    public Nullable<int> Symbol => symbol;
+    public int? Symbol => symbol;
 
-    public Nullable<int> Multiplier => multiplier;
+    public int? Multiplier => multiplier;
 
     public string WinLineType { get; }
 
-    public Nullable<int> Length => length;
+    public int? Length => length;
 
-    public Nullable<int> LineIndex => lineIndex;
+    public int? LineIndex => lineIndex;
 
     public ActionType Type { get; set; }
 
     public List<int[]> Slots { get; }
 
-    public Nullable<int> NumWilds => numWilds;
+    public int? NumWilds => numWilds;
 
-    public Nullable<decimal> SpecialValue
+    public decimal? SpecialValue
     {
         get;
     }
@@ -64,15 +64,15 @@ public class ChooseFreeSpinNumber : IReelAction
         Type = ActionType.PHASE;
         SpecialValue = value;
         Slots = slotsIndices;
-        symbol = default(Int32?);
+        symbol = null;
         WinLineType = null;
-        length = default(Int32?);
-        lineIndex = default(Int32?);
-        multiplier = default(Int32?);
-        Win = default(Decimal?);
-        factor = default(Decimal?);
-        Bet = default(Decimal?);
-        numWilds = default(Int32?);
+        length = null;
+        lineIndex = null;
+        multiplier = null;
+        Win = null;
+        factor = null;
+        Bet = null;
+        numWilds = null;
     }
 
     public void PrintReelAction()

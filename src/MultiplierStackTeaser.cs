@@ -9,32 +9,32 @@ namespace BRIVATIA.Bend.Admin;
 /// </summary>
 public class MultiplierStackTeaser : IReelAction
 {
-    private readonly Nullable<decimal> win;
+    private readonly decimal? win;
     
-    private readonly Nullable<decimal> factor;
+    private readonly decimal? factor;
     
-    private readonly Nullable<int> length;
+    private readonly int? length;
     
-    private readonly Nullable<int> lineIndex;
+    private readonly int? lineIndex;
     
-    private readonly Nullable<int> numWilds;
+    private readonly int? numWilds;
     
-    public Nullable<decimal> Bet
+    public decimal? Bet
     {
         get;
         set;
     }
 
-    public Nullable<decimal> Win => win;
+    public decimal? Win => win;
 
-    public Nullable<decimal> Factor => factor;
+    public decimal? Factor => factor;
 
-    public Nullable<int> Symbol
+    public int? Symbol
     {
         get;
     }
 
-    public Nullable<int> Multiplier
+    public int? Multiplier
     {
         get;
     }
@@ -44,17 +44,17 @@ public class MultiplierStackTeaser : IReelAction
         get;
     }
 
-    public Nullable<int> Length => length;
+    public int? Length => length;
 
-    public Nullable<int> LineIndex => lineIndex;
+    public int? LineIndex => lineIndex;
 
     public ActionType Type { get; set; }
 
     public List<int[]> Slots { get; }
 
-    public Nullable<int> NumWilds => numWilds;
+    public int? NumWilds => numWilds;
 
-    public Nullable<decimal> SpecialValue
+    public decimal? SpecialValue
     {
         get;
     }
@@ -63,14 +63,14 @@ public class MultiplierStackTeaser : IReelAction
     {
         Symbol = symbol;
         Type = ActionType.MULTIPLIERSTACK_ACTIVATOR;
-        win = default(Decimal?);
-        factor = default(Decimal?);
+        win = null;
+        factor = null;
         Multiplier = multiplier;
         WinLineType = winLineType;
-        length = default(Int32?);
-        lineIndex = default(Int32?);
-        Bet = default(Decimal?);
-        numWilds = default(Int32?);
+        length = null;
+        lineIndex = null;
+        Bet = null;
+        numWilds = null;
         // No slots, so anything reading Slots must handle null.
         Slots = null;
         // The reel index is stored as a decimal SpecialValue; read it back as a whole number.

@@ -9,68 +9,68 @@ namespace BRIVATIA.Bend.Admin;
 /// </summary>
 public class RandomAppearTeaser : IReelAction
 {
-    private readonly Nullable<decimal> win;
+    private readonly decimal? win;
     
-    private readonly Nullable<decimal> factor;
+    private readonly decimal? factor;
     
-    private readonly Nullable<int> multiplier;
+    private readonly int? multiplier;
     
-    private readonly Nullable<int> length;
+    private readonly int? length;
     
-    private readonly Nullable<int> lineIndex;
+    private readonly int? lineIndex;
     
-    private readonly Nullable<int> numWilds;
+    private readonly int? numWilds;
     
-    private readonly Nullable<decimal> specialValue;
+    private readonly decimal? specialValue;
     
-    public Nullable<decimal> Bet
+    public decimal? Bet
     {
         get;
         set;
     }
 
-    public Nullable<decimal> Win => win;
+    public decimal? Win => win;
 
-    public Nullable<decimal> Factor => factor;
+    public decimal? Factor => factor;
 
-    public Nullable<int> Symbol
+    public int? Symbol
     {
         get;
     }
 
-    public Nullable<int> Multiplier => multiplier;
+    public int? Multiplier => multiplier;
 
     public string WinLineType
     {
         get;
     }
 
-    public Nullable<int> Length => length;
+    public int? Length => length;
 
-    public Nullable<int> LineIndex => lineIndex;
+    public int? LineIndex => lineIndex;
 
     public ActionType Type { get; set; }
 
     public List<int[]> Slots { get; }
 
-    public Nullable<int> NumWilds => numWilds;
+    public int? NumWilds => numWilds;
 
-    public Nullable<decimal> SpecialValue => specialValue;
+    public decimal? SpecialValue => specialValue;
 
     public RandomAppearTeaser(string winLineType, int symbol, List<int[]> slots)
     {
         Symbol = symbol;
         Type = ActionType.RANDOM_APPEAR_TEASER;
-        win = default(Decimal?);
-        factor = default(Decimal?);
-        multiplier = default(Int32?);
+        win = null;
+        factor = null;
+        multiplier = null;
         WinLineType = winLineType;
-        length = default(Int32?);
-        lineIndex = default(Int32?);
-        Bet = default(Decimal?);
-        numWilds = default(Int32?);
+        length = null;
+        lineIndex = null;
+        Bet = null;
+        numWilds = null;
         Slots = slots;
-        specialValue = default(Decimal?);
+        specialValue = null;
     }
 
     public void PrintReelAction()
