@@ -347,11 +347,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 			IsLoading10Weeks = true;
 
 			// chosenCasino is set by RefreshDataBase, which runs first in OnInitializedAsync.
-			Task<List<BendStats_Casinos_Summary>> task1 = API.GetCasinoSummaryWeek(chosenCasino.idCasino);
-
-			await Task.WhenAll(task1).ConfigureAwait(false);             // wait for all tasks        
-
-			BendStats_CasinoSummary_Week = await task1;
+			BendStats_CasinoSummary_Week = await API.GetCasinoSummaryWeek(chosenCasino.idCasino).ConfigureAwait(false);
 
 			GetCasinoStatisticsLabelsAndData("Week", chosenStatisticWeek);
 			await InitSummaryWeekChart();
@@ -371,11 +367,7 @@ namespace BRIVATIA.Bend.Admin.Pages
 		{
 			IsLoadingMonths = true;
 
-			Task<List<BendStats_Casinos_Summary>> task2 = API.GetCasinoSummaryMonth(chosenCasino.idCasino);
-
-			await Task.WhenAll(task2).ConfigureAwait(false);
-
-			BendStats_CasinoSummary_Month = await task2;
+			BendStats_CasinoSummary_Month = await API.GetCasinoSummaryMonth(chosenCasino.idCasino).ConfigureAwait(false);
 
 			// Progress must be computed before the chart data, because the month switch copies a
 			// value from it into MonthStatisticsRatio.
